@@ -1,0 +1,9 @@
+using System;
+
+namespace Lib
+{
+    public class ZAcikHesapSatislar
+    {
+        public string CariAdi { get; set; }
+    }
+}

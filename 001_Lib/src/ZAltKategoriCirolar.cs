@@ -1,0 +1,9 @@
+using System;
+
+namespace Lib
+{
+    public class ZAltKategoriCirolar
+    {
+        public decimal Tutar { get; set; }
+    }
+}

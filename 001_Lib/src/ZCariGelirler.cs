@@ -1,0 +1,11 @@
+using System;
+
+namespace Lib
+{
+    public class ZCariGelirler
+    {
+        public DateTime Tarih { get; set; }
+        public string Tip { get; set; }
+        public decimal Tutar { get; set; }
+    }
+}

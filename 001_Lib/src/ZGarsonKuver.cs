@@ -1,0 +1,10 @@
+using System;
+
+namespace Lib
+{
+    public class ZGarsonKuver
+    {
+        public string Garson { get; set; }
+        public decimal Tutar { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Lib
+{
+    public class ZUrunSatisDetaylarForExcel
+    {
+        public string UrunAdi { get; set; }
+        public bool Sureli { get; set; }
+        public decimal Miktar { get; set; }
+        public decimal Fiyat { get; set; }
+        public decimal Tutar { get; set; }
+        public string strMiktar { get; set; }
+        public string strFiyat { get; set; }
+    }
+}

@@ -19,6 +19,9 @@ namespace Lib
         public string GelirGider { get; set; }
         public string Tip { get; set; }
         public string IslemTuru { get; set; }
+        /// <summary>
+        /// Starts empty, so VT.KasaHareketleri can still mark a row it gave no target type as "Virman".
+        /// </summary>
         public string HedefTipi { get; set; } = "";
         public int KaynakCariTip { get; set; }
         public int HedefCariTip { get; set; }

@@ -1,0 +1,7 @@
+namespace Lib
+{
+    public class frAyar
+    {
+        public string Cevap { get; set; }
+    }
+}

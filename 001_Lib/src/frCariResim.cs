@@ -1,0 +1,8 @@
+namespace Lib
+{
+    public class frCariResim : Entity
+    {
+        public int CariId { get; set; }
+        public byte[] Resim { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lib
+{
+    public class frDil : Entity
+    {
+        public string CultureCode { get; set; }
+    }
+}

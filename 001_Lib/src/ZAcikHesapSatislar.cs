@@ -1,0 +1,7 @@
+namespace Lib
+{
+    public class ZAcikHesapSatislar
+    {
+        public string CariAdi { get; set; }
+    }
+}

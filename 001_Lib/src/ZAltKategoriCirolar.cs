@@ -1,0 +1,7 @@
+namespace Lib
+{
+    public class ZAltKategoriCirolar
+    {
+        public decimal Tutar { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Lib
+{
+    public class ZGarsonKuver
+    {
+        public string Garson { get; set; }
+        public decimal Tutar { get; set; }
+    }
+}

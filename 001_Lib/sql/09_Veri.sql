@@ -1,0 +1,22 @@
+-- Rows that the code reads and expects to find but never creates itself.
+
+-- The main branch. The web app takes as its branch the one with MasterSube = 1 among the active
+-- accounts of Tip 7 (VT.ListSube), and the code never sets MasterSube; branch 1 is also written in
+-- as the main branch (VT.12 tray queries, VT.yap).
+SET IDENTITY_INSERT [dbo].[frCari] ON
+GO
+INSERT INTO [dbo].[frCari] ([Id], [Tip], [Ad], [Aktif], [MasterSube]) VALUES (1, 7, N'Merkez', 1, 1)
+GO
+SET IDENTITY_INSERT [dbo].[frCari] OFF
+GO
+
+-- Settings that the web app reads with VT.ParamCek; VT.ParamYaz only updates an existing row. The
+-- values are the ones a missing row stands for.
+INSERT INTO [dbo].[frAyar] ([AyarAdi], [Cevap]) VALUES (N'MutfakFisindeSalonGorunmesin', N'0')
+GO
+INSERT INTO [dbo].[frAyar] ([AyarAdi], [Cevap]) VALUES (N'AdisyondaMasaKilitle', N'0')
+GO
+INSERT INTO [dbo].[frAyar] ([AyarAdi], [Cevap]) VALUES (N'TekGarson', N'0')
+GO
+INSERT INTO [dbo].[frAyar] ([AyarAdi], [Cevap]) VALUES (N'KuverYuzde', N'0')
+GO

@@ -301,14 +301,14 @@ namespace Lib
                 if (t.Id > 0)
                 {
                     sqlSt = $@"UPDATE [dbo].[frBankaHareket]
-                               SET [Tutar] = {Genel.Fyt(t.Tutar)}
+                               SET [Tutar] = {Format.Fyt(t.Tutar)}
                                   ,[KullaniciId] = {t.KullaniciId}
                                   ,[Aciklama] = {Format.Str(t.Aciklama)}
                                   ,[SubeId] ={t.SubeId}
                                   ,[KaynakId] = {t.KaynakId}
                                   ,[HedefId] = {t.HedefId}
                                   ,[Tarih] = '{t.Tarih.ToString("yyyy-MM-dd HH:mm:ss")}'
-                                  ,[Masraf] = {Genel.Bit(t.Masraf)}
+                                  ,[Masraf] = {Format.Bit(t.Masraf)}
                              WHERE Id = {t.Id}";
                     int dd = con.Execute(sqlSt);
                     return t.Id;
@@ -325,14 +325,14 @@ namespace Lib
                                        ,[Tarih]
                                        ,[Masraf])
                                  VALUES
-                                       ({Genel.Fyt(t.Tutar)}
+                                       ({Format.Fyt(t.Tutar)}
                                        ,{t.KullaniciId}
                                        ,{Format.Str(t.Aciklama)}
                                        ,{t.SubeId}
                                        ,{t.KaynakId}
                                        ,{t.HedefId}
                                        ,'{t.Tarih.ToString("yyyy-MM-dd HH:mm:ss")}'
-                                       ,{Genel.Bit(t.Masraf)}
+                                       ,{Format.Bit(t.Masraf)}
                                        ) select SCOPE_IDENTITY()";
                     VT.Exec(con, "ALTER TABLE frBankaHareket DISABLE TRIGGER trg_ListCari_frBankaHareket_Insert");
                     int dd = con.Query<int>(sqlSt).FirstOrDefault();
@@ -359,8 +359,8 @@ namespace Lib
                     sqlSt = $@"UPDATE [dbo].[frKullaniciYetki]
                                    SET [YetkiAdi] = @YetkiAdi
                                       ,[KullaniciId] = {t.KullaniciId}
-                                      ,[Okuma] = {Genel.Bit(t.Okuma)}
-                                      ,[Yazma] = {Genel.Bit(t.Yazma)}
+                                      ,[Okuma] = {Format.Bit(t.Okuma)}
+                                      ,[Yazma] = {Format.Bit(t.Yazma)}
                                  WHERE Id = {t.Id}";
                     int dd = con.Execute(sqlSt, new { YetkiAdi = $"{t.YetkiAdi}" });
                     return t.Id;
@@ -375,8 +375,8 @@ namespace Lib
                         VALUES
                        (@YetkiAdi
                        ,{t.KullaniciId}
-                       ,{Genel.Bit(t.Okuma)}
-                       ,{Genel.Bit(t.Yazma)} ) select SCOPE_IDENTITY()";
+                       ,{Format.Bit(t.Okuma)}
+                       ,{Format.Bit(t.Yazma)} ) select SCOPE_IDENTITY()";
                     int dd = con.Query<int>(sqlSt, new { YetkiAdi = $"{t.YetkiAdi}" }).FirstOrDefault();
                     return dd;
                 }
@@ -539,7 +539,7 @@ namespace Lib
                                        SET [FisNo] = {t.FisNo}
                                           ,[Yuzde] = {Format.Bit(t.Yuzde)}
                                           ,[SubeId] = {t.SubeId}
-                                          ,[Tutar] = {Genel.Fyt(t.Tutar)}
+                                          ,[Tutar] = {Format.Fyt(t.Tutar)}
                                      WHERE Id = {t.Id}";
                     int dd = con.Execute(sqlSt);
                     return t.Id;
@@ -557,7 +557,7 @@ namespace Lib
                                            ,{Format.Bit(t.Yuzde)}
                                            ,{t.SubeId}
                                            ,0
-                                           ,{Genel.Fyt(t.Tutar)}
+                                           ,{Format.Fyt(t.Tutar)}
                                             ) SELECT SCOPE_IDENTITY()";
                     int dd = con.Query<int>(sqlSt).FirstOrDefault();
                     return dd;
@@ -683,7 +683,7 @@ namespace Lib
                                    SET [FisId] = {t.FisId}
                                       ,[FisNo] = {t.FisNo}
                                       ,[UrunId] = {t.UrunId}
-                                      ,[Fiyat] = {Genel.Fyt(t.Fiyat)}
+                                      ,[Fiyat] = {Format.Fyt(t.Fiyat)}
                                       ,[IlaveId] = {t.IlaveId}
                                       ,[SubeId] = {t.SubeId}
                                       ,[Gon] = {Format.Bit(t.Gon)}
@@ -709,7 +709,7 @@ namespace Lib
                                    ({t.FisId}
                                    ,{t.FisNo}
                                    ,{t.UrunId}
-                                   , {Genel.Fyt(t.Fiyat)}
+                                   , {Format.Fyt(t.Fiyat)}
                                    ,{t.IlaveId}
                                    ,{t.SubeId}
                                    ,0
@@ -736,25 +736,25 @@ namespace Lib
                 {
                     sqlSt = $@"UPDATE [dbo].[frFis]
                                    SET [UrunId] = {t.UrunId}
-                                      ,[SatisFiyat] = {Genel.Fyt(t.SatisFiyat)}
+                                      ,[SatisFiyat] = {Format.Fyt(t.SatisFiyat)}
                                       ,[FisNo] = {t.FisNo}
-                                      ,[Miktar] = {Genel.Fyt(t.Miktar)}
+                                      ,[Miktar] = {Format.Fyt(t.Miktar)}
                                       ,[MasaId] = {t.MasaId}
                                       ,[Tarih] = {Format.Trh(t.Tarih, true)}
                                       ,[GarsonId] = {t.GarsonId}
                                       ,[KasiyerId] = {t.KasiyerId}
                                       ,[Aciklama] = {Format.Str(t.Aciklama)}
                                       ,[Kuver] = {t.Kuver}
-                                      ,[Alindi] = {Genel.Bit(t.Alindi)}
-                                      ,[Ikram] = {Genel.Bit(t.Ikram)}
-                                      ,[Iptal] = {Genel.Bit(t.Iptal)}
-                                      ,[Yazdirildi] = {Genel.Bit(t.Yazdirildi)}
+                                      ,[Alindi] = {Format.Bit(t.Alindi)}
+                                      ,[Ikram] = {Format.Bit(t.Ikram)}
+                                      ,[Iptal] = {Format.Bit(t.Iptal)}
+                                      ,[Yazdirildi] = {Format.Bit(t.Yazdirildi)}
                                       ,[CariId] = {t.CariId}
                                       ,[SubeId] = {t.SubeId}
-                                      ,[Gon] = {Genel.Bit(t.Gon)}
+                                      ,[Gon] = {Format.Bit(t.Gon)}
                                       ,[Seri] = {Format.Str(t.Seri)}
                                       ,[Sira] = {Format.Str(t.Sira)}
-                                      ,[KdvDahil] = {Genel.Bit(t.KdvDahil)}
+                                      ,[KdvDahil] = {Format.Bit(t.KdvDahil)}
                                  WHERE Id = {t.Id}";
                     if (t.CariId > 0)
                     {
@@ -793,25 +793,25 @@ namespace Lib
                                    ,[KdvDahil])
                              VALUES
                                    ({t.UrunId}
-                                   ,{Genel.Fyt(t.SatisFiyat)}
+                                   ,{Format.Fyt(t.SatisFiyat)}
                                    ,{t.FisNo}
-                                   ,{Genel.Fyt(t.Miktar)}
+                                   ,{Format.Fyt(t.Miktar)}
                                    ,{t.MasaId}
                                    ,{Format.Trh(t.Tarih, true)}
                                    ,{t.GarsonId}
                                    ,{t.KasiyerId}
                                    ,{Format.Str(t.Aciklama)}
                                    ,{t.Kuver}
-                                   ,{Genel.Bit(t.Alindi)}
-                                   ,{Genel.Bit(t.Ikram)}
-                                   ,{Genel.Bit(t.Iptal)}
-                                   ,{Genel.Bit(t.Yazdirildi)}
+                                   ,{Format.Bit(t.Alindi)}
+                                   ,{Format.Bit(t.Ikram)}
+                                   ,{Format.Bit(t.Iptal)}
+                                   ,{Format.Bit(t.Yazdirildi)}
                                    ,{t.CariId}
                                    ,{t.SubeId}
-                                   ,{Genel.Bit(t.Gon)}
+                                   ,{Format.Bit(t.Gon)}
                                    ,{Format.Str(t.Seri)}
                                    ,{Format.Str(t.Sira)}
-                                   ,{Genel.Bit(t.KdvDahil)}
+                                   ,{Format.Bit(t.KdvDahil)}
                                    ) select SCOPE_IDENTITY()";
                     if (t.CariId > 0)
                     {
@@ -843,12 +843,12 @@ namespace Lib
                 {
                     sqlSt = $@"UPDATE [dbo].[frOdeme]
                                    SET [OdemeTipiId] = {t.OdemeTipiId}
-                                      ,[Tutar] = {Genel.Fyt(t.Tutar)}
+                                      ,[Tutar] = {Format.Fyt(t.Tutar)}
                                       ,[Tarih] = '{t.Tarih.ToString("yyyy-MM-dd HH:mm:ss")}'
                                       ,[FisNo] = {t.FisNo}
                                       ,[DovizTipiId] = {t.DovizTipiId}
                                       ,[SubeId] = {t.SubeId}
-                                      ,[Gon] = {Genel.Bit(t.Gon)}
+                                      ,[Gon] = {Format.Bit(t.Gon)}
                                       ,[CariId] = {t.CariId}
                                  WHERE Id = {t.Id}";
                     int dd = con.Execute(sqlSt);
@@ -867,12 +867,12 @@ namespace Lib
                                    ,[CariId])
                              VALUES
                                    ({t.OdemeTipiId}
-                                   ,{Genel.Fyt(t.Tutar)}
+                                   ,{Format.Fyt(t.Tutar)}
                                    ,'{t.Tarih.ToString("yyyy-MM-dd HH:mm:ss")}'
                                    ,{t.FisNo}
                                    ,{t.DovizTipiId}
                                    ,{t.SubeId}
-                                   ,{Genel.Bit(t.Gon)}
+                                   ,{Format.Bit(t.Gon)}
                                    ,{t.CariId}) select SCOPE_IDENTITY()";
                     int dd = con.Query<int>(sqlSt).FirstOrDefault();
                     return dd;

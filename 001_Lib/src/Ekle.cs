@@ -1212,7 +1212,7 @@ namespace Lib
                                       ,[MasaFiyat] = {2}
                                       ,[PaketFiyat] = {3}
                                       ,[SubeId] = {4}
-                                 WHERE Id = {5}".Frmt(t.UrunId, Genel.Fyt(t.TezgahFiyat), Genel.Fyt(t.MasaFiyat), Genel.Fyt(t.PaketFiyat),
+                                 WHERE Id = {5}".Frmt(t.UrunId, Format.Fyt(t.TezgahFiyat), Format.Fyt(t.MasaFiyat), Format.Fyt(t.PaketFiyat),
   t.SubeId, t.Id);
 
                     var tek = con.Execute(q);
@@ -1231,7 +1231,7 @@ namespace Lib
                                        ,{1}
                                        ,{2}
                                        ,{3}
-                                       ,{4}) SELECT SCOPE_IDENTITY()".Frmt(t.UrunId, Genel.Fyt(t.TezgahFiyat), Genel.Fyt(t.MasaFiyat), Genel.Fyt(t.PaketFiyat), t.SubeId);
+                                       ,{4}) SELECT SCOPE_IDENTITY()".Frmt(t.UrunId, Format.Fyt(t.TezgahFiyat), Format.Fyt(t.MasaFiyat), Format.Fyt(t.PaketFiyat), t.SubeId);
                     var tek = con.Query<int>(q).FirstOrDefault();
                     return tek;
                 }
@@ -2275,7 +2275,7 @@ namespace Lib
                                       ,[UrunId] = {2}
                                       ,[Miktar] = {3}
                                       ,[Fiyat] = {4}
-                                 WHERE Id = {5}".Frmt(t.FisNo, t.Tarih.ToString("yyyy-MM-dd HH:mm:ss"), t.UrunId, t.Miktar, Genel.Fyt(t.Fiyat), t.Id);
+                                 WHERE Id = {5}".Frmt(t.FisNo, t.Tarih.ToString("yyyy-MM-dd HH:mm:ss"), t.UrunId, t.Miktar, Format.Fyt(t.Fiyat), t.Id);
 
                     var tek = con.Execute(q);
                     return t.Id;
@@ -2293,7 +2293,7 @@ namespace Lib
                                            ,'{1}'
                                            ,{2}
                                            ,{3}
-                                           ,{4}) SELECT SCOPE_IDENTITY()".Frmt(t.FisNo, t.Tarih.ToString("yyyy-MM-dd HH:mm:ss"), t.UrunId, t.Miktar, Genel.Fyt(t.Fiyat));
+                                           ,{4}) SELECT SCOPE_IDENTITY()".Frmt(t.FisNo, t.Tarih.ToString("yyyy-MM-dd HH:mm:ss"), t.UrunId, t.Miktar, Format.Fyt(t.Fiyat));
                     var tek = con.Query<int>(q).FirstOrDefault();
                     return tek;
                 }

@@ -79,8 +79,10 @@ namespace Lib
 
         /// <summary>
         /// Dates older than fifty years before today, including DateTime.MinValue, become SQL NULL.
+        /// Without saatli the time of day is kept: the one-argument calls (Ekle) write moments such
+        /// as Tarih, SiparisTarihi and the report windows Bas and Bit.
         /// </summary>
-        public static string Trh(DateTime val, bool saatli)
+        public static string Trh(DateTime val, bool saatli = true)
         {
             if (val < DateTime.Today.AddYears(-50))
             {
@@ -92,6 +94,14 @@ namespace Lib
                 res = string.Format("'{0}'", val.ToString("yyyy-MM-dd HH:mm:ss"));
 
             return res;
+        }
+
+        /// <summary>
+        /// string.Format for SQL text: "... Id = {0}".Frmt(id).
+        /// </summary>
+        public static string Frmt(this string metin, params object[] degerler)
+        {
+            return string.Format(metin, degerler);
         }
 
         public static string Bugun()

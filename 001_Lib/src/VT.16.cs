@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using Dapper;
 using System.Linq;
-using KKD;
+using static Lib.Enums;
 using System.Reflection;
 
 namespace Lib
@@ -97,7 +97,7 @@ namespace Lib
                 // The day's totals are saved as the carry-over record before the history is read
                 // back, so the sums over ListKasaDevir below may include this same day's record;
                 // changing this order changes the opening balance.
-                int IdD = KKD.EU.KasaDevir(con, d, kd.Tarih);
+                int IdD = EU.KasaDevir(con, d, kd.Tarih);
                 List<frKasaDevir> flistdbKasadevir = ListKasaDevir(con, kd.Tarih, kd.SubeId);
                 decimal nKGb = flistdbKasadevir.Sum(u => u.NakitGelir);
                 decimal nKGd = flistdbKasadevir.Sum(u => u.NakitGider);

@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Extremes2.Models;
 using System.Reflection;
 
 namespace Lib

@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using Extremes2.Models;
 
 namespace Lib
 {

@@ -1,5 +1,4 @@
 using Dapper;
-using Extremes2.Models;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;

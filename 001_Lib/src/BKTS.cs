@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BKTS.Model;
-using BKTS.Service;
 using System.Data.SqlClient;
 using System.Net.Http;
 using static Lib.Enums;

@@ -55,12 +55,12 @@ namespace Lib
                                 isnull((c.Ad),'') as CariAdi,
                                 isnull((k.Ad),'') as Kasiyer,
                                 (CASE
-                                    WHEN h.IslemTipiId = 1 THEN 'Yükleme'
-                                    WHEN h.IslemTipiId = 2 THEN 'Giriş'
+                                    WHEN h.IslemTipiId = 1 THEN N'Yükleme'
+                                    WHEN h.IslemTipiId = 2 THEN N'Giriş'
                                     ELSE ''
                                 END) as IslemTipi,
                                 (CASE
-                                    WHEN h.OdemeTipiId = 0 THEN 'Nakit'
+                                    WHEN h.OdemeTipiId = 0 THEN N'Nakit'
                                     ELSE isnull((o.Ad),'')
                                 END) as OdemeTipi
                                 from frFitnessHareket h

@@ -79,8 +79,8 @@ namespace Lib
 
         /// <summary>
         /// Dates older than fifty years before today, including DateTime.MinValue, become SQL NULL.
-        /// Without saatli the time of day is kept: the one-argument calls (Ekle) write moments such
-        /// as Tarih, SiparisTarihi and the report windows Bas and Bit.
+        /// Called without saatli, the time of day is written too: the one-argument calls (Ekle) pass
+        /// moments such as Tarih, SiparisTarihi and the report windows Bas and Bit.
         /// </summary>
         public static string Trh(DateTime val, bool saatli = true)
         {

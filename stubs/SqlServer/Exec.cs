@@ -105,10 +105,8 @@ sealed class Exec
             case TsqlError t: return (t.Number, t.Message, t.Class);
             case SqliteException q:
                 {
-                    string m = q.Message;
-                    int i = m.IndexOf("Error: ", StringComparison.Ordinal);
-                    if (i >= 0) m = m.Substring(i + 7);
-                    m = m.TrimEnd('.', '\'').Trim();
+                    var mm = System.Text.RegularExpressions.Regex.Match(q.Message, @"^SQLite Error \d+: '(.*)'\.?$", System.Text.RegularExpressions.RegexOptions.Singleline);
+                    string m = (mm.Success ? mm.Groups[1].Value : q.Message).Trim();
                     if (m.StartsWith("no such table: ")) return (208, $"Invalid object name '{m.Substring(15)}'.", 16);
                     if (m.StartsWith("no such column: ")) return (207, $"Invalid column name '{m.Substring(16)}'.", 16);
                     if (m.StartsWith("UNIQUE constraint failed: "))
@@ -372,7 +370,7 @@ sealed class Exec
         if (sel.Into != null)
         {
             string name = sel.Into.BaseIdentifier.Value;
-            var def = string.Join(", ", cols.Select((c, i) => $"{Db.Q(c.Name == "" ? "c" + i : c.Name)} {(c.Type.Known ? c.Type.ToString() : "")}{(c.Type.IsString ? " COLLATE NOCASE" : "")}"));
+            var def = string.Join(", ", cols.Select((c, i) => $"{Db.Q(c.Name == "" ? "c" + i : c.Name)} {(c.Type.Known ? c.Type.ToString().Replace("(max)", " max") : "")}{(c.Type.IsString ? " COLLATE NOCASE" : "")}"));
             bool temp = name.StartsWith("#");
             db.Exec0($"CREATE {(temp ? "TEMP " : "")}TABLE {Db.Q(name)} ({def})");
             if (temp) f.Temps.Add(name);
@@ -876,7 +874,8 @@ sealed class Exec
         if (identity) sb.Append(" INTEGER PRIMARY KEY AUTOINCREMENT");
         else
         {
-            sb.Append(' ').Append(c.DataType == null ? "" : TypeText(c.DataType));
+            // SQLite takes no "(max)" in a type name: "nvarchar max" keeps the meaning and the affinity
+            sb.Append(' ').Append(c.DataType == null ? "" : TypeText(c.DataType).Replace("(max)", " max"));
             if (t.IsString || t.Kind == K.Guid) sb.Append(" COLLATE NOCASE");
         }
         var defs = c.Constraints.OfType<DefaultConstraintDefinition>().Select(d => d.Expression).ToList();

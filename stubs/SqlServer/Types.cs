@@ -59,7 +59,7 @@ sealed class SqlT
     };
     string Name => Kind switch { K.Binary => "varbinary", K.Guid => "uniqueidentifier", _ => Kind.ToString().ToLowerInvariant() };
 
-    static readonly Regex TypeRx = new(@"^\s*\[?(\w+)\]?\s*(?:\(\s*(max|\d+)\s*(?:,\s*(\d+)\s*)?\))?", RegexOptions.IgnoreCase);
+    static readonly Regex TypeRx = new(@"^\s*\[?(\w+)\]?\s*(?:\(\s*(max|\d+)\s*(?:,\s*(\d+)\s*)?\)|\s(max)\b)?", RegexOptions.IgnoreCase);
 
     /// <summary>Reads a declared type ("decimal(18,2)", "nvarchar(max)", "INTEGER" for an identity).</summary>
     public static SqlT Parse(string decl)
@@ -70,6 +70,7 @@ sealed class SqlT
         string n = m.Groups[1].Value;
         if (n == "INTEGER") return Int;
         n = n.ToLowerInvariant();
+        if (m.Groups[4].Success) return Parse(n + "(max)");
         int a = m.Groups[2].Success ? (m.Groups[2].Value.Equals("max", StringComparison.OrdinalIgnoreCase) ? -1 : int.Parse(m.Groups[2].Value)) : 0;
         int b = m.Groups[3].Success ? int.Parse(m.Groups[3].Value) : 0;
         return n switch

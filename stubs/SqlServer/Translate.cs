@@ -83,6 +83,19 @@ sealed class Tr
                 }
             case UnqualifiedJoin u when u.UnqualifiedJoinType == UnqualifiedJoinType.CrossJoin:
                 return $"{TableRef(u.FirstTableReference, sc)} CROSS JOIN {TableRef(u.SecondTableReference, sc)}";
+            case BulkOpenRowset bo:
+                {
+                    // OPENROWSET(BULK 'file', SINGLE_BLOB/SINGLE_CLOB/SINGLE_NCLOB): the file read on this machine
+                    string path = bo.DataFiles[0].Value.Replace('\\', '/');
+                    if (!File.Exists(path)) throw new TsqlError(4860, $"Cannot bulk load. The file \"{bo.DataFiles[0].Value}\" does not exist or you don't have file access rights.");
+                    var kind = bo.Options.Select(o => o.OptionKind).FirstOrDefault(k => k is BulkInsertOptionKind.SingleBlob or BulkInsertOptionKind.SingleClob or BulkInsertOptionKind.SingleNClob);
+                    byte[] bytes = File.ReadAllBytes(path);
+                    object v = kind == BulkInsertOptionKind.SingleClob ? System.Text.Encoding.Latin1.GetString(bytes) : kind == BulkInsertOptionKind.SingleNClob ? System.Text.Encoding.Unicode.GetString(bytes) : bytes;
+                    var t = v is string ? SqlT.NVarCharMax : new SqlT(K.Binary, -1);
+                    var s = new Src { Alias = bo.Alias?.Value ?? "BulkColumn", Cols = new List<ColInfo> { new("BulkColumn", t) } };
+                    sc.Srcs.Add(s);
+                    return $"(SELECT {Bind(v)} AS \"BulkColumn\") AS {Q(s.Alias)}";
+                }
             case JoinParenthesisTableReference p:
                 return "(" + TableRef(p.Join, sc) + ")";
             case QueryDerivedTable d:

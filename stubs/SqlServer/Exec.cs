@@ -35,6 +35,7 @@ sealed class Exec
     int depth, trigDepth, tran, line, seq;
     object identity;
     Exception lastError;
+    public (int Number, string Message, byte Class)? LastError => lastError == null ? null : Map(lastError);
     static readonly ConcurrentDictionary<string, IList<TSqlStatement>> parsed = new();
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 

@@ -601,6 +601,12 @@ sealed class Tr
             case "object_schema_name": return new E($"__object_schema_name({A(0)})", SqlT.NVarChar(128));
             case "quotename": return new E($"__quotename({A(0)})", SqlT.NVarChar(258));
             case "db_name": return new E(Bind(db.Name), SqlT.NVarChar(128));
+            case "error_message": return new E(Bind(x.LastError?.Message), SqlT.NVarChar(4000));
+            case "error_number": return new E(Bind((long?)x.LastError?.Number), SqlT.Int);
+            case "error_severity": return new E(Bind((long?)x.LastError?.Class), SqlT.Int);
+            case "error_state": return new E(Bind(x.LastError == null ? null : (object)1L), SqlT.Int);
+            case "error_line": return new E(Bind(x.LastError == null ? null : (object)1L), SqlT.Int);
+            case "error_procedure": return new E("NULL", SqlT.NVarChar(128));
             case "coalesce":
                 {
                     var t = a.Select(v => v.T).Aggregate(SqlT.Null, SqlT.Higher);

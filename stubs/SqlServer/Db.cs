@@ -131,15 +131,7 @@ sealed class Db
                      .Select(r => ((string)r[0], (string)r[1])))
         {
             if (name.StartsWith("__") || name.StartsWith("sqlite_")) continue;
-            var t = new Table { Name = name, Temp = schema == "temp" };
-            foreach (var r in Rows($"PRAGMA {schema}.table_info(\"{name}\")"))
-            {
-                string decl = r[2] as string ?? "";
-                t.Cols.Add(new ColInfo((string)r[1], SqlT.Parse(decl)));
-                if (decl == "INTEGER" && Convert.ToInt64(r[5]) == 1) t.Identity = (string)r[1];
-            }
-            Tables[name] = t;
-            Id(name);
+            LoadTable(schema, name);
         }
         var old = Modules;
         Modules = new(StringComparer.OrdinalIgnoreCase);
@@ -158,6 +150,20 @@ sealed class Db
             if (m.Kind == "FN") Functions.RegisterUser(this, m);
         }
         RefreshCaptures();
+    }
+
+    /// <summary>Reads one table's columns (declared types; "INTEGER" primary key is the identity).</summary>
+    public void LoadTable(string schema, string name)
+    {
+        var t = new Table { Name = name, Temp = schema == "temp" };
+        foreach (var r in Rows($"PRAGMA {schema}.table_info(\"{name}\")"))
+        {
+            string decl = r[2] as string ?? "";
+            t.Cols.Add(new ColInfo((string)r[1], SqlT.Parse(decl)));
+            if (decl == "INTEGER" && Convert.ToInt64(r[5]) == 1) t.Identity = (string)r[1];
+        }
+        Tables[name] = t;
+        Id(name);
     }
 
     public int Id(string name)

@@ -375,8 +375,8 @@ sealed class Exec
             bool temp = name.StartsWith("#");
             db.Exec0($"CREATE {(temp ? "TEMP " : "")}TABLE {Db.Q(name)} ({def})");
             if (temp) f.Temps.Add(name);
+            if (temp) db.LoadTable("temp", name); else db.Load();
             long n = NonQuery($"INSERT INTO {(temp ? "temp." : "main.")}{Db.Q(name)} {sql}", tr.Ps);
-            db.Load();
             Done(f, Reply.CmdSelect, n);
             return;
         }
@@ -863,8 +863,8 @@ sealed class Exec
         db.Exec0($"CREATE {(temp ? "TEMP " : "")}TABLE {Db.Q(name)} ({string.Join(", ", parts)})");
         if (identity != null && seed != 1 && !temp)
             db.Rows("INSERT INTO sqlite_sequence (name, seq) VALUES (@n, @s)", new() { ["@n"] = name, ["@s"] = (long)seed - 1 });
-        if (temp) f.Temps.Add(name);
-        db.Load();
+        if (temp) { f.Temps.Add(name); db.LoadTable("temp", name); }
+        else db.Load();
     }
 
     string ColumnSql(ColumnDefinition c, Frame f, out bool identity)

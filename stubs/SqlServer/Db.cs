@@ -17,6 +17,7 @@ sealed class ColInfo
 sealed class Table
 {
     public string Name; public List<ColInfo> Cols = new(); public string Identity; public bool Temp;
+    public Dictionary<string, string> Defaults = new(StringComparer.OrdinalIgnoreCase); // from ALTER TABLE ... DEFAULT x FOR col
     public ColInfo Col(string n) => Cols.Find(c => c.Name.Equals(n, StringComparison.OrdinalIgnoreCase));
 }
 
@@ -112,6 +113,7 @@ sealed class Db
         Con.Open();
         Exec0("PRAGMA journal_mode=WAL; PRAGMA synchronous=OFF; PRAGMA foreign_keys=ON; PRAGMA recursive_triggers=OFF;");
         Exec0("CREATE TABLE IF NOT EXISTS __modules (name TEXT PRIMARY KEY COLLATE NOCASE, kind TEXT, tbl TEXT, def TEXT, disabled INTEGER DEFAULT 0)");
+        Exec0("CREATE TABLE IF NOT EXISTS __defaults (tbl TEXT COLLATE NOCASE, col TEXT COLLATE NOCASE, expr TEXT, PRIMARY KEY (tbl, col))");
         Functions.Register(this);
         Load();
     }
@@ -162,6 +164,9 @@ sealed class Db
             t.Cols.Add(new ColInfo((string)r[1], SqlT.Parse(decl)));
             if (decl == "INTEGER" && Convert.ToInt64(r[5]) == 1) t.Identity = (string)r[1];
         }
+        if (!t.Temp)
+            foreach (var r in Rows("SELECT col, expr FROM __defaults WHERE tbl = @t", new() { ["@t"] = name }))
+                if (t.Col((string)r[0]) != null) t.Defaults[(string)r[0]] = (string)r[1];
         Tables[name] = t;
         Id(name);
     }

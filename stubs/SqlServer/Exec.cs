@@ -35,6 +35,10 @@ sealed class Exec
     int depth, trigDepth, tran, line, seq;
     object identity;
     Exception lastError;
+    long fetchStatus = -1;
+    sealed class Cursor { public SelectStatement Query; public List<object[]> Rows; public int Pos; }
+    readonly Dictionary<string, Cursor> cursors = new(StringComparer.OrdinalIgnoreCase);
+    Cursor CursorOf(CursorId id) => cursors.TryGetValue(id.Name.Value, out var c) ? c : throw new TsqlError(16916, $"A cursor with the name '{id.Name.Value}' does not exist.");
     public (int Number, string Message, byte Class)? LastError => lastError == null ? null : Map(lastError);
     static readonly ConcurrentDictionary<string, IList<TSqlStatement>> parsed = new();
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -152,7 +156,7 @@ sealed class Exec
         "@@ROWCOUNT" => (f.RowCount, SqlT.Int),
         "@@ERROR" => (0L, SqlT.Int),
         "@@TRANCOUNT" => ((long)tran, SqlT.Int),
-        "@@FETCH_STATUS" => (-1L, SqlT.Int),
+        "@@FETCH_STATUS" => (fetchStatus, SqlT.Int),
         "@@SPID" => (51L, SqlT.Int),
         "@@SERVERNAME" => ("127.0.0.1", SqlT.NVarChar(128)),
         "@@VERSION" => ("Microsoft SQL Server (a SQLite stand-in)", SqlT.NVarChar(300)),
@@ -275,6 +279,13 @@ sealed class Exec
                     var t = Table(at.SchemaObjectName.BaseIdentifier.Value);
                     foreach (var c in at.Definition.ColumnDefinitions)
                         db.Exec0($"ALTER TABLE {(t.Temp ? "temp." : "main.")}{Db.Q(t.Name)} ADD COLUMN {ColumnSql(c, f, out _)}");
+                    // ADD CONSTRAINT ... DEFAULT x FOR col: SQLite can't change a column's default, so it is kept
+                    // apart and put into the INSERTs that leave the column out
+                    foreach (var d in at.Definition.TableConstraints.OfType<DefaultConstraintDefinition>().Where(d => d.Column != null))
+                    {
+                        var col = t.Col(d.Column.Value) ?? throw new TsqlError(1752, $"Column '{d.Column.Value}' in table '{t.Name}' is invalid for creating a default constraint.");
+                        db.Rows("INSERT OR REPLACE INTO __defaults (tbl, col, expr) VALUES (@t, @c, @e)", new() { ["@t"] = t.Name, ["@c"] = col.Name, ["@e"] = DefaultSql(d.Expression, col.Type, f) });
+                    }
                     db.Load();
                     break;
                 }
@@ -297,7 +308,7 @@ sealed class Exec
                 {
                     if (!db.Tables.TryGetValue(o.BaseIdentifier.Value, out var t)) { if (drt.IsIfExists) continue; throw new TsqlError(3701, $"Cannot drop the table '{o.BaseIdentifier.Value}', because it does not exist or you do not have permission."); }
                     db.Exec0($"DROP TABLE {(t.Temp ? "temp." : "main.")}{Db.Q(t.Name)}");
-                    db.Exec0($"DELETE FROM __modules WHERE kind = 'TR' AND tbl = '{t.Name.Replace("'", "''")}'");
+                    db.Exec0($"DELETE FROM __modules WHERE kind = 'TR' AND tbl = '{t.Name.Replace("'", "''")}'; DELETE FROM __defaults WHERE tbl = '{t.Name.Replace("'", "''")}'");
                 }
                 db.Load();
                 break;
@@ -318,6 +329,37 @@ sealed class Exec
                     break;
                 }
             case BackupDatabaseStatement bk: Backup(bk, f); break;
+            case DeclareCursorStatement dc: cursors[dc.Name.Value] = new Cursor { Query = dc.CursorDefinition.Select }; break;
+            case OpenCursorStatement oc:
+                {
+                    var c = CursorOf(oc.Cursor);
+                    var tr = new Tr(this, db, f);
+                    var (sql, _) = tr.Query(c.Query.QueryExpression, null);
+                    c.Rows = db.Rows(sql, tr.Ps); c.Pos = 0;
+                    break;
+                }
+            case FetchCursorStatement fc:
+                {
+                    var c = CursorOf(fc.Cursor);
+                    if (c.Rows == null) throw new TsqlError(16917, "Cursor is not open.");
+                    if (fc.FetchType != null && fc.FetchType.Orientation is not (FetchOrientation.Next or FetchOrientation.None)) throw Unsupported(fc);
+                    if (c.Pos >= c.Rows.Count) { fetchStatus = -1; break; }
+                    var row = c.Rows[c.Pos++];
+                    for (int i = 0; i < fc.IntoVariables.Count && i < row.Length; i++) { var v = Var(f, fc.IntoVariables[i].Name); v.Value = v.Type.Store(row[i]); }
+                    fetchStatus = 0;
+                    break;
+                }
+            case CloseCursorStatement cc: CursorOf(cc.Cursor).Rows = null; break;
+            case DeallocateCursorStatement dc2: cursors.Remove(dc2.Cursor.Name.Value); break;
+            case AlterTableDropTableElementStatement ad:
+                {
+                    var t = Table(ad.SchemaObjectName.BaseIdentifier.Value);
+                    foreach (var el in ad.AlterTableDropTableElements.Where(e => e.TableElementType == TableElementType.Column))
+                        db.Exec0($"ALTER TABLE {TSql(t)} DROP COLUMN {Db.Q(el.Name.Value)}");
+                    db.Load();
+                    break;
+                }
+            case AlterTableConstraintModificationStatement: break;
             default: throw Unsupported(st);
         }
     }
@@ -469,7 +511,7 @@ sealed class Exec
         var sc = new Scope();
         switch (spec.InsertSource)
         {
-            case ValuesInsertSource v when v.IsDefaultValues: body = "DEFAULT VALUES"; break;
+            case ValuesInsertSource v when v.IsDefaultValues: body = "DEFAULT VALUES"; cols = new List<ColInfo>(); break;
             case ValuesInsertSource v:
                 {
                     if (v.RowValues.Count == 1 && v.RowValues[0].ColumnValues.Any(c => c is DefaultLiteral))
@@ -516,6 +558,19 @@ sealed class Exec
                     return;
                 }
             default: throw Unsupported(spec.InsertSource);
+        }
+        var late = t.Defaults.Where(d => !cols.Any(c => c.Name.Equals(d.Key, StringComparison.OrdinalIgnoreCase))).ToList();
+        if (late.Count > 0)
+        {
+            if (body == "DEFAULT VALUES") body = "VALUES (" + string.Join(", ", late.Select(d => d.Value)) + ")";
+            else if (body.StartsWith("VALUES "))
+            {
+                var v = (ValuesInsertSource)spec.InsertSource;
+                var sc2 = new Scope();
+                body = "VALUES " + string.Join(", ", v.RowValues.Select(rv => "(" + string.Join(", ", rv.ColumnValues.Where(c => c is not DefaultLiteral || v.RowValues.Count > 1).Select((c, i) => tr.Into(tr.Expr(c, sc2), cols[i].Type)).Concat(late.Select(d => d.Value))) + ")"));
+            }
+            else body = $"SELECT \"__s\".*, {string.Join(", ", late.Select(d => d.Value))} FROM ({body}) AS \"__s\"";
+            cols = cols.Concat(late.Select(d => t.Col(d.Key))).ToList();
         }
         string colList = cols.Count == 0 ? "" : " (" + string.Join(", ", cols.Select(c => Db.Q(c.Name))) + ")";
         string sqlAll = $"{with}INSERT INTO {TSql(t)}{colList} {body}";

@@ -894,9 +894,10 @@ sealed class Exec
         bool temp = name.StartsWith("#");
         var parts = new List<string>();
         string identity = null; int seed = 1;
+        bool anyId = def.ColumnDefinitions.Any(c => c.IdentityOptions != null);
         foreach (var c in def.ColumnDefinitions)
         {
-            parts.Add(ColumnSql(c, f, out bool isId));
+            parts.Add(ColumnSql(c, f, out bool isId, anyId));
             if (isId) { identity = c.ColumnIdentifier.Value; seed = c.IdentityOptions.IdentitySeed != null ? (int)Convert.ToInt64(Eval(c.IdentityOptions.IdentitySeed, f).Item1) : 1; }
         }
         foreach (var tc in def.TableConstraints)
@@ -907,7 +908,8 @@ sealed class Exec
                     {
                         var cols = u.Columns.Select(c => c.Column.MultiPartIdentifier.Identifiers[^1].Value).ToList();
                         if (u.IsPrimaryKey && cols.Count == 1 && cols[0].Equals(identity, StringComparison.OrdinalIgnoreCase)) break;
-                        parts.Add($"{(u.IsPrimaryKey ? "PRIMARY KEY" : "UNIQUE")} ({string.Join(", ", cols.Select(Db.Q))})");
+                        // the identity is SQLite's primary key, so another primary key becomes a unique key
+                        parts.Add($"{(u.IsPrimaryKey && identity == null ? "PRIMARY KEY" : "UNIQUE")} ({string.Join(", ", cols.Select(Db.Q))})");
                         break;
                     }
                 case ForeignKeyConstraintDefinition fk:
@@ -922,7 +924,7 @@ sealed class Exec
         else db.Load();
     }
 
-    string ColumnSql(ColumnDefinition c, Frame f, out bool identity)
+    string ColumnSql(ColumnDefinition c, Frame f, out bool identity, bool tableHasIdentity = false)
     {
         identity = c.IdentityOptions != null;
         var t = c.DataType == null ? SqlT.Unknown : TypeOf(c.DataType);
@@ -941,7 +943,7 @@ sealed class Exec
             switch (k)
             {
                 case NullableConstraintDefinition n when !n.Nullable: sb.Append(" NOT NULL"); break;
-                case UniqueConstraintDefinition u when !identity: sb.Append(u.IsPrimaryKey ? " PRIMARY KEY" : " UNIQUE"); break;
+                case UniqueConstraintDefinition u when !identity: sb.Append(u.IsPrimaryKey && !tableHasIdentity ? " PRIMARY KEY" : " UNIQUE"); break;
                 case ForeignKeyConstraintDefinition fk:
                     sb.Append($" REFERENCES {Db.Q(fk.ReferenceTableName.BaseIdentifier.Value)}" + (fk.ReferencedTableColumns.Count > 0 ? $" ({string.Join(", ", fk.ReferencedTableColumns.Select(x => Db.Q(x.Value)))})" : ""));
                     break;

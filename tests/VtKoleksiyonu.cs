@@ -7,10 +7,10 @@ namespace Tests
     /// <summary>
     /// Every test that reaches a database runs in this one collection: one SQL Server stand-in for
     /// all of them, and no two at once, since the library keeps its settings (Ayar, Login) in
-    /// static members.
+    /// static members. The web app (GarsonWebSunucu) is started only by the tests that use it.
     /// </summary>
     [CollectionDefinition("vt")]
-    public class VtKoleksiyonu : ICollectionFixture<SqlSunucu>
+    public class VtKoleksiyonu : ICollectionFixture<SqlSunucu>, ICollectionFixture<GarsonWebSunucu>
     {
     }
 

@@ -28,6 +28,15 @@ CREATE TABLE [dbo].[azKategori] (
 )
 GO
 
+CREATE TABLE [dbo].[azLog] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Tarih] datetime,
+    [Log] nvarchar(max),
+    [FirmaId] int,
+    [Islem] nvarchar(250)
+)
+GO
+
 CREATE TABLE [dbo].[azMasa] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [FirmaId] int,

@@ -919,7 +919,7 @@ namespace Lib
                                                    ,{t.SubeId}
                                                    ) select SCOPE_IDENTITY()";
 
-                    int dd = con.Execute(sqlSt);
+                    int dd = con.Query<int>(sqlSt).FirstOrDefault();
                     return dd;
                 }
 
@@ -972,7 +972,7 @@ namespace Lib
                                                            ,{Format.Dec(t.Kalan)}
                                                            ,{t.SubeId}
                                                    ) select SCOPE_IDENTITY()";
-                    int dd = con.Execute(sqlSt);
+                    int dd = con.Query<int>(sqlSt).FirstOrDefault();
                     return dd;
                 }
 
@@ -1013,7 +1013,7 @@ namespace Lib
                                        ,{t.UrunId}
                                        ,{Format.Dec(t.Fiyat)}
                                        ,{Format.Bit(t.KdvDahil)}) select SCOPE_IDENTITY()";
-                    int dd = con.Execute(sqlSt);
+                    int dd = con.Query<int>(sqlSt).FirstOrDefault();
                     return dd;
                 }
 
@@ -1252,7 +1252,7 @@ namespace Lib
                                                        ,{t.Birim1}
                                                        ,{t.Birim2}
                                                        ,{t.Katsayi.ToString().Replace(",",".")}) select SCOPE_IDENTITY()";
-                int dd = con.Execute(sqlSt);
+                int dd = con.Query<int>(sqlSt).FirstOrDefault();
                 return dd;
 
             }

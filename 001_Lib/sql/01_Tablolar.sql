@@ -437,7 +437,8 @@ CREATE TABLE [dbo].[frFis] (
     [Seri] nvarchar(50) DEFAULT N'',
     [Sira] nvarchar(50) DEFAULT N'',
     [KdvDahil] bit,
-    [OdemeId] int
+    [OdemeId] int,
+    [BolgeNo] int
 )
 GO
 

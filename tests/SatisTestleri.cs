@@ -1,3 +1,6 @@
+// Issue 7, jobs 1, 2, 6 and 10: receipts and sales to a table, reading the bill, print state and
+// the query helpers; then the rules they rest on.
+using System;
 using System.Data.SqlClient;
 using System.Linq;
 using Dapper;
@@ -12,22 +15,256 @@ namespace Tests
         readonly SqlSunucu sunucu;
         public SatisTestleri(SqlSunucu sunucu) { this.sunucu = sunucu; }
 
-        [Fact]
-        public void FisAcilirSatilirOkunur()
+        int salon, masa, garson, cay, kahve;
+
+        // Salon 1 / Masa 1, a waiter, a unit, a printer, a category and two products (tea 2.5, coffee 4).
+        SqlConnection Kur()
         {
             Ayar.SubeId = 1;
-            using (var con = sunucu.YeniVeritabani())
+            Ayar.MasaBolge = false;
+            Ayar.BekletteMutfakFisi = false;
+            Ayar.MutfakFisindeSalonGorunmesin = false;
+            Ayar.KuverYuzde = 0;
+            var con = sunucu.YeniVeritabani();
+            salon = DB.EkleSalon(con, new frSalon { Salon = "Salon 1", Tip = 1, SubeId = 1 });
+            masa = DB.EkleMasa(con, new frMasa { Masa = "Masa 1", SalonId = salon, SubeId = 1 });
+            garson = DB.EkleKullanici(con, new frKullanici { Ad = "Ali", Parola = "1", Aktif = true, SubeId = 1 });
+            Login.Kullanicim = new frKullanici { Id = garson, Ad = "Ali" };
+            int birim = DB.EkleBirim(con, new frBirim { Birim = "ədəd", Aktif = true });
+            int yazici = DB.EkleYazici(con, new frYazici { YaziciAdi = "Mutfak" });
+            int ktg = DB.EkleKategori(con, new frKategori { Kategori = "İçki", Aktif = true });
+            cay = DB.EkleUrun(con, new frUrun { UrunAdi = "Çay", MasaFiyat = 2.5m, KategoriId = ktg, BirimId = birim, YaziciId = yazici, Aktif = true });
+            kahve = DB.EkleUrun(con, new frUrun { UrunAdi = "Kahve", MasaFiyat = 4, KategoriId = ktg, BirimId = birim, Aktif = true });
+            Assert.True(kahve > 0, sunucu.Gunluk);
+            return con;
+        }
+
+        string Hatalar(SqlConnection con) => string.Join("\n", con.Query<string>("select Exc from frLog")) + sunucu.Gunluk;
+
+        [Fact]
+        public void FisAcilirMasayaSatilir()
+        {
+            using (var con = Kur())
             {
-                int urun = DB.EkleUrun(con, new frUrun { UrunAdi = "Çay", MasaFiyat = 2, Aktif = true });
                 int fisNo = VT.YeniFis(con);
-                Assert.True(fisNo > 0);
-                Assert.Equal(fisNo + 1, VT.YeniFis(con));
-                int id = VT.Sat(con, urun, 2, fisNo, 0, 0, false, 3, "", 0);
-                Assert.True(id > 0, con.Query<string>("select Exc from frLog").FirstOrDefault() + sunucu.Gunluk);
-                Assert.Equal(id, VT.Sat(con, urun, 2, fisNo, 0, 0, true, 1, "", 0));
+                Assert.True(fisNo > 0, Hatalar(con));
+                Assert.True(VT.YeniFis(con) > fisNo);
+
+                int id = VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 2, "", 0);
+                Assert.True(id > 0, Hatalar(con));
+                Assert.True(VT.FisMiktar(con, id, "+", 1));
+                Assert.True(VT.FiseNotEkle(con, id, "şekersiz"));
+                var satir = VT.FisIdToFis(con, id);
+                Assert.Equal(new object[] { fisNo, cay, 3m, masa, garson, "şekersiz" },
+                    new object[] { satir.FisNo, satir.UrunId, satir.Miktar, satir.MasaId, satir.GarsonId, satir.Aciklama });
+
+                // the waiters' kitchen ticket for the line, kept in frTabletMutfak
+                var mutfak = VT.FisUrunEkle(con, id, 3, false).Single();
+                Assert.Equal(new object[] { id, fisNo, "Çay", 3m, "ədəd", "Salon 1 - Masa 1", "Ali", "Mutfak", "şekersiz" },
+                    new object[] { mutfak.FisId, mutfak.FisNo, mutfak.UrunAdi, mutfak.Miktar, mutfak.Birim, mutfak.SalonMasa, mutfak.Garson, mutfak.Yazici, mutfak.Aciklama });
+                Assert.True(VT.Sepetle(con, mutfak));
+                Assert.Equal("Çay", con.Query<string>("select UrunAdi from frTabletMutfak where FisNo = @fisNo", new { fisNo }).Single());
+
+                // a line written directly, then the whole receipt deleted
+                int fisNo2 = VT.YeniFis(con);
+                int id2 = DB.EkleFis(con, new frFis { FisNo = fisNo2, UrunId = kahve, SatisFiyat = 4, Miktar = 1, SubeId = 1, Tarih = DateTime.Now });
+                Assert.Equal(fisNo2, VT.FisIdToFis(con, id2).FisNo);
+                Assert.True(DB.SilFis(con, fisNo2, 1));
+                Assert.Null(VT.FisIdToFis(con, id2));
+                Assert.NotNull(VT.FisIdToFis(con, id));
+
+                int temp = Ekle.FisTemps(con, new frFisTemps { FisId = id, FisNo = fisNo, UrunAdi = "Çay", Miktar = 1, Fiyat = 2.5m, SiparisTarihi = DateTime.Now });
+                Assert.True(temp > 0, Hatalar(con));
+                Assert.Equal("Çay", con.Query<string>("select UrunAdi from frFisTemps where Id = @temp", new { temp }).Single());
+            }
+        }
+
+        [Fact]
+        public void FisVeAdisyonOkunur()
+        {
+            using (var con = Kur())
+            {
+                int cari = DB.EkleCari(con, new frCari { Ad = "Vəli", Tip = 1, Aktif = true });
+                int fisNo = VT.YeniFis(con);
+                int id = VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 2, "", 0);
+                // a paid line of the customer's, with a cashier
+                int id2 = DB.EkleFis(con, new frFis { FisNo = fisNo, UrunId = kahve, SatisFiyat = 4, Miktar = 3, MasaId = masa, SubeId = 1, Tarih = DateTime.Now, GarsonId = garson, KasiyerId = garson, CariId = cari, Alindi = true });
+
                 var s = VT.SatisBilgi(con, fisNo, 0, 1, false, 0);
-                Assert.Equal(8m, s.Single().Tutar);
-                Assert.Equal("Çay", s[0].UrunAdi);
+                Assert.Equal(new[] { "Çay", "Kahve" }, s.Select(u => u.UrunAdi));
+                Assert.Equal(new[] { 5m, 12m }, s.Select(u => u.Tutar));
+                Assert.Equal(new[] { 0m, 12m }, s.Select(u => u.Odenen));
+                Assert.Equal(new object[] { "Masa 1", "Ali", "ədəd", "İçki", fisNo, false }, new object[] { s[0].Masa, s[0].Garson, s[0].Birim, s[0].Kategori, s[0].FisNo, s[0].Yazdirildi });
+
+                Assert.Equal(fisNo, VT.FisIdToFis(con, id).FisNo);
+                Assert.Equal(3m, VT.FisDetayBilgi(con, id2).Miktar);
+
+                // FisDetaylar lists only lines with a cashier
+                var d = VT.FisDetaylar(con, DateTime.Today, DateTime.Today).Single();
+                Assert.Equal(new object[] { id2, "Kahve", "Salon 1", "Masa 1", "Ali", "Vəli", 12m }, new object[] { d.Id, d.UrunAdi, d.Salon, d.Masa, d.Kasiyer, d.Cari, d.Tutar });
+
+                var a = VT.AdisyonModelle(con, fisNo, false, 1, 0);
+                Assert.Equal(new[] { id, id2 }, a.Select(u => u.FisId));
+                Assert.Equal(new[] { 5m, 12m }, a.Select(u => u.Tutar));
+                Assert.Equal(new[] { 2.5m, 4m }, a.Select(u => u.Fiyat));
+
+                // the customer's account statement: goods out, receipt totals, discounts
+                DB.EkleFisIskonto(con, new frFisIskonto { FisNo = fisNo, SubeId = 1, Tutar = 2 });
+                var hareket = VT.SatisFisler(con, cari, DateTime.Today, DateTime.Today.AddDays(1), 1, false).Single();
+                Assert.Equal(new object[] { 12m, "3 ədəd Kahve çıkış" }, new object[] { hareket.Borc, hareket.Aciklama.Replace(".000", "") });
+                var ttf = VT.SatisFislerTTF(con, cari, DateTime.Today, DateTime.Today, 1).Single();
+                Assert.Equal(new object[] { fisNo, 12m }, new object[] { ttf.FisNo, ttf.SatisTutari });
+                var isk = VT.SatisFisIskontolar(con, cari, DateTime.Today, DateTime.Today.AddDays(1), 1).Single();
+                Assert.Equal(new object[] { fisNo, 2m, 17 }, new object[] { isk.FisNo, isk.Alacak, isk.KasaHareketTipi });
+            }
+        }
+
+        [Fact]
+        public void MutfakVeAdisyonYazdirilir()
+        {
+            using (var con = Kur())
+            {
+                int fisNo = VT.YeniFis(con);
+                int id = VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 1, "", 0);
+                Assert.False(VT.YazdirildiMi(con, id));
+                Assert.False(VT.YazdirildiMiFis(con, fisNo));
+                Assert.True(VT.AdisyonYazdirildi(con, fisNo), Hatalar(con));
+                Assert.True(VT.YazdirildiMi(con, id));
+                Assert.True(VT.YazdirildiMiFis(con, fisNo));
+
+                // kitchen orders reach the till once the waiter sends them (the web app's MutfakYaz), and only once
+                foreach (var m in VT.FisUrunEkle(con, id, 1, false)) VT.Sepetle(con, m);
+                Assert.Empty(VT.MutfakSiparisleriCek(con, "Mutfak"));
+                VT.Exec(con, $"update frTabletMutfak set Onaylandi = 1 where FisNo = {fisNo}");
+                Assert.Empty(VT.MutfakSiparisleriCek(con, "Bar"));
+                Assert.Single(VT.MutfakSiparisleriCek(con, "Mutfak"));
+                Assert.Empty(VT.MutfakSiparisleriCek(con, "Mutfak"));
+            }
+        }
+
+        [Fact]
+        public void SorguYardimcilari()
+        {
+            using (var con = Kur())
+            {
+                Assert.True(VT.Exec(con, $"update frUrun set MasaFiyat = 3 where Id = {cay}"));
+                Assert.False(VT.Exec(con, "update frUrun set MasaFiyat = 3 where Id = 0"));
+                Assert.Equal(3m, VT.ExecDec(con, $"select MasaFiyat from frUrun where Id = {cay}"));
+                Assert.Equal(kahve, VT.ExecInt(con, "select Id from frUrun where UrunAdi = 'Kahve'"));
+                Assert.Equal(2, VT.Say(con, "select count(Id) from frUrun"));
+                Assert.Equal(new[] { cay, kahve + 1 }, new[] { VT.Min(con, "frUrun"), VT.Max(con, "frUrun", "Id") });
+                Assert.Equal(kahve, VT.OgrenId(con, "frUrun", "UrunAdi", "Kahve"));
+                Assert.Equal(new[] { true, false }, new[] { VT.MevcutMu(con, "frUrun", "UrunAdi", "Çay"), VT.MevcutMu(con, "frUrun", "UrunAdi", "Süd") });
+                // failures: 0 from the numeric helpers, and MevcutMu says "there"
+                Assert.Equal(new[] { 0, 0 }, new[] { VT.Say(con, "select count(Id) from yok"), VT.Min(con, "yok") });
+                Assert.True(VT.MevcutMu(con, "yok", "Ad", "x"));
+
+                int fisNo = VT.ExecProcInt(con, "SP_YeniFis", null);
+                Assert.True(fisNo > 0);
+                int id = VT.Sat(con, cay, 3, fisNo, masa, garson, false, 1, "", 0);
+                Assert.True(VT.ExecProc(con, "SP_FisMiktar", new { fisid = id, tip = "=", gelenMiktar = 5, subeId = 1 }));
+                Assert.False(VT.ExecProc(con, "SP_Yok", null));
+                Assert.Equal(5m, VT.FisIdToFis(con, id).Miktar);
+
+                var eski = new DateTime(DateTime.Today.Year - 2, 3, 4, 5, 6, 7);
+                DB.EkleFis(con, new frFis { FisNo = fisNo, UrunId = kahve, SatisFiyat = 4, Miktar = 1, SubeId = 1, Tarih = eski });
+                Assert.Equal(eski, VT.FisMinTarih(con, fisNo, 1));
+                Assert.Equal(eski, VT.IlkFisCek(con));
+            }
+        }
+
+        [Fact]
+        public void UstuneEkleAcikSatiraEklerYoksaYeniSatir()
+        {
+            using (var con = Kur())
+            {
+                int fisNo = VT.YeniFis(con);
+                int id = VT.Sat(con, cay, 2.5m, fisNo, masa, garson, true, 1, "", 0);
+                Assert.Equal(id, VT.Sat(con, cay, 2.5m, fisNo, masa, garson, true, 2, "", 0));
+                Assert.Equal(3m, VT.FisIdToFis(con, id).Miktar);
+
+                // without ustuneEkle, at another price or with another note: a line of its own
+                var yeni = new[]
+                {
+                    VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 1, "", 0),
+                    VT.Sat(con, cay, 3m, fisNo, masa, garson, true, 1, "", 0),
+                    VT.Sat(con, cay, 2.5m, fisNo, masa, garson, true, 1, "limonlu", 0),
+                };
+                Assert.Equal(4, yeni.Append(id).Distinct().Count(u => u > 0));
+
+                // a printed line is not added onto
+                VT.AdisyonYazdirildi(con, fisNo);
+                int sonra = VT.Sat(con, cay, 2.5m, fisNo, masa, garson, true, 1, "", 0);
+                Assert.DoesNotContain(sonra, yeni.Append(id));
+                Assert.Equal(3m, VT.FisIdToFis(con, id).Miktar);
+                Assert.Equal(6m, VT.SatisBilgi(con, fisNo, 0, 1, false, 0).Where(u => u.SatisFiyat == 2.5m).Sum(u => u.Miktar));
+            }
+        }
+
+        [Fact]
+        public void SatisBilgiGruplarIptalIkramVeBolge()
+        {
+            using (var con = Kur())
+            {
+                int fisNo = VT.YeniFis(con);
+                VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 1, "", 0);
+                VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 2, "", 0);
+                int ikram = VT.Sat(con, kahve, 4, fisNo, masa, garson, false, 1, "", 0);
+                int iptal = VT.Sat(con, kahve, 4, fisNo, masa, garson, false, 5, "", 0);
+                VT.Exec(con, $"update frFis set Ikram = 1 where Id = {ikram}");
+                VT.Exec(con, $"update frFis set Iptal = 1 where Id = {iptal}");
+
+                var duz = VT.SatisBilgi(con, fisNo, 0, 1, false, 0);
+                Assert.Equal(new[] { 2.5m, 5m, 0m }, duz.Select(u => u.Tutar));
+                var grup = VT.SatisBilgi(con, fisNo, 0, 1, true, 0);
+                Assert.Equal(new[] { "Çay", "Kahve" }, grup.Select(u => u.UrunAdi));
+                Assert.Equal(new[] { 3m, 1m }, grup.Select(u => u.Miktar));
+                Assert.Equal(new[] { 7.5m, 0m }, grup.Select(u => u.Tutar));
+
+                // a timed product's note is its start time, left as it is on the first reading
+                int bilardo = DB.EkleUrun(con, new frUrun { UrunAdi = "Bilyard", MasaFiyat = 10, Sureli = true, Aktif = true });
+                int fisNo2 = VT.YeniFis(con);
+                int sureli = VT.Sat(con, bilardo, 10, fisNo2, masa, garson, false, 1, "", 0);
+                Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), VT.FisIdToFis(con, sureli).Aciklama);
+                Assert.Equal(new object[] { true, 1m }, new object[] { VT.SatisBilgi(con, fisNo2, 0, 1, false, 0).Single().Sureli, VT.FisIdToFis(con, sureli).Miktar });
+
+                // regions count only with Ayar.MasaBolge
+                Ayar.MasaBolge = true;
+                int bolge2 = VT.Sat(con, kahve, 4, fisNo, masa, garson, false, 1, "", 2);
+                Assert.Equal(bolge2, VT.SatisBilgi(con, fisNo, 0, 1, false, 2).Single().Id);
+                Assert.Equal(bolge2, VT.AdisyonModelle(con, fisNo, false, 1, 2).Single().FisId);
+                Assert.Equal(4, VT.AdisyonModelle(con, fisNo, true, 1, 2).Count);
+                Ayar.MasaBolge = false;
+                Assert.Equal(4, VT.SatisBilgi(con, fisNo, 0, 1, false, 2).Count);
+            }
+        }
+
+        [Fact]
+        public void YazdirilanSatirVeMiktarDegisir()
+        {
+            using (var con = Kur())
+            {
+                int fisNo = VT.YeniFis(con);
+                int a = VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 4, "", 0);
+                int b = VT.Sat(con, kahve, 4, fisNo, masa, garson, false, 1, "", 0);
+                var satir = VT.FisIdToFis(con, a);
+                satir.Yazdirildi = true;
+                DB.EkleFis(con, satir);
+                Assert.Equal(new[] { true, false, true }, new[] { VT.YazdirildiMi(con, a), VT.YazdirildiMi(con, b), VT.YazdirildiMiFis(con, fisNo) });
+                Assert.Equal(new[] { true, false }, VT.SatisBilgi(con, fisNo, 0, 1, false, 0).Select(u => u.Yazdirildi));
+                // another branch's line is not this branch's
+                Ayar.SubeId = 2;
+                Assert.False(VT.YazdirildiMi(con, a));
+                VT.FisMiktar(con, a, "+", 1);
+                Ayar.SubeId = 1;
+                Assert.Equal(4m, VT.FisIdToFis(con, a).Miktar);
+
+                VT.FisMiktar(con, a, "-", 1);
+                Assert.Equal(3m, VT.FisIdToFis(con, a).Miktar);
+                VT.FisMiktar(con, a, "+", 0.5m);
+                Assert.Equal(3.5m, VT.FisIdToFis(con, a).Miktar);
+                VT.FisMiktar(con, a, "", 2);
+                Assert.Equal(2m, VT.FisIdToFis(con, a).Miktar);
             }
         }
     }

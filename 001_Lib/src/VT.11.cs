@@ -238,7 +238,7 @@ namespace Lib
                                 u.UrunAdi,
                                 ktg.Kategori,
                                 isnull((m.Masa),'') as Masa,
-                                isnull(((select isnull((Salon),'') from frSalon where Id = m.Id)),'') as Salon,
+                                isnull(((select isnull((Salon),'') from frSalon where Id = m.SalonId)),'') as Salon,
                                 isnull(((select isnull((Ad),'') from frKullanici where Id = f.GarsonId)),'') as Garson,
                                 isnull(((select isnull((Ad),'') from frKullanici where Id = f.KasiyerId)),'') as Kasiyer,
                                 isnull(((select isnull((Ad),'') from frCari where Id = f.CariId)),'') as Cari,

@@ -155,7 +155,7 @@ namespace Lib
         {
             try
             {
-                string command = @"select E.FisNo, E.Tarih, E.Miktar, (E.Fiyat + E.Ilave) as Fiyat, E.BirimId, E.UrunId, E.UrunAdi, E.CariId, E.KdvDahil, E.SeriNo, E.SiraNo from (
+                string command = @"select E.FisNo, E.Tarih, E.Miktar, (E.Fiyat + E.Ilave) as Fiyat, E.BirimId, E.UrunId, E.UrunAdi, E.CariId, E.KdvDahil, E.SeriNo, E.SiraNo, E.Birim from (
                                 select
                                 f.FisNo,
                                 f.Tarih,

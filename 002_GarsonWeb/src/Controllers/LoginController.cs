@@ -405,7 +405,7 @@ namespace GarsonWeb.Controllers
             {
                 bool sonuc = false;
 
-                bool kasadaGoruntulendiMi = VT.YazdirildiMiFis(db.con(), fisId);
+                bool kasadaGoruntulendiMi = VT.YazdirildiMi(db.con(), fisId);
                 if (!kasadaGoruntulendiMi)
                 {
 

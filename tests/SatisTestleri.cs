@@ -139,6 +139,11 @@ namespace Tests
                 Assert.Empty(VT.MutfakSiparisleriCek(con, "Bar"));
                 Assert.Single(VT.MutfakSiparisleriCek(con, "Mutfak"));
                 Assert.Empty(VT.MutfakSiparisleriCek(con, "Mutfak"));
+
+                // a counter sale's ticket (Ayar.BekletteMutfakFisi) is the counter's
+                Ayar.BekletteMutfakFisi = true;
+                int tezgah = VT.Sat(con, cay, 2.5m, VT.YeniFis(con), 0, garson, false, 1, "", 0);
+                Assert.Equal("TEZGAH", VT.FisUrunEkle(con, tezgah, 1, false).Single().SalonMasa);
             }
         }
 
@@ -236,6 +241,34 @@ namespace Tests
                 Assert.Equal(4, VT.AdisyonModelle(con, fisNo, true, 1, 2).Count);
                 Ayar.MasaBolge = false;
                 Assert.Equal(4, VT.SatisBilgi(con, fisNo, 0, 1, false, 2).Count);
+            }
+        }
+
+        [Fact]
+        public void IlavelerMutfakFisindeVeHesapta()
+        {
+            using (var con = Kur())
+            {
+                int bar = DB.EkleYazici(con, new frYazici { YaziciAdi = "Bar" });
+                int limon = DB.EkleUrunIlave(con, new frIlave { UrunId = cay, IlaveAdi = "Limon", Fiyat = 0.5m, Arti = true });
+                int bal = DB.EkleUrunIlave(con, new frIlave { UrunId = cay, IlaveAdi = "Bal", YaziciId = bar });
+                int fisNo = VT.YeniFis(con);
+                int id = VT.Sat(con, cay, 2.5m, fisNo, masa, garson, false, 2, "", 0);
+                foreach (int ilave in new[] { limon, bal })
+                    DB.EkleFisIlave(con, new frFisIlave { FisId = id, FisNo = fisNo, UrunId = cay, IlaveId = ilave, SubeId = 1 });
+
+                // an extra with its own printer is a ticket line of its own, first; the others join the name
+                var mutfak = VT.FisUrunEkle(con, id, 2, false);
+                Assert.Equal(new[] { "Bal", "Çay - Limon" }, mutfak.Select(u => u.UrunAdi));
+                Assert.Equal(new[] { "Bar", "Mutfak" }, mutfak.Select(u => u.Yazici));
+                Assert.Equal(new[] { true, false }, mutfak.Select(u => u.FarkliYazici));
+
+                // a priced extra counts per unit on the bill view, once on the printed bill
+                var s = VT.SatisBilgi(con, fisNo, 0, 1, false, 0).Single();
+                Assert.Equal(6m, s.Tutar);
+                Assert.Matches(@"^Çay\.Limon\(1([.,]00)? ₼\)\.Bal$", s.UrunAdi);
+                var a = VT.AdisyonModelle(con, fisNo, false, 1, 0).Single();
+                Assert.Equal(new object[] { 5.5m, 3m, "Çay - (Limon) - (Bal)" }, new object[] { a.Tutar, a.Fiyat, a.UrunAdi });
             }
         }
 

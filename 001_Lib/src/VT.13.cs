@@ -292,7 +292,7 @@ namespace Lib
                     fisBilgi = fisBilgi.Where(u => u.BolgeNo == bolge).ToList();
                 }
 
-                Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
+                Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
                 // The customer's cached balance row is refreshed before any timed or cover updates
                 // are made in this call.
                 VT.CariListYenileTek(con, cariId);
@@ -343,7 +343,7 @@ namespace Lib
 
                             Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
                             Exec(con, $"update frFis set Miktar = {Format.Dec2(miktar)}, Aciklama = {Format.Str(aciklama)} where Id = {item.Id}");
-                            Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
+                            Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
                         }
                     }
                 }

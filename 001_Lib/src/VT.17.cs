@@ -559,7 +559,7 @@ namespace Lib
             try
             {
                 List<frMasa> p = new List<frMasa>();
-                var dynamicParameters = new { DeptName = 1, SubeId = Ayar.SubeId };
+                var dynamicParameters = new { Tip = 1, SubeId = Ayar.SubeId };
                 var salonlar = Salonlar(con, dynamicParameters);
 
                 // A salonId of 0 or less keeps all halls.

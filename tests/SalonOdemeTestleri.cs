@@ -33,7 +33,11 @@ namespace Tests
         static int Satir(SqlConnection con, int fisNo, int masaId, decimal fiyat, decimal miktar = 1, int urunId = 0, bool iptal = false, int kasiyerId = 0) =>
             DB.EkleFis(con, new frFis { FisNo = fisNo, MasaId = masaId, UrunId = urunId, SatisFiyat = fiyat, Miktar = miktar, Tarih = DateTime.Now, Iptal = iptal, KasiyerId = kasiyerId, SubeId = 1 });
 
-        static string Loglar(SqlConnection con) => string.Join("\n", con.Query<string>("select Form + ' ' + Islem + ' ' + Detay + ' ' + Exc from frLog"));
+        // Stands in for the accounts' procedure: records which account a trigger handed it.
+        const string HesapYenileyici = @"CREATE PROCEDURE sp_ListCariYenileTek @SubeId int, @Kod nvarchar(50), @CariId int
+                                         AS INSERT INTO frListCari (CariId, SubeId, Bakiye) VALUES (@CariId, @SubeId, 0)";
+
+        static string Loglar(SqlConnection con) => string.Join("\n", con.Query<string>("select concat(Form, ' ', Islem, ' ', Detay, ' ', Exc) from frLog"));
 
         [Fact]
         public void SalonlarVeMasalar()
@@ -102,6 +106,107 @@ namespace Tests
                 Assert.Equal(new[] { "Kart" }, VT.OdemeTipleri(con).Select(c => c.Ad));
                 Assert.Equal("Kart", VT.OdemeTipiBilgi(con, kart).Ad);
                 Assert.Equal("Veresiye", VT.OdemeTipiBilgi(con, 99).Ad);
+                Assert.Equal("", Loglar(con));
+            }
+        }
+
+        [Fact]
+        public void OdemeAlinir()
+        {
+            using (var con = sunucu.YeniVeritabani())
+            {
+                Login.Kullanicim = new frKullanici { Id = DB.EkleKullanici(con, new frKullanici { Ad = "Kasa", Aktif = true, SubeId = 1 }) };
+                int salon = Salon(con, "S", 1);
+                int masa = Masa(con, salon, "1");
+                int urun = DB.EkleUrun(con, new frUrun { UrunAdi = "Köfte", MasaFiyat = 20 });
+                int fisNo = VT.YeniFis(con);
+                int bir = VT.Sat(con, urun, 60, fisNo, masa, 0, false, 1, "", 0);
+                int iki = VT.Sat(con, urun, 20, fisNo, masa, 0, false, 2, "", 0);
+
+                Assert.True(VT.OdemeAl(con, fisNo, 0, 0, 3, 60, 0, new System.Collections.Generic.List<int> { bir }, 1, 0));
+                var satirlar = VT.SatisBilgi(con, fisNo, 0, 1, false, 0);
+                int odemeId = Assert.Single(VT.OdemeBilgi(con, fisNo, 1, 0)).Id;
+                Assert.Equal(new[] { true, false }, satirlar.Select(f => f.Alindi));
+                Assert.Equal(new[] { odemeId, 0 }, con.Query<int>("select isnull(OdemeId, 0) from frFis order by Id"));
+                Assert.Equal(new[] { Login.KullaniciId, 3 }, new[] { satirlar[0].KasiyerId, satirlar[0].Kuver });
+                var m = VT.Masalar(con, 1, salon).Single();
+                Assert.Equal(new[] { fisNo, 100, 60 }, new[] { m.FisNo, (int)m.FisTutar, (int)m.Odenen });
+
+                Assert.True(VT.OdemeAlWithTarih(con, fisNo, 0, 0, 0, 40, DateTime.Today.AddDays(-1), 0, 1));
+                Assert.Equal(new[] { DateTime.Today.AddDays(-1) }, VT.OdemeBilgi(con, fisNo, 1, 0).Where(o => o.Tutar == 40).Select(o => o.Tarih));
+                Assert.Equal(0, VT.Masalar(con, 1, salon).Single().FisNo);
+                Assert.Empty(VT.DoluMasalar(con, false, salon));
+                Assert.Equal("", Loglar(con));
+            }
+        }
+
+        // FazlaParaKontrol accepts only what is still owed on the bill: lines less payments.
+        [Fact]
+        public void FazlaOdemeKabulEdilmez()
+        {
+            using (var con = sunucu.YeniVeritabani())
+            {
+                int urun = DB.EkleUrun(con, new frUrun { UrunAdi = "Köfte" });
+                int fisNo = VT.YeniFis(con);
+                VT.Sat(con, urun, 50, fisNo, 0, 0, false, 3, "", 0);
+
+                Assert.True(VT.FazlaParaKontrol(con, fisNo, 150, 0, 1, 0));
+                Assert.False(VT.FazlaParaKontrol(con, fisNo, 150.01m, 0, 1, 0));
+                DB.EkleOdeme(con, new frOdeme { FisNo = fisNo, Tutar = 30, Tarih = DateTime.Now, SubeId = 1 });
+                Assert.True(VT.FazlaParaKontrol(con, fisNo, 120, 0, 1, 0));
+                Assert.False(VT.FazlaParaKontrol(con, fisNo, 121, 0, 1, 0));
+                Assert.False(VT.FazlaParaKontrol(con, 0, 1, 0, 1, 0));
+            }
+        }
+
+        // The cover line: KuverYuzde (else the user's KuverFaiz) percent of the lines that are not
+        // Kuversiz, one line a bill, rewritten when the bill grows; none on a Kuversiz table or in a
+        // hall of Tip 2 or 3. An empty table loses its Kuversiz mark.
+        [Fact]
+        public void KuverKurali()
+        {
+            using (var con = sunucu.YeniVeritabani())
+            {
+                Login.Kullanicim = new frKullanici { Id = DB.EkleKullanici(con, new frKullanici { Ad = "Kasa", Aktif = true, SubeId = 1 }) };
+                DB.EkleUrun(con, new frUrun { UrunAdi = "KUVER" });
+                int yemek = DB.EkleUrun(con, new frUrun { UrunAdi = "Yemek" });
+                int su = DB.EkleUrun(con, new frUrun { UrunAdi = "Su", Kuversiz = true });
+                int salon = Salon(con, "S", 1);
+                Func<int, bool, int> satis = (masa, ikinci) =>
+                {
+                    int fisNo = VT.YeniFis(con);
+                    VT.Sat(con, yemek, 40, fisNo, masa, 0, false, 1, "", 0);
+                    VT.Sat(con, su, 5, fisNo, masa, 0, false, 1, "", 0);
+                    VT.SatisBilgi(con, fisNo, 0, 1, false, 0);
+                    if (ikinci) { VT.Sat(con, yemek, 40, fisNo, masa, 0, false, 1, "", 0); VT.SatisBilgi(con, fisNo, 0, 1, false, 0); }
+                    return fisNo;
+                };
+                Func<int, decimal[]> kuverler = fisNo => VT.SatisBilgi(con, fisNo, 0, 1, false, 0).Where(f => f.Aciklama.StartsWith("KUVER")).Select(f => f.SatisFiyat).ToArray();
+
+                Ayar.KuverYuzde = 10;
+                int f1 = satis(Masa(con, salon, "1"), true);
+                Assert.Equal(new[] { 8m }, kuverler(f1));
+                Assert.Contains(VT.SatisBilgi(con, f1, 0, 1, false, 0), f => f.Aciklama.StartsWith("KUVER (%10) "));
+                // after writing the cover line the frFis update trigger is back on (a recorder stands in for its procedure)
+                con.Execute(HesapYenileyici);
+                con.Execute("update frFis set CariId = 5 where FisNo = @f1", new { f1 });
+                int kuversiz = DB.EkleMasa(con, new frMasa { Masa = "2", SalonId = salon, SubeId = 1, Kuversiz = true });
+                Assert.Empty(kuverler(satis(kuversiz, false)));
+                Assert.Empty(kuverler(satis(Masa(con, Salon(con, "Paket", 2), "P"), false)));
+                Assert.Empty(kuverler(satis(Masa(con, Salon(con, "Bekle", 3), "B"), false)));
+
+                Ayar.KuverYuzde = 0;
+                Assert.Empty(kuverler(satis(Masa(con, salon, "3"), false)));
+                Login.Kullanicim.KuverFaiz = 5;
+                int f4 = satis(Masa(con, salon, "4"), false);
+                Assert.Equal(new[] { 2m }, kuverler(f4));
+                con.Execute("update frFis set CariId = 6 where FisNo = @f4", new { f4 });
+
+                int bos = DB.EkleMasa(con, new frMasa { Masa = "5", SalonId = salon, SubeId = 1, Kuversiz = true });
+                VT.Masalar(con, 1, salon);
+                Assert.False(Bilgi.Masa(con, bos).Kuversiz);
+                Assert.True(Bilgi.Masa(con, kuversiz).Kuversiz);
+                Assert.Equal(new[] { 5, 6 }, con.Query<int>("select CariId from frListCari order by CariId"));
                 Assert.Equal("", Loglar(con));
             }
         }
@@ -293,8 +398,7 @@ namespace Tests
                     con.Execute($"ALTER TABLE {tablo} DISABLE TRIGGER trg_ListCari_{t}");
                     con.Execute($"ALTER TABLE {tablo} ENABLE TRIGGER trg_ListCari_{t}");
                 }
-                con.Execute(@"CREATE PROCEDURE sp_ListCariYenileTek @SubeId int, @Kod nvarchar(50), @CariId int
-                              AS INSERT INTO frListCari (CariId, SubeId, Bakiye) VALUES (@CariId, @SubeId, 0)");
+                con.Execute(HesapYenileyici);
                 con.Execute("update frCari set Kod = 'M1' where Id = 1");
                 int odeme = DB.EkleOdeme(con, new frOdeme { FisNo = 1300, Tutar = 5, Tarih = DateTime.Now, SubeId = 1, CariId = 7, OdemeTipiId = 8 });
                 DB.EkleOdeme(con, new frOdeme { Id = odeme, FisNo = 1300, Tutar = 6, Tarih = DateTime.Now, SubeId = 1, CariId = 9 });

@@ -219,7 +219,7 @@ namespace Lib
                                                     // the local parameter, so the caller's list is not
                                                     // replaced.
                                                     fisBilgi = con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).ToList();
-                                                    Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
+                                                    Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
                                                 }
                                             }
                                             else
@@ -247,7 +247,7 @@ namespace Lib
                                                         }
 
                                                         fisBilgi = con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).ToList();
-                                                        Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
+                                                        Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
                                                     }
                                                 }
                                             }

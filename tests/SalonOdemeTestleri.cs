@@ -121,7 +121,7 @@ namespace Tests
                 int urun = DB.EkleUrun(con, new frUrun { UrunAdi = "Köfte", MasaFiyat = 20 });
                 int fisNo = VT.YeniFis(con);
                 int bir = VT.Sat(con, urun, 60, fisNo, masa, 0, false, 1, "", 0);
-                int iki = VT.Sat(con, urun, 20, fisNo, masa, 0, false, 2, "", 0);
+                VT.Sat(con, urun, 20, fisNo, masa, 0, false, 2, "", 0);
 
                 Assert.True(VT.OdemeAl(con, fisNo, 0, 0, 3, 60, 0, new System.Collections.Generic.List<int> { bir }, 1, 0));
                 var satirlar = VT.SatisBilgi(con, fisNo, 0, 1, false, 0);
@@ -306,7 +306,8 @@ namespace Tests
                 int pf = DB.EklePaketFis(con, new frPaketFis { CariId = cari, SiparisNot = "zil bozuk", GonderimSaatId = saat, GonderimTarihi = DateTime.Today });
                 Assert.True(pf > 0);
                 Satir(con, 1100, pm, 12, 2);
-                var kayit = con.Query<frPaketFis>("select * from frPaketFis where Id = @pf", new { pf }).Single();
+                var kayit = Bilgi.PaketFis(con, 1, 0);
+                Assert.Equal(new[] { pf, cari }, new[] { kayit.Id, kayit.CariId });
                 kayit.FisNo = 1100;
                 Assert.Equal(pf, DB.EklePaketFis(con, kayit));
                 var bilgi = Bilgi.PaketFis(con, 1, 1100);
@@ -399,7 +400,6 @@ namespace Tests
                     con.Execute($"ALTER TABLE {tablo} ENABLE TRIGGER trg_ListCari_{t}");
                 }
                 con.Execute(HesapYenileyici);
-                con.Execute("update frCari set Kod = 'M1' where Id = 1");
                 int odeme = DB.EkleOdeme(con, new frOdeme { FisNo = 1300, Tutar = 5, Tarih = DateTime.Now, SubeId = 1, CariId = 7, OdemeTipiId = 8 });
                 DB.EkleOdeme(con, new frOdeme { Id = odeme, FisNo = 1300, Tutar = 6, Tarih = DateTime.Now, SubeId = 1, CariId = 9 });
                 Assert.Equal(new[] { "1 7", "1 8", "1 9" }, con.Query<string>("select cast(SubeId as nvarchar(9)) + ' ' + cast(CariId as nvarchar(9)) from frListCari order by CariId"));

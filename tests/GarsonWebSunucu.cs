@@ -76,13 +76,13 @@ namespace Tests
 
     public static class WebOrtak
     {
-        /// <summary>POSTs the form to /Login/{eylem} and returns the body.</summary>
+        /// <summary>POSTs the form to /Login/{eylem} and returns the body, HTML entities decoded.</summary>
         public static string Post(this HttpClient istemci, string eylem, params (string, object)[] alanlar)
         {
             var form = new List<KeyValuePair<string, string>>();
             foreach (var (ad, deger) in alanlar) form.Add(new KeyValuePair<string, string>(ad, Convert.ToString(deger, System.Globalization.CultureInfo.InvariantCulture)));
             var cevap = istemci.PostAsync("Login/" + eylem, new FormUrlEncodedContent(form)).Result;
-            return cevap.Content.ReadAsStringAsync().Result;
+            return WebUtility.HtmlDecode(cevap.Content.ReadAsStringAsync().Result);
         }
     }
 }

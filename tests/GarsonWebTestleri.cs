@@ -171,6 +171,27 @@ namespace Tests
         }
 
         [Fact]
+        public void GarsonunMasasinaKuverEklenir()
+        {
+            int masaId = Masa("S11");
+            DB.EkleUrun(con, new frUrun { UrunAdi = "KUVER", KategoriId = kategoriId, Aktif = true });
+            VT.ParamYaz(con, "KuverYuzde", "10");
+            try
+            {
+                var c = Giris();
+                c.GetAsync("").Wait();
+                var (_, fisNo) = Sat(c, masaId, kofteId, 2);
+                var kuver = con.Query<frFis>("select * from frFis where Aciklama like 'KUVER%' and FisNo = @fisNo", new { fisNo }).Single();
+                Assert.Equal((12m, garsonId), (kuver.SatisFiyat, kuver.GarsonId));
+            }
+            finally
+            {
+                VT.ParamYaz(con, "KuverYuzde", "0");
+                web.Istemci().GetAsync("").Wait();
+            }
+        }
+
+        [Fact]
         public void YazdirilmamisSatirSilinirYazdirilmisSilinmez()
         {
             int masaId = Masa("S7");

@@ -36,3 +36,15 @@ BEGIN
     SELECT * FROM frUrun WHERE AltKategoriId = @AltKategId AND Aktif = 1 AND Pos = 1
 END
 GO
+
+-- VT.UrunBilgi: one product with its category and unit names.
+CREATE PROCEDURE [dbo].[sp_UrunBilgi]
+    @urunId int
+AS
+BEGIN
+    SELECT u.*, k.Kategori, b.Birim FROM frUrun u
+    LEFT JOIN frKategori k ON k.Id = u.KategoriId
+    LEFT JOIN frBirim b ON b.Id = u.BirimId
+    WHERE u.Id = @urunId
+END
+GO

@@ -13,6 +13,14 @@ namespace GarsonWeb.Controllers
     {
           private dbHelper db = new dbHelper();
         private List<MutfakFisModel> mutfakFisler = new List<MutfakFisModel>();
+
+        // The library reads the signed-in waiter from Login.Kullanicim (the cover charge in
+        // VT.KuverHesapla); the app keeps it in the session.
+        protected override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            Login.Kullanicim = Session["Kullanici"] as frKullanici;
+            base.OnActionExecuting(filterContext);
+        }
         // GET: Login
         public ActionResult Index()
         {

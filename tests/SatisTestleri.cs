@@ -26,6 +26,7 @@ namespace Tests
             Ayar.MutfakFisindeSalonGorunmesin = false;
             Ayar.KuverYuzde = 0;
             var con = sunucu.YeniVeritabani();
+            DB.EkleSalon(con, new frSalon { Salon = "Teras", Tip = 1, SubeId = 1 }); // hall and table Ids differ
             salon = DB.EkleSalon(con, new frSalon { Salon = "Salon 1", Tip = 1, SubeId = 1 });
             masa = DB.EkleMasa(con, new frMasa { Masa = "Masa 1", SalonId = salon, SubeId = 1 });
             garson = DB.EkleKullanici(con, new frKullanici { Ad = "Ali", Parola = "1", Aktif = true, SubeId = 1 });

@@ -221,7 +221,7 @@ namespace Tests
             Assert.Equal(yeni, tasinan.MasaId);
             Assert.Equal("true", c.Post("MasaDoluMu", ("eskiSalon", salonId), ("yeniSalon", salonId), ("ym", yeni)));
 
-            DB.EkleOdeme(con, new frOdeme { FisNo = tasinan.FisNo, Tutar = 60, Tarih = DateTime.Now, SubeId = 1 });
+            DB.EkleOdeme(con, new frOdeme { FisNo = tasinan.FisNo, Tutar = 10, Tarih = DateTime.Now, SubeId = 1 }); // part paid, still open
             Assert.Equal("false", c.Post("MasaTasi", ("eskiSalon", salonId), ("yeniSalon", salonId), ("em", yeni), ("ym", ucuncu)));
             Assert.Equal(yeni, VT.FisIdToFis(con, id).MasaId);
         }

@@ -172,14 +172,7 @@ CREATE PROCEDURE [dbo].[sp_AdisyonModelTezgah]
     @SubeId int
 AS
 BEGIN
-    SELECT f.Id AS FisId, f.UrunId, u.UrunAdi,
-           CASE WHEN ISNULL(f.Ikram, 0) = 1 THEN 0 ELSE f.SatisFiyat END AS Fiyat,
-           CASE WHEN ISNULL(f.Ikram, 0) = 1 THEN 0 ELSE f.Miktar * f.SatisFiyat END AS Tutar,
-           ISNULL(f.BolgeNo, 0) AS BolgeNo, ISNULL(u.Sureli, 0) AS Sureli, f.Tarih
-    FROM frFis f
-    INNER JOIN frUrun u ON u.Id = f.UrunId
-    WHERE f.FisNo = @FisNo AND f.SubeId = @SubeId AND ISNULL(f.Iptal, 0) = 0
-    ORDER BY f.Id
+    EXEC [dbo].[sp_AdisyonModel] @FisNo, @SubeId
 END
 GO
 

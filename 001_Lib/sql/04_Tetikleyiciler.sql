@@ -5,14 +5,15 @@
 -- row go to sp_ListCariYenileTek with the branch's code (the branch is the account whose Id is the
 -- SubeId), as VT.CariListYenileTek passes them. Until the accounts' procedure exists they do nothing.
 
-CREATE TRIGGER [dbo].[trg_ListCari_frAcilisBakiye_Insert] ON [dbo].[frAcilisBakiye] AFTER INSERT
+-- The accounts the calling trigger put into #hesaplar (SubeId, CariId), each refreshed with its
+-- branch's code.
+CREATE PROCEDURE [dbo].[sp_ListCariYenileHesaplar]
 AS
 BEGIN
     SET NOCOUNT ON
     IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
     DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM inserted WHERE CariId > 0
+    DECLARE hesaplar CURSOR LOCAL FOR SELECT DISTINCT SubeId, CariId FROM #hesaplar
     OPEN hesaplar
     FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
     WHILE @@FETCH_STATUS = 0
@@ -23,6 +24,15 @@ BEGIN
     END
     CLOSE hesaplar
     DEALLOCATE hesaplar
+END
+GO
+
+CREATE TRIGGER [dbo].[trg_ListCari_frAcilisBakiye_Insert] ON [dbo].[frAcilisBakiye] AFTER INSERT
+AS
+BEGIN
+    SET NOCOUNT ON
+    SELECT SubeId, CariId INTO #hesaplar FROM inserted WHERE CariId > 0
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -30,21 +40,9 @@ CREATE TRIGGER [dbo].[trg_ListCari_frAcilisBakiye_Update] ON [dbo].[frAcilisBaki
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM inserted WHERE CariId > 0
+    SELECT SubeId, CariId INTO #hesaplar FROM inserted WHERE CariId > 0
         UNION SELECT SubeId, CariId FROM deleted WHERE CariId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -52,21 +50,9 @@ CREATE TRIGGER [dbo].[trg_ListCari_frBankaHareket_Insert] ON [dbo].[frBankaHarek
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, KaynakId FROM inserted WHERE KaynakId > 0
+    SELECT SubeId, KaynakId AS CariId INTO #hesaplar FROM inserted WHERE KaynakId > 0
         UNION SELECT SubeId, HedefId FROM inserted WHERE HedefId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -74,23 +60,11 @@ CREATE TRIGGER [dbo].[trg_ListCari_frBankaHareket_Update] ON [dbo].[frBankaHarek
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, KaynakId FROM inserted WHERE KaynakId > 0
+    SELECT SubeId, KaynakId AS CariId INTO #hesaplar FROM inserted WHERE KaynakId > 0
         UNION SELECT SubeId, HedefId FROM inserted WHERE HedefId > 0
         UNION SELECT SubeId, KaynakId FROM deleted WHERE KaynakId > 0
         UNION SELECT SubeId, HedefId FROM deleted WHERE HedefId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -98,21 +72,9 @@ CREATE TRIGGER [dbo].[trg_ListCari_frBankaHareket_Delete] ON [dbo].[frBankaHarek
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, KaynakId FROM deleted WHERE KaynakId > 0
+    SELECT SubeId, KaynakId AS CariId INTO #hesaplar FROM deleted WHERE KaynakId > 0
         UNION SELECT SubeId, HedefId FROM deleted WHERE HedefId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -120,20 +82,8 @@ CREATE TRIGGER [dbo].[trg_ListCari_frFatura_Insert] ON [dbo].[frFatura] AFTER IN
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM inserted WHERE CariId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    SELECT SubeId, CariId INTO #hesaplar FROM inserted WHERE CariId > 0
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -141,21 +91,9 @@ CREATE TRIGGER [dbo].[trg_ListCari_frFatura_Update] ON [dbo].[frFatura] AFTER UP
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM inserted WHERE CariId > 0
+    SELECT SubeId, CariId INTO #hesaplar FROM inserted WHERE CariId > 0
         UNION SELECT SubeId, CariId FROM deleted WHERE CariId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -163,20 +101,8 @@ CREATE TRIGGER [dbo].[trg_ListCari_frFatura_Delete] ON [dbo].[frFatura] AFTER DE
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM deleted WHERE CariId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    SELECT SubeId, CariId INTO #hesaplar FROM deleted WHERE CariId > 0
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -184,20 +110,8 @@ CREATE TRIGGER [dbo].[trg_ListCari_frFis_Insert] ON [dbo].[frFis] AFTER INSERT
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM inserted WHERE CariId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    SELECT SubeId, CariId INTO #hesaplar FROM inserted WHERE CariId > 0
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -205,21 +119,9 @@ CREATE TRIGGER [dbo].[trg_ListCari_frFis_Update] ON [dbo].[frFis] AFTER UPDATE
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM inserted WHERE CariId > 0
+    SELECT SubeId, CariId INTO #hesaplar FROM inserted WHERE CariId > 0
         UNION SELECT SubeId, CariId FROM deleted WHERE CariId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -227,21 +129,9 @@ CREATE TRIGGER [dbo].[trg_ListCari_frKasaHareket_Insert] ON [dbo].[frKasaHareket
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, KaynakId FROM inserted WHERE KaynakId > 0
+    SELECT SubeId, KaynakId AS CariId INTO #hesaplar FROM inserted WHERE KaynakId > 0
         UNION SELECT SubeId, OdemeTipiId FROM inserted WHERE OdemeTipiId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -249,23 +139,11 @@ CREATE TRIGGER [dbo].[trg_ListCari_frKasaHareket_Update] ON [dbo].[frKasaHareket
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, KaynakId FROM inserted WHERE KaynakId > 0
+    SELECT SubeId, KaynakId AS CariId INTO #hesaplar FROM inserted WHERE KaynakId > 0
         UNION SELECT SubeId, OdemeTipiId FROM inserted WHERE OdemeTipiId > 0
         UNION SELECT SubeId, KaynakId FROM deleted WHERE KaynakId > 0
         UNION SELECT SubeId, OdemeTipiId FROM deleted WHERE OdemeTipiId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO
 
@@ -273,22 +151,10 @@ CREATE TRIGGER [dbo].[trg_ListCari_frOdeme_Update] ON [dbo].[frOdeme] AFTER UPDA
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
-    DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
-    DECLARE hesaplar CURSOR LOCAL FOR
-        SELECT SubeId, CariId FROM inserted WHERE CariId > 0
+    SELECT SubeId, CariId INTO #hesaplar FROM inserted WHERE CariId > 0
         UNION SELECT SubeId, OdemeTipiId FROM inserted WHERE OdemeTipiId > 0
         UNION SELECT SubeId, CariId FROM deleted WHERE CariId > 0
         UNION SELECT SubeId, OdemeTipiId FROM deleted WHERE OdemeTipiId > 0
-    OPEN hesaplar
-    FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    WHILE @@FETCH_STATUS = 0
-    BEGIN
-        SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
-        FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
-    END
-    CLOSE hesaplar
-    DEALLOCATE hesaplar
+    EXEC [dbo].[sp_ListCariYenileHesaplar]
 END
 GO

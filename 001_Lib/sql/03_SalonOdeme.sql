@@ -150,9 +150,36 @@ BEGIN
 END
 GO
 
--- A payment on a receipt, dated now: odemeYeri is the payment type (0 cash, an account Id, 99 on
+-- A payment on a receipt, dated trh: odemeYeri is the payment type (0 cash, an account Id, 99 on
 -- account), cariId the paying account, bolge the table region. A cover count above 0 is written on
 -- the receipt's lines. Returns the payment's Id.
+CREATE PROCEDURE [dbo].[SP_OdemeAlWithTarih]
+    @tutar decimal(18,2),
+    @fisNo int,
+    @odemeYeri int,
+    @kasiyerId int,
+    @dovizTipi int,
+    @kuver int,
+    @subeId int,
+    @trh datetime,
+    @cariId int,
+    @bolge int = 0
+AS
+BEGIN
+    SET NOCOUNT ON
+    INSERT INTO [dbo].[frOdeme]
+        ([OdemeTipiId], [Tutar], [Tarih], [FisNo], [DovizTipiId], [SubeId], [Gon], [CariId], [BolgeNo])
+    VALUES
+        (@odemeYeri, @tutar, @trh, @fisNo, @dovizTipi, @subeId, 0, @cariId, @bolge)
+    DECLARE @Id int
+    SET @Id = SCOPE_IDENTITY()
+    IF @kuver > 0
+        UPDATE [dbo].[frFis] SET Kuver = @kuver WHERE FisNo = @fisNo AND SubeId = @subeId
+    SELECT @Id
+END
+GO
+
+-- The same, dated now.
 CREATE PROCEDURE [dbo].[SP_OdemeAl]
     @tutar decimal(18,2),
     @fisNo int,
@@ -165,41 +192,8 @@ CREATE PROCEDURE [dbo].[SP_OdemeAl]
     @bolge int
 AS
 BEGIN
-    SET NOCOUNT ON
-    INSERT INTO [dbo].[frOdeme]
-        ([OdemeTipiId], [Tutar], [Tarih], [FisNo], [DovizTipiId], [SubeId], [Gon], [CariId], [BolgeNo])
-    VALUES
-        (@odemeYeri, @tutar, GETDATE(), @fisNo, @dovizTipi, @subeId, 0, @cariId, @bolge)
-    DECLARE @Id int
-    SET @Id = SCOPE_IDENTITY()
-    IF @kuver > 0
-        UPDATE [dbo].[frFis] SET Kuver = @kuver WHERE FisNo = @fisNo AND SubeId = @subeId
-    SELECT @Id
-END
-GO
-
--- The same, dated trh.
-CREATE PROCEDURE [dbo].[SP_OdemeAlWithTarih]
-    @tutar decimal(18,2),
-    @fisNo int,
-    @odemeYeri int,
-    @kasiyerId int,
-    @dovizTipi int,
-    @kuver int,
-    @subeId int,
-    @trh datetime,
-    @cariId int
-AS
-BEGIN
-    SET NOCOUNT ON
-    INSERT INTO [dbo].[frOdeme]
-        ([OdemeTipiId], [Tutar], [Tarih], [FisNo], [DovizTipiId], [SubeId], [Gon], [CariId], [BolgeNo])
-    VALUES
-        (@odemeYeri, @tutar, @trh, @fisNo, @dovizTipi, @subeId, 0, @cariId, 0)
-    DECLARE @Id int
-    SET @Id = SCOPE_IDENTITY()
-    IF @kuver > 0
-        UPDATE [dbo].[frFis] SET Kuver = @kuver WHERE FisNo = @fisNo AND SubeId = @subeId
-    SELECT @Id
+    DECLARE @simdi datetime
+    SET @simdi = GETDATE()
+    EXEC [dbo].[SP_OdemeAlWithTarih] @tutar, @fisNo, @odemeYeri, @kasiyerId, @dovizTipi, @kuver, @subeId, @simdi, @cariId, @bolge
 END
 GO

@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the waiters' web app: the SQL Server stand-in (stubs/SqlServer), Mono's ASP.NET FastCGI
 # server and nginx in front of it, all on 127.0.0.1. Stops them all on Ctrl-C or when killed.
-#   WEB_PORT  nginx port (8080)        DB_PORT  SQL Server stand-in port (14330, as in Web.config)
+#   WEB_PORT  nginx port (8080)        DB_PORT  SQL Server stand-in port (14330: keep it as conn in Web.config names it)
 #   VERI      database folder (.veri)  SITE     the site folder (002_GarsonWeb)
 #   VT_BASLAT=0  use a SQL Server stand-in that is already running on DB_PORT
 # Build first: dotnet build Pos.slnx

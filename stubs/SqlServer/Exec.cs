@@ -976,7 +976,10 @@ sealed class Exec
         var dev = bk.Devices.FirstOrDefault() ?? throw Unsupported(bk);
         if (dev.DeviceType != DeviceType.Disk || dev.PhysicalDevice == null) throw Unsupported(bk);
         string path = SqlT.Text(Eval(dev.PhysicalDevice, f).Item1) ?? "";
-        path = System.Text.RegularExpressions.Regex.Replace(path.Replace('\\', '/'), "/{2,}", "/");
+        // A Windows folder that a Mono client made without path mapping is one name, backslashes and all.
+        int sep = path.TrimEnd('\\').LastIndexOf('\\');
+        if (sep > 0 && Directory.Exists(path[..sep].TrimEnd('\\'))) path = Path.Combine(path[..sep].TrimEnd('\\'), path[(sep + 1)..]);
+        else path = System.Text.RegularExpressions.Regex.Replace(path.Replace('\\', '/'), "/{2,}", "/");
         if (name.Equals(db.Name, StringComparison.OrdinalIgnoreCase)) db.Backup(path);
         else
         {

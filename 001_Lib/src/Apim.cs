@@ -23,7 +23,7 @@ namespace Lib
                 // This sets the protocol for the whole process, so every later connection made
                 // through ServicePointManager also uses TLS 1.2.
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-                var client = new RestClient("https://api.posservice.example/Api/");
+                var client = new RestClient(Ayar.ApimUrl + "Api/");
                 RestRequest request = new RestRequest("ZPost", Method.POST);
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(model);
@@ -56,7 +56,7 @@ namespace Lib
         {
             try
             {
-                string url = "https://api.posservice.example/api/Firma?dbAdi=" + dataAdi + "&p=azpos";
+                string url = Ayar.ApimUrl + "api/Firma?dbAdi=" + dataAdi + "&p=azpos";
                 string j = Cek.Veri(url);
                 if (j!= "")
                 {
@@ -99,7 +99,7 @@ namespace Lib
         {
             try
             {
-                string url = "https://api.posservice.example/api/FirmaEkle?dbAdi=" + dataAdi + "&sqlParola=" + sqlParola + "&acilisSaati=" + acilisSaati + "&p=azpos";
+                string url = Ayar.ApimUrl + "api/FirmaEkle?dbAdi=" + dataAdi + "&sqlParola=" + sqlParola + "&acilisSaati=" + acilisSaati + "&p=azpos";
                 string j = Cek.Veri(url);
                 if (j != "")
                 {

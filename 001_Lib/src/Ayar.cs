@@ -8,7 +8,8 @@ namespace Lib
 {
     /// <summary>
     /// Process-wide settings held in static properties with no locking. Until something assigns
-    /// them, each holds its type default: false, 0, null or DateTime.MinValue.
+    /// them, each holds its type default: false, 0, null or DateTime.MinValue (the vendor's service
+    /// addresses excepted).
     /// </summary>
     public class Ayar
     {
@@ -197,6 +198,14 @@ namespace Lib
         public static string BktsKullaniciAdi { get; set; }
         public static string BktsParola { get; set; }
         public static string BktsUrl { get; set; }
+        /// <summary>
+        /// Base addresses (ending with a slash) of the vendor's web services: Apim's reports and
+        /// company register, Cek's server date and subscription check, Ftp's server date and backup
+        /// upload. Each starts at the service's own address.
+        /// </summary>
+        public static string ApimUrl { get; set; } = "https://api.posservice.example/";
+        public static string CekUrl { get; set; } = "https://api.vendor.example/";
+        public static string FtpUrl { get; set; } = "https://api.backupservice.example/";
         public static string BktsToken { get; set; }
         public static string BktsFirmaAdi { get; set; }
         public static string BktsKey { get; set; }

@@ -39,7 +39,7 @@ namespace Lib
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                 // Today's local date is sent in yyyy-MM-dd form, and dbAdi goes into the query
                 // without URL encoding.
-                var client = new RestClient("https://api.vendor.example/api/AzTarihOgren?trh=" + DateTime.Now.ToString("yyyy-MM-dd") + "&dataAdi=" + dbAdi);
+                var client = new RestClient(Ayar.CekUrl + "api/AzTarihOgren?trh=" + DateTime.Now.ToString("yyyy-MM-dd") + "&dataAdi=" + dbAdi);
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("Accept", "application/json");
                 request.Parameters.Clear();
@@ -56,7 +56,7 @@ namespace Lib
             try
             {
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-                var client = new RestClient("https://api.vendor.example/api/AzTarihOnlineCek");
+                var client = new RestClient(Ayar.CekUrl + "api/AzTarihOnlineCek");
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("Accept", "application/json");
                 request.Parameters.Clear();

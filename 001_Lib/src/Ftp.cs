@@ -16,7 +16,7 @@ namespace Lib
             {
                 // Forces TLS 1.2 for the whole process, not only this call.
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-                var client = new RestSharp.RestClient("https://api.backupservice.example/api/AzTarihOnlineCek");
+                var client = new RestSharp.RestClient(Ayar.FtpUrl + "api/AzTarihOnlineCek");
                 var request = new RestSharp.RestRequest(RestSharp.Method.GET);
                 request.AddHeader("Accept", "application/json");
                 request.Parameters.Clear();
@@ -73,7 +73,7 @@ namespace Lib
                 if (firmaId > 0)
                 {
                     System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-                    var client = new RestSharp.RestClient("https://api.backupservice.example/Api/");
+                    var client = new RestSharp.RestClient(Ayar.FtpUrl + "Api/");
                     var request = new RestSharp.RestRequest("YedekBas", RestSharp.Method.POST);
                     // The form field name is the file name without its extension.
                     request.AddFile(Path.GetFileNameWithoutExtension(yol), yol);

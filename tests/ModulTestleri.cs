@@ -20,8 +20,9 @@ namespace Tests
             Login.Kullanicim = new frKullanici { Id = 1, Ad = "Ali" };
         }
 
-        string Hatalar(SqlConnection con) =>
-            string.Join("\n", con.Query<string>("select Exc from frLog").Concat(con.Query<string>("select [Log] from azLog"))) + sunucu.Gunluk;
+        // this database's error rows and the stand-in's log lines about it (the log is shared by the run)
+        string Hatalar(SqlConnection con) => string.Join("\n", con.Query<string>("select Exc from frLog")
+            .Concat(con.Query<string>("select [Log] from azLog")).Concat(sunucu.Gunluk.Split('\n').Where(l => l.Contains(con.Database))));
 
         int Hareket(SqlConnection con, int uye, int miktar, int islemTipi) =>
             Ekle.FitnessHareket(con, new frFitnessHareket { FitnessCariId = uye, Miktar = miktar, Tutar = 10 * miktar, IslemTipiId = islemTipi, KasiyerId = 1, OdemeTipiId = 1 });

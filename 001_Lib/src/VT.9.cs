@@ -394,7 +394,7 @@ namespace Lib
 
                 // There is no SubeId filter here, so the cheque payments of all branches in the
                 // date range are read.
-                string sqr = @"SELECT * FROM frCekOdeme co
+                string sqr = @"SELECT co.*, c.Numara, c.BankaId FROM frCekOdeme co
                                 inner join frCek c on c.Id = co.CekId
                                 where co.Tarih between @bas and @bit
                                 and c.TipId = 2 and c.DurumId = 4";

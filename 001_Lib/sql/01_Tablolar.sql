@@ -617,7 +617,7 @@ GO
 
 CREATE TABLE [dbo].[frKasaDevir] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Tarih] datetime,
+    [Tarih] date,
     [NakitGelir] decimal(18,2),
     [NakitGider] decimal(18,2),
     [BankaGelir] decimal(18,2),

@@ -16,9 +16,9 @@ namespace Lib
         {
             try
             {
-                // The match takes the whole day of trh, not t.Tarih, so the date written may
-                // differ from the one searched for.
-                string qry_Var = string.Format("select * from frKasaDevir where Tarih >= '{0}' and Tarih < '{1}' and SubeId = {2}", trh.ToString("yyyy-MM-dd"), trh.AddDays(1).ToString("yyyy-MM-dd"), t.SubeId);
+                // The match uses trh, not t.Tarih, so the date written may differ from the one
+                // searched for.
+                string qry_Var = string.Format("select * from frKasaDevir where Tarih = '{0}' and SubeId = {1}", trh.ToString("yyyy-MM-dd"), t.SubeId);
                 frKasaDevir d = con.Query<frKasaDevir>(qry_Var).FirstOrDefault();
                 string qry;
                 int res;

@@ -1,5 +1,6 @@
 // Starts the vendor's web services stand-in (stubs/Servis) for the tests: a free port on 127.0.0.1 and a
 // fresh data folder, where it keeps the companies, reports and backups it receives; stopped on Dispose.
+// Another HTTP stand-in of the same shape (stubs/<name>/<name>.dll) starts through the protected constructor.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -9,21 +10,23 @@ using System.Threading;
 
 namespace Tests
 {
-    public sealed class ServisSunucu : IDisposable
+    public class ServisSunucu : IDisposable
     {
         readonly Process surec;
 
-        /// <summary>The base address, to be given to Ayar.ApimUrl, CekUrl and FtpUrl.</summary>
+        /// <summary>The base address, to be given to Ayar.ApimUrl, CekUrl and FtpUrl (Ayar.BktsUrl for stubs/Bkts).</summary>
         public string Adres { get; }
         public string VeriKlasoru { get; }
 
-        public ServisSunucu()
+        public ServisSunucu() : this("Servis") { }
+
+        protected ServisSunucu(string ad)
         {
-            string dll = Directory.GetFiles(Path.Combine(SqlSunucu.RepoKoku(), "stubs", "Servis", "bin"), "Servis.dll", SearchOption.AllDirectories)
+            string dll = Directory.GetFiles(Path.Combine(SqlSunucu.RepoKoku(), "stubs", ad, "bin"), ad + ".dll", SearchOption.AllDirectories)
                 .Where(d => Path.GetFileName(Path.GetDirectoryName(d)) == "net10.0")
                 .OrderByDescending(File.GetLastWriteTimeUtc).FirstOrDefault()
-                ?? throw new InvalidOperationException("stubs/Servis is not built");
-            VeriKlasoru = Path.Combine(Path.GetTempPath(), "servis-" + Guid.NewGuid().ToString("N"));
+                ?? throw new InvalidOperationException("stubs/" + ad + " is not built");
+            VeriKlasoru = Path.Combine(Path.GetTempPath(), ad.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
             int port = SqlSunucu.BosPort();
             Adres = "http://127.0.0.1:" + port + "/";
             var psi = new ProcessStartInfo("dotnet", $"\"{dll}\" --port {port} --data \"{VeriKlasoru}\" --parent {Process.GetCurrentProcess().Id}")
@@ -38,7 +41,7 @@ namespace Tests
                 var son = DateTime.UtcNow.AddSeconds(30);
                 while (true)
                 {
-                    try { c.GetAsync(Adres + "api/AzTarihOnlineCek").Result.EnsureSuccessStatusCode(); break; }
+                    try { c.GetAsync(Adres).Wait(); break; } // any reply: it is listening
                     catch (AggregateException) when (DateTime.UtcNow < son && !surec.HasExited) { Thread.Sleep(200); }
                 }
             }

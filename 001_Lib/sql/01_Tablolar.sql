@@ -1486,6 +1486,23 @@ CREATE TABLE [dbo].[KullaniciIliskiliVeritabani] (
 )
 GO
 
+-- Bilgi.MnKategori reads this table into azKategori.
+CREATE TABLE [dbo].[mnKategori] (
+    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Kategori] nvarchar(250),
+    [Resim] nvarchar(250),
+    [FirmaId] int,
+    [KategoriEng] nvarchar(250),
+    [KategoriRus] nvarchar(250),
+    [KategoriAz] nvarchar(250),
+    [KategoriAr] nvarchar(250),
+    [SiraNo] int,
+    [Olusturma] datetime,
+    [SonGuncelleme] datetime,
+    [EpId] int
+)
+GO
+
 CREATE TABLE [dbo].[wbDemoTalebi] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Tarih] datetime,

@@ -468,7 +468,7 @@ namespace Lib
         {
             try
             {
-                string query = $"select * from azKategori where EpId = {Id} and FirmaId = {firmaId}";
+                string query = $"select * from mnKategori where EpId = {Id} and FirmaId = {firmaId}";
                 var result = con.Query<azKategori>(query).FirstOrDefault();
 
                 return result;

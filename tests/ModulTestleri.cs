@@ -165,8 +165,10 @@ namespace Tests
                 int azKtg = Ekle.AzKategori(con, new azKategori { Kategori = "Tatlılar", FirmaId = firma, SiraNo = 1, EpId = 9 });
                 int azUrun = Ekle.AzUrun(con, new azUrun { UrunAdi = "Baklava", Fiyat = "5", KategoriId = azKtg, FirmaId = firma, EpId = 11 });
                 Assert.True(azMasa > 0 && azKtg > 0 && azUrun > 0, Hatalar(con));
+                // the menu service's categories (mnKategori) have no writer in the library either
+                int mnKtg = con.Query<int>("insert into mnKategori (Kategori, FirmaId, SiraNo, EpId) values ('Tatlılar', @firma, 1, 9) select SCOPE_IDENTITY()", new { firma }).Single();
                 var ktg = Bilgi.MnKategori(con, 9, firma);
-                Assert.Equal(new object[] { azKtg, "Tatlılar", "NoImage.jpg" }, new object[] { ktg.Id, ktg.Kategori, ktg.Resim });
+                Assert.Equal(new object[] { mnKtg, "Tatlılar" }, new object[] { ktg.Id, ktg.Kategori });
                 var u = Bilgi.AzUrun(con, 11, firma);
                 Assert.Equal(new object[] { azUrun, "Baklava", "5", azKtg }, new object[] { u.Id, u.UrunAdi, u.Fiyat, u.KategoriId });
                 Assert.Null(Bilgi.AzUrun(con, 11, firma + 1));

@@ -3,23 +3,24 @@
 -- VT.CariListYenileTek afterwards. With a trigger on, it does the same for the accounts the changed
 -- rows name, the ones the code refreshes after that table's writes: each account and the branch of its
 -- row go to sp_ListCariYenileTek with the branch's code (the branch is the account whose Id is the
--- SubeId), as VT.CariListYenileTek passes them. Until the accounts' procedure exists they do nothing.
+-- SubeId), as VT.CariListYenileTek passes them.
 
 -- The accounts the calling trigger put into #hesaplar (SubeId, CariId), each refreshed with its
--- branch's code.
+-- branch's code. What sp_ListCariYenileTek returns is kept here, so that the statement that fired
+-- the trigger gives its caller no result of the trigger's.
 CREATE PROCEDURE [dbo].[sp_ListCariYenileHesaplar]
 AS
 BEGIN
     SET NOCOUNT ON
-    IF OBJECT_ID(N'dbo.sp_ListCariYenileTek', N'P') IS NULL RETURN
     DECLARE @SubeId int, @CariId int, @Kod nvarchar(50)
+    DECLARE @sonuc TABLE (Sonuc int)
     DECLARE hesaplar CURSOR LOCAL FOR SELECT DISTINCT SubeId, CariId FROM #hesaplar
     OPEN hesaplar
     FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
     WHILE @@FETCH_STATUS = 0
     BEGIN
         SET @Kod = (SELECT Kod FROM [dbo].[frCari] WHERE Id = @SubeId)
-        EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
+        INSERT INTO @sonuc EXEC [dbo].[sp_ListCariYenileTek] @SubeId, @Kod, @CariId
         FETCH NEXT FROM hesaplar INTO @SubeId, @CariId
     END
     CLOSE hesaplar

@@ -158,13 +158,13 @@ namespace Lib
                 }
                 else if (tableName == "frFaturaDetay")
                 {
-                    var fd = con.Query<frFatura>($"select * from frFaturaDetay where Id = {id}").ToList();
+                    var fd = con.Query<frFaturaDetay>($"select * from frFaturaDetay where FaturaId = (select FaturaId from frFaturaDetay where Id = {id})").ToList();
                     sqlSt = $"delete from frFaturaDetay where Id = {id}";
                     dd = con.Execute(sqlSt);
                     Lib.Ekle.KullaniciLog(con, Islem.Sil, $"{tableName + " SubeId: "}" + Ayar.SubeId, id);
                     if(fd.Count == 1)
                     {
-                        sqlSt = $"delete from frFatura where Id = {fd.FirstOrDefault().Id}";
+                        sqlSt = $"delete from frFatura where Id = {fd.FirstOrDefault().FaturaId}";
                         dd = con.Execute(sqlSt);
                     }
                     

@@ -259,7 +259,7 @@ namespace Lib
             try
             {
                 int tek = con.Query<int>("sp_EkleCari", ent, null, true, int.MaxValue, System.Data.CommandType.StoredProcedure).FirstOrDefault();
-                KullaniciLog(con, ent.Id > 0 ? Islem.Güncelle : Islem.Kaydet, "frKdv", tek);
+                KullaniciLog(con, ent.Id > 0 ? Islem.Güncelle : Islem.Kaydet, "frCari", tek);
                 return tek;
             }
             catch (Exception e)

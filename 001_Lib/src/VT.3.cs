@@ -776,10 +776,11 @@ namespace Lib
                                         }
                                     }
 
-                                    // A sale invoice line goes to Alacak and lowers the balance.
-                                    // Any other type goes to Borc unless one of the two cases
-                                    // below applies.
-                                    if (item.Tip == (int)FaturaTipi.Satis)
+                                    // A purchase invoice line goes to Alacak and lowers the
+                                    // balance, as in the Iade branch below. Any other type (a sale
+                                    // invoice, a receipt line) goes to Borc unless one of the two
+                                    // cases below applies.
+                                    if (item.Tip == (int)FaturaTipi.Alis)
                                     {
                                         item.Borc = 0;
                                         item.Alacak = tutar;

@@ -71,6 +71,10 @@ namespace Lib
             set { odemeTipi = value; }
         }
         public string SiparisNot { get; set; }
-        public DateTime Tarih { get; set; }
+        /// <summary>
+        /// Date of a delivery receipt's first line (PaketCariBilgi); unset otherwise, so that
+        /// Ekle.Cari, which hands every member to sp_EkleCari, sends no out-of-range date.
+        /// </summary>
+        public DateTime? Tarih { get; set; }
     }
 }

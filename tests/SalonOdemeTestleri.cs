@@ -33,10 +33,6 @@ namespace Tests
         static int Satir(SqlConnection con, int fisNo, int masaId, decimal fiyat, decimal miktar = 1, int urunId = 0, bool iptal = false, int kasiyerId = 0) =>
             DB.EkleFis(con, new frFis { FisNo = fisNo, MasaId = masaId, UrunId = urunId, SatisFiyat = fiyat, Miktar = miktar, Tarih = DateTime.Now, Iptal = iptal, KasiyerId = kasiyerId, SubeId = 1 });
 
-        // Stands in for the accounts' procedure: records which account a trigger handed it.
-        const string HesapYenileyici = @"CREATE PROCEDURE sp_ListCariYenileTek @SubeId int, @Kod nvarchar(50), @CariId int
-                                         AS INSERT INTO frListCari (CariId, SubeId, Bakiye) VALUES (@CariId, @SubeId, 0)";
-
         static string Loglar(SqlConnection con) => string.Join("\n", con.Query<string>("select concat(Form, ' ', Islem, ' ', Detay, ' ', Exc) from frLog"));
 
         [Fact]
@@ -187,8 +183,7 @@ namespace Tests
                 int f1 = satis(Masa(con, salon, "1"), true);
                 Assert.Equal(new[] { 8m }, kuverler(f1));
                 Assert.Contains(VT.SatisBilgi(con, f1, 0, 1, false, 0), f => f.Aciklama.StartsWith("KUVER (%10) "));
-                // after writing the cover line the frFis update trigger is back on (a recorder stands in for its procedure)
-                con.Execute(HesapYenileyici);
+                // after writing the cover line the frFis update trigger is back on: it refreshes the account's cached balance
                 con.Execute("update frFis set CariId = 5 where FisNo = @f1", new { f1 });
                 int kuversiz = DB.EkleMasa(con, new frMasa { Masa = "2", SalonId = salon, SubeId = 1, Kuversiz = true });
                 Assert.Empty(kuverler(satis(kuversiz, false)));
@@ -386,7 +381,7 @@ namespace Tests
         }
 
         // Every trigger the code switches off and on exists; switched on, one hands the accounts its
-        // changed rows name to sp_ListCariYenileTek (a recorder here), switched off it does not.
+        // changed rows name to sp_ListCariYenileTek (a frListCari row each), switched off it does not.
         [Fact]
         public void TetikleyicilerHesapListesiniYeniler()
         {
@@ -399,7 +394,6 @@ namespace Tests
                     con.Execute($"ALTER TABLE {tablo} DISABLE TRIGGER trg_ListCari_{t}");
                     con.Execute($"ALTER TABLE {tablo} ENABLE TRIGGER trg_ListCari_{t}");
                 }
-                con.Execute(HesapYenileyici);
                 int odeme = DB.EkleOdeme(con, new frOdeme { FisNo = 1300, Tutar = 5, Tarih = DateTime.Now, SubeId = 1, CariId = 7, OdemeTipiId = 8 });
                 DB.EkleOdeme(con, new frOdeme { Id = odeme, FisNo = 1300, Tutar = 6, Tarih = DateTime.Now, SubeId = 1, CariId = 9 });
                 Assert.Equal(new[] { "1 7", "1 8", "1 9" }, con.Query<string>("select cast(SubeId as nvarchar(9)) + ' ' + cast(CariId as nvarchar(9)) from frListCari order by CariId"));

@@ -338,7 +338,7 @@ namespace Lib
 
                 // Only the first row of the opening query is used and only if it carries a
                 // positive amount.
-                List<CariFaturaliEkstreModel> kAcilis = ListCariGunlukEkstre(con, Tarih.Ezel(), bas, cariId, Ayar.SubeId, true);
+                List<CariFaturaliEkstreModel> kAcilis = ListCariGunlukEkstre(con, Tarih.Ezel(), bas.AddMinutes(-1), cariId, Ayar.SubeId, true);
                 if (kAcilis.Count > 0)
                 {
                     var modelAc = kAcilis.FirstOrDefault();

@@ -12,7 +12,7 @@
 -- (Alacak), a purchase invoice or a sale return, the discounts on its receipts, what it paid on a
 -- receipt (frOdeme CariId, other than on account: payment type 99), money taken from it into the
 -- cash box or paid out through it, and money sent from it at the bank (frBankaHareket KaynakId).
--- These are the tables whose trg_ListCari_* triggers refresh frListCari.
+-- Besides frFisIskonto, these are the tables whose trg_ListCari_* triggers refresh frListCari.
 
 -- VT.ListSevkiyat (@Tip 1), sp_BakiyeCek, sp_BakiyeCekDetayli, sp_ListCariYenileTek: an account's
 -- balance in a branch from its movements dated @Bas to @Bit, its opening balance included. @Tip 1

@@ -70,7 +70,9 @@ namespace Tests
 
         static decimal Bakiye(SqlConnection con, int cari, DateTime bit) => VT.CariBilgiBakiyeli(con, cari, Tarih.Ezel(), bit).Bakiye;
 
-        string Loglar(SqlConnection con) => string.Join("\n", con.Query<string>("select concat(Form, ' ', Islem, ' ', Exc) from frLog where Exc <> ''")) + sunucu.Gunluk;
+        // The errors the library logged, and the server's for this database (the server is shared).
+        string Loglar(SqlConnection con) => string.Join("\n", con.Query<string>("select concat(Form, ' ', Islem, ' ', Exc) from frLog where Exc <> ''")
+            .Concat(sunucu.Gunluk.Split('\n').Where(l => l.Contains(con.Database))));
 
         [Fact]
         public void HesaplarEklenirVeBulunur()

@@ -111,7 +111,7 @@ GO
 -- VT.ListStokSay (and VT.StokKac through it), for the count of day @trh (its start): each
 -- product's stock at the end of that day from the last count before it (EskiMiktar) and that
 -- day's count (SayimMiktari, 0 when none), with the levels and prices the caller values them at;
--- umTip 0 takes every product, else those of that Tipi, urunId 0 every product, else that one.
+-- urunId takes that product alone, 0 every product of Tipi umTip (all with umTip 0).
 -- The caller filters by minSeviye itself.
 CREATE PROCEDURE [dbo].[sp_ListStokSay]
     @trh datetime,
@@ -138,7 +138,7 @@ BEGIN
            ISNULL(u.OzelFiyat1, 0) AS OzelFiyat1, ISNULL(u.TezgahFiyat, 0) AS TezgahFiyat
     FROM [dbo].[frUrun] u
     LEFT JOIN [dbo].[frBirim] b ON b.Id = u.BirimId
-    WHERE (@urunId = 0 OR u.Id = @urunId) AND (@umTip = 0 OR u.Tipi = @umTip)
+    WHERE (@urunId > 0 AND u.Id = @urunId) OR (@urunId = 0 AND (@umTip = 0 OR u.Tipi = @umTip))
     ORDER BY u.UrunAdi
 END
 GO
@@ -233,8 +233,8 @@ GO
 -- VT.ListFiyatRaporu: each product's purchase price on its card (AlisFiyati, which a purchase
 -- invoice sets), the last price it was bought at in the branch (SonAlis) and its cost (Maliyet):
 -- the last purchase, else what its recipe's ingredients cost (dbo.getMaliyet). apTip 1 takes the
--- active products, 2 the passive ones, else all; umTip 0 every product, else those of that Tipi;
--- tekUrunId 0 every product, else that one.
+-- active products, 2 the passive ones, else all; tekUrunId takes that product alone, 0 every
+-- product of Tipi umTip (all with umTip 0).
 CREATE PROCEDURE [dbo].[sp_ListMaliyet]
     @apTip int,
     @umTip int,
@@ -255,7 +255,7 @@ BEGIN
                        ORDER BY f.Tarih DESC, fd.Id DESC), 0) AS SonAlis
         FROM [dbo].[frUrun] u
         LEFT JOIN [dbo].[frBirim] b ON b.Id = u.BirimId
-        WHERE (@tekUrunId = 0 OR u.Id = @tekUrunId) AND (@umTip = 0 OR u.Tipi = @umTip)
+        WHERE ((@tekUrunId > 0 AND u.Id = @tekUrunId) OR (@tekUrunId = 0 AND (@umTip = 0 OR u.Tipi = @umTip)))
           AND (@apTip NOT IN (1, 2) OR (@apTip = 1 AND u.Aktif = 1) OR (@apTip = 2 AND ISNULL(u.Aktif, 0) = 0))
     ) T
     ORDER BY T.UrunAdi

@@ -257,14 +257,12 @@ namespace Tests
         {
             using (var con = Kur(recete: false))
             {
-                // the notices come from the product-tracking service, which the library reads but
-                // does not save: they are written here as the till would
-                int b = con.Query<int>("insert into frBktsGelenBildirim (DokumanNo, Tarih, GonderenFirma) values ('IRS-1', @t, 'Tarım AŞ') select cast(scope_identity() as int)", new { t = Bugun.AddHours(10) }).Single();
-                con.Execute("insert into frBktsGelenBildirimDetay (GelenBildirimId, UrunId, UrunGtin, SeriNo, PartiNo, UretimTarihi, SKT, Durum) values (@b, @un, '869', 'S1', 'P1', @u, @s, 'Stokta')",
-                    new { b, un, u = Bugun.AddMonths(-2), s = Bugun.AddYears(1) });
+                int b = Ekle.BktsGelenBildirim(con, new frBktsGelenBildirim { DokumanNo = "IRS-1", Tarih = Bugun, GonderenFirma = "Tarım AŞ" });
+                Assert.True(Ekle.BktsGelenBildirimDetay(con, new frBktsGelenBildirimDetay { GelenBildirimId = b, UrunId = un, UrunGtin = "869", SeriNo = "S1", PartiNo = "P1",
+                    UretimTarihi = Bugun.AddMonths(-2), SKT = Bugun.AddYears(1), Durum = "Stokta" }) > 0, Hatalar(con));
 
                 var s1 = VT.RprSeriNoTakip(con, Bugun, Bugun, 0).Single();
-                Assert.Equal(new object[] { "IRS-1", "Tarım AŞ", "Un", "869", "S1", "P1", Bugun.AddMonths(-2), Bugun.AddYears(1), "Stokta", Bugun.AddHours(10) },
+                Assert.Equal(new object[] { "IRS-1", "Tarım AŞ", "Un", "869", "S1", "P1", Bugun.AddMonths(-2), Bugun.AddYears(1), "Stokta", Bugun },
                     new object[] { s1.DokumanNo, s1.GonderenFirma, s1.UrunAdi, s1.UrunGtin, s1.SeriNo, s1.PartiNo, s1.UretimTarihi, s1.SKT, s1.Durum, s1.Tarih });
                 // the date compared: 1 the production date, 2 the expiry date, else the notice's
                 Assert.Single(VT.RprSeriNoTakip(con, Bugun.AddMonths(-2), Bugun.AddMonths(-2), 1));

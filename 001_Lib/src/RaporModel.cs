@@ -101,8 +101,8 @@ namespace Lib
 
         /// <summary>
         /// Sales total of one place: the lines of receipts whose table is in a salon of that Tip,
-        /// or that have no table for Tezgah. Discounts are not taken off and extras are not added
-        /// (VT.ZModel adds IlaveHesapla's net).
+        /// or that have no table or a held one (Tip 3) for Tezgah. Discounts are not taken off and
+        /// extras are not added (VT.ZModel adds IlaveHesapla's net).
         /// </summary>
         public static decimal SatisOdemeYeriToplam(SqlConnection con, DateTime bas, DateTime bit, SatisOdemeYeri yer, int subeId)
         {
@@ -113,7 +113,7 @@ namespace Lib
                                 left join frSalon s on s.Id = m.SalonId
                                 where f.SubeId = @SubeId and f.Tarih between @Bas and @Bit
                                 and f.Iptal = 0 and f.Ikram = 0 and isnull(f.KasiyerId,0) > 0
-                                and isnull(s.Tip,0) = @Tip";
+                                and (CASE WHEN s.Tip IN (1, 2) THEN s.Tip ELSE 0 END) = @Tip";
                 return con.Query<decimal>(sql, new { SubeId = subeId, Bas = bas, Bit = bit, Tip = (int)yer }).FirstOrDefault();
             }
             catch (Exception ex)

@@ -105,7 +105,7 @@ namespace Lib
                 if (istatistikler != null)
                 {
                     istatistikler.VeresiyeToplam = model.VeresiyeDetaylar.Sum(u => u.Tutar);
-                    istatistikler.VeresiyeToplam = model.TransferDetaylar.Sum(u => u.Tutar);
+                    istatistikler.TransferToplam = model.TransferDetaylar.Sum(u => u.Tutar);
                     istatistikler.CariTransferToplam = model.CariTransferler.Sum(u => u.Tutar);
                     model.Istatistikler = istatistikler;
                     // The total is counter plus table plus delivery sales plus the extras net. For

@@ -1,8 +1,8 @@
 namespace Lib
 {
     /// <summary>
-    /// Statistics row of the Z report (RaporModel.IstatistikProc). VeresiyeToplam and
-    /// CariTransferToplam are filled by VT.ZModel from its detail lists.
+    /// Statistics row of the Z report (RaporModel.IstatistikProc). VeresiyeToplam, TransferToplam
+    /// and CariTransferToplam are filled by VT.ZModel from its detail lists.
     /// </summary>
     public class rprIstatistik
     {
@@ -12,6 +12,7 @@ namespace Lib
         public decimal IptalToplam { get; set; }
         public decimal IkramToplam { get; set; }
         public decimal VeresiyeToplam { get; set; }
+        public decimal TransferToplam { get; set; }
         public decimal CariTransferToplam { get; set; }
     }
 }

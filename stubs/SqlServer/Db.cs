@@ -59,7 +59,15 @@ sealed class Db
             if (open.TryGetValue(name, out var d)) return d;
             string safe = Regex.Replace(name, @"[^\w\-. ]", "_");
             string file = Path.Combine(DataDir, safe + ".db");
-            if (!System.IO.File.Exists(file)) Create(name, file);
+            if (!System.IO.File.Exists(file))
+            {
+                // The scripts run once per data folder (again when one changes); each new database
+                // starts as a copy of that file.
+                string template = Path.Combine(DataDir, "__scripts.sqlite");
+                if (!System.IO.File.Exists(template) || (ScriptsDir != null && Directory.Exists(ScriptsDir) && Directory.GetFiles(ScriptsDir, "*.sql")
+                    .Any(f => System.IO.File.GetLastWriteTimeUtc(f) > System.IO.File.GetLastWriteTimeUtc(template)))) Create("scripts", template);
+                System.IO.File.Copy(template, file);
+            }
             d = new Db(name, file);
             d.Connect();
             open[name] = d;

@@ -94,7 +94,7 @@ namespace Tests
                 Assert.Equal(ali, VT.CariBilgiForKod(con, "C1").Id);
                 Assert.Equal(ali, VT.CariBilgiForVn(con, "123").Id);
                 Assert.Equal(veli, VT.CariBilgiForAd(con, "Veli Bey").Id);
-                Assert.Equal(5, VT.ListCari(con).Count);
+                Assert.Equal(7, VT.ListCari(con).Count);
                 Assert.Equal(new[] { "Ali", "Öteki şubenin" }, VT.ListCari(con, 2, 1, false).Select(c => c.Ad));
                 Assert.Equal(new[] { "Eski" }, VT.ListCari(con, 2, 0, false).Select(c => c.Ad));
                 Ayar.SubeyeAitCariler = true;

@@ -122,7 +122,7 @@ namespace Tests
                 var bm = Assert.Single(VT.BankaMasraflari(con, Gun, Tarih.GunSonu(Gun), 1));
                 Assert.Equal(("Banka A", "Kira", 98, 15m), (bm.Cari, bm.Hedef, bm.FisTipiId, bm.Tutar));
                 var vh = VT.VirmanHareketleri(con, Gun, Tarih.GunSonu(Gun), 1);
-                Assert.Equal(new[] { "Banka A>Banka B 500 1>2", "Banka A>Ali 90 1>0", "Banka B>Banka A 80 2>1", "Banka A>Veli 700 0>0" },
+                Assert.Equal(new[] { $"Banka A>Banka B 500 1>{s2}", "Banka A>Ali 90 1>0", $"Banka B>Banka A 80 {s2}>1", "Banka A>Veli 700 0>0" },
                     vh.Select(k => $"{k.Cari}>{k.Hedef} {k.Tutar:0} {k.KaynakBankaSubeId}>{k.HedefBankaSubeId}"));
                 Assert.Equal(4, VT.TSBankaHareket(con, 1).Count);
                 var acilis = Assert.Single(VT.BankaAcilisBakiyeTpl(con, 1, "M1"));

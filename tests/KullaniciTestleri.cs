@@ -53,9 +53,11 @@ namespace Tests
             {
                 int ali = Kullanici(con, "Ali", "1234", 4, kartNo: "K9");
                 int veli = Kullanici(con, "Veli", "55", 7);
-                Kullanici(con, "Eski", "77", 4, aktif: false);
+                int eski = DB.EkleKullanici(con, new frKullanici { Ad = "Eski", Parola = "77", YetkiTipi = 4, SubeId = 1, CikisTarihi = DateTime.Today.AddDays(-30) });
 
                 Assert.Equal("Ali", VT.KullaniciBilgi(con, ali).Ad);
+                Assert.Equal(DateTime.MinValue, VT.KullaniciBilgi(con, ali).CikisTarihi);
+                Assert.Equal(DateTime.Today.AddDays(-30), VT.KullaniciBilgi(con, eski).CikisTarihi);
                 Assert.Equal(new[] { "Ali", "Veli" }, VT.ListKullanici(con, 1).Select(k => k.Ad));
                 Assert.Equal(new[] { "Eski" }, VT.ListKullanici(con, 2).Select(k => k.Ad));
                 Assert.Equal(3, VT.ListKullanici(con, 0).Count);

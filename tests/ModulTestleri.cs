@@ -190,11 +190,13 @@ namespace Tests
                 // the menu entries a user may open
                 Assert.True(VT.MenuTamamla(con, "Raporlar", 1));
                 Assert.True(VT.MenuTamamla(con, "Raporlar", 1));
+                Assert.True(VT.MenuTamamla(con, "Stok", 2));
                 var menu = VT.ListMenu(con, 1).Single();
                 Assert.Equal(new object[] { "Raporlar", 1, true }, new object[] { menu.Menu, menu.UserId, menu.Durum });
                 menu.Durum = false;
                 Assert.Equal(menu.Id, DB.EkleMenu(con, menu));
                 Assert.False(VT.ListMenu(con, 1).Single().Durum);
+                Assert.Equal(new[] { "Stok" }, VT.ListMenu(con, 2).Select(m => m.Menu));
                 Assert.Equal("", Hatalar(con));
             }
         }

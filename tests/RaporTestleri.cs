@@ -268,7 +268,7 @@ namespace Tests
                 var toplamlar = VT.CariBazliToplamlarModel(con, bas, bit, true, 1);
                 Assert.Equal(new[] { "Merkez 105", "Müşteri 0", "GENEL 0" }, toplamlar.Select(c => c.CariAdi + " " + c.PosNakit.ToString("0")));
                 Assert.Equal(12m, toplamlar[2].Gelir);
-                Assert.Equal(4, VT.CariBazliToplamlarModel(con, bas, bit, false, 1).Count);
+                Assert.Equal(6, VT.CariBazliToplamlarModel(con, bas, bit, false, 1).Count);
 
                 var satis = Assert.Single(VT.CariGunlukSatislar(con, DateTime.Now, DateTime.Now, true));
                 Assert.Equal("SATIŞ 2", satis.Tip + " " + satis.Miktar.ToString("0"));

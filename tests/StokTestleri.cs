@@ -242,8 +242,8 @@ namespace Tests
                 Assert.Equal(new object[] { 4, ekmek, 3, 2.5m }, new object[] { arac.FisNo, arac.UrunId, arac.Miktar, arac.Fiyat });
 
                 // the van's stock: 40 loaded less 15 sold
-                int yukleme = DB.EkleCari(con, new frCari { Ad = "ARAÇ YÜKLEME", Tip = 2, Aktif = true });
-                int satis = DB.EkleCari(con, new frCari { Ad = "ARAÇ SATIŞ", Tip = 2, Aktif = true });
+                int yukleme = con.Query<int>("select Id from frCari where Ad = N'ARAÇ YÜKLEME'").Single();
+                int satis = con.Query<int>("select Id from frCari where Ad = N'ARAÇ SATIŞ'").Single();
                 Assert.Empty(VT.ListUrunForAracSatis(con));
                 Satis(con, ekmek, 40, Bugun, fisNo: 1, cariId: yukleme);
                 Satis(con, ekmek, 15, Bugun, fisNo: 2, cariId: satis);

@@ -20,3 +20,10 @@ INSERT INTO [dbo].[frAyar] ([AyarAdi], [Cevap]) VALUES (N'TekGarson', N'0')
 GO
 INSERT INTO [dbo].[frAyar] ([AyarAdi], [Cevap]) VALUES (N'KuverYuzde', N'0')
 GO
+
+-- The van's accounts: VT.ListUrunForAracSatis counts the van's stock as what the slips of the account
+-- named 'ARAÇ YÜKLEME' loaded less what those of 'ARAÇ SATIŞ' sold, and reads only their names.
+INSERT INTO [dbo].[frCari] ([Ad]) VALUES (N'ARAÇ YÜKLEME')
+GO
+INSERT INTO [dbo].[frCari] ([Ad]) VALUES (N'ARAÇ SATIŞ')
+GO

@@ -2188,7 +2188,7 @@ namespace Lib
                 {
                     girisTarihi = $"'{t.GirisTarihi.ToString("yyyy-MM-dd HH:mm:00")}'";
                 }
-                if (t.CikisTarihi > DateTime.Today.AddYears(3))
+                if (t.CikisTarihi > DateTime.Today.AddYears(-60))
                 {
                     cikisTarihi = $"'{t.CikisTarihi.ToString("yyyy-MM-dd HH:mm:00")}'";
                 }

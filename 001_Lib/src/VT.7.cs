@@ -545,9 +545,8 @@ namespace Lib
         {
             try
             {
-                // Reads every user's menu rows; kullaniciId does not affect the query.
-                string sorgu = "select * from frMenu";
-                var liste = con.Query<frMenu>(sorgu).ToList();
+                string sorgu = "select * from frMenu where UserId = @kullaniciId";
+                var liste = con.Query<frMenu>(sorgu, new { kullaniciId }).ToList();
                 return liste;
             }
             catch (Exception ex)

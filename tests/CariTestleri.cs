@@ -226,7 +226,8 @@ namespace Tests
                 var duzen = VT.FaturaDetayDuzen(con, satir2);
                 Assert.Equal(new object[] { fat, 5m, "Ekmek" }, new object[] { duzen.Fatura.Id, duzen.FaturaDetay.Fiyat, duzen.FaturaDetayList[1].UrunAdi });
                 Assert.Equal(fat, Assert.Single(VT.TSFaturalar(con, 1)).Id);
-                Assert.Single(VT.ListCariFaturaModel(con, Gun1.Date, Gun1.Date.AddDays(1), ali, 1));
+                var cariFatura = Assert.Single(VT.ListCariFaturaModel(con, Gun1.Date, Gun1.Date.AddDays(1), ali, 1));
+                Assert.Equal(new object[] { "Ali", "A", "1", 21.24m }, new object[] { cariFatura.Cari, cariFatura.SeriNo, cariFatura.SiraNo, cariFatura.ToplamTutar });
                 Assert.Equal(3, Assert.Single(VT.ListVadesiYaklasanFaturalar(con, 1)).KalanGun);
 
                 int alis = DB.EkleFaturaTS(con, new frFatura { CariId = veli, Tip = 1, Tarih = Gun2, VadeTarihi = Gun2, SeriNo = "A", SiraNo = "2", SubeId = 1, ToplamTutar = 8 },

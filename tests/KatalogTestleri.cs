@@ -114,7 +114,10 @@ namespace Tests
                 u.SiraNo = 5;
                 Assert.Equal(cay, DB.EkleUrun(con, u));
 
-                Assert.Equal(5, DB.ListUrun(con).Count);
+                var urunler = DB.ListUrun(con);
+                Assert.Equal(5, urunler.Count);
+                var liste = urunler.Single(x => x.Id == cay);
+                Assert.Equal(new object[] { "Çay", 2.5m, "İçki", "Ad" }, new object[] { liste.UrunAdi, liste.MasaFiyat, liste.Kategori, liste.Birim });
                 Assert.Equal(new[] { cay, hizli }, VT.ListUrun(con, 1, 1).Select(x => x.Id));
                 Assert.Equal(new[] { eski }, VT.ListUrun(con, 1, 2).Select(x => x.Id));
                 Assert.Equal(new[] { cay, eski, hizli }, VT.ListUrun(con, 1, 0).Select(x => x.Id));

@@ -116,15 +116,18 @@ namespace Tests
                 Assert.Equal(new[] { 5, 0 }, new[] { z.FisSay, z.AcikFisSayisi });
                 Assert.Equal(z.Toplam, Z.ZDetaysizCek(con, bas, bit, 1).Toplam);
                 Assert.Equal(new[] { "Nakit 85", "Kart 20" }, z.Gelirler.Select(g => g.Tip + " " + g.Tutar.ToString("0")));
-                Assert.Equal(new[] { 70m, 5m }, z.GarsonCirolar.Select(g => g.Tutar));
+                Assert.Equal(new[] { "Ali 2 70", "Kasa 1 5" }, z.GarsonCirolar.Select(g => $"{g.Garson} {g.Sayi} {g.Tutar:0}"));
                 Assert.Equal("Ali 5", string.Join(",", z.GarsonKuverCirolar.Select(g => g.Garson + " " + g.Tutar.ToString("0"))));
-                Assert.Equal(new[] { "IKRAM", "IPTAL" }, z.Ikramlar.Concat(z.Iptaller).Select(i => i.Tip));
+                Assert.Equal(new[] { "IKRAM Ayran 1 10 M1 Salon Kasa Ali", "IPTAL Ayran 1 10 M1 Salon Kasa Ali" },
+                    z.Ikramlar.Concat(z.Iptaller).Select(i => $"{i.Tip} {i.UrunAdi} {i.Miktar:0} {i.Tutar:0} {i.SalonMasa} {i.KasiyerAdi} {i.GarsonAdi}"));
                 Assert.Equal(new[] { "Yemek 120", " 5" }, z.KategoriCirolar.Select(k => k.Kategori + " " + k.Tutar.ToString("0")));
-                Assert.Equal(new[] { 80m, 40m }, z.KategoriCirolar[0].ZAltKategoriCirolar.Select(a => a.Tutar));
+                Assert.Equal(new[] { "Et 80", " 40" }, z.KategoriCirolar[0].ZAltKategoriCirolar.Select(a => $"{a.AltKategori} {a.Tutar:0}"));
                 Assert.Equal(new[] { "Kebap 4 80", "Ayran 4 40", "KUVER 1 5" }, z.UrunSatislari.Select(u => u.UrunAdi + " " + u.Miktar.ToString("0") + " " + u.Tutar.ToString("0")));
                 Assert.Equal(20m, Z.ZUrunSatisDetaylarForExcel(con, bas, bit, 1)[0].Fiyat);
-                Assert.Equal("Müşteri", Assert.Single(Assert.Single(z.AcikHesapSatislarCariBazli).AcikHesap).CariAdi);
+                var acik = Assert.Single(Assert.Single(z.AcikHesapSatislarCariBazli).AcikHesap);
+                Assert.Equal("Müşteri Ayran 2 20", $"{acik.CariAdi} {acik.UrunAdi} {acik.Miktar:0} {acik.Tutar:0}");
                 Assert.Equal(new[] { 15m, 30m, 7m }, new[] { Assert.Single(z.Masraflar).Tutar, Assert.Single(z.CariGelirler).Tutar, Assert.Single(z.CariGiderler).Tutar });
+                Assert.Equal("Kira KIRA, Müşteri TAHSILAT", $"{z.Masraflar[0].MasrafTipi} {z.Masraflar[0].Aciklama}, {z.CariGelirler[0].CariAdi} {z.CariGelirler[0].Aciklama}");
                 var masaSatis = Assert.Single(z.MasaBazliSatislar);
                 Assert.Equal("M1 1 55", masaSatis.Masa + " " + masaSatis.Sayi + " " + masaSatis.Tutar.ToString("0"));
                 Assert.Equal(new[] { f1, 2 }, new[] { Assert.Single(z.KuverMobil).FisNo, z.KuverMobil[0].Kuver });
@@ -238,8 +241,10 @@ namespace Tests
 
                 // a receipt turned into an invoice is listed with the invoiced sales
                 DB.EkleFis(con, new frFis { FisNo = 88, UrunId = ayran, SatisFiyat = 10, Miktar = 1, Tarih = DateTime.Now, KasiyerId = kasiyer, Seri = "A", Sira = "1", Aciklama = "", SubeId = 1 });
-                Assert.Equal(5, VT.ListPosSatis(con, DateTime.Now, DateTime.Now).Count);
-                Assert.Single(VT.ListFatSatis(con, DateTime.Now, DateTime.Now));
+                Assert.Equal(new[] { f1 + " 55", f2 + " 20", f3 + " Müşteri 20", f4 + " 20", f5 + " 10" },
+                    VT.ListPosSatis(con, DateTime.Now, DateTime.Now).Select(p => $"{p.FisNo} {p.Cari} {p.Tutar:0}".Replace("  ", " ")));
+                var fat = Assert.Single(VT.ListFatSatis(con, DateTime.Now, DateTime.Now));
+                Assert.Equal("88 A 1 10", $"{fat.FisNo} {fat.Seri} {fat.Sira} {fat.Tutar:0}");
 
                 // a receipt written to an account without payment is a transfer
                 DB.EkleFis(con, new frFis { FisNo = 89, UrunId = kebap, SatisFiyat = 20, Miktar = 3, Tarih = DateTime.Now, CariId = musteri, Aciklama = "", SubeId = 1 });
@@ -271,9 +276,9 @@ namespace Tests
                 Assert.Equal(6, VT.CariBazliToplamlarModel(con, bas, bit, false, 1).Count);
 
                 var satis = Assert.Single(VT.CariGunlukSatislar(con, DateTime.Now, DateTime.Now, true));
-                Assert.Equal("SATIŞ 2", satis.Tip + " " + satis.Miktar.ToString("0"));
+                Assert.Equal("SATIŞ Müşteri Ayran 2 20", $"{satis.Tip} {satis.CariAdi} {satis.UrunAdi} {satis.Miktar:0} {satis.Tutar:0}");
                 var alinan = Assert.Single(VT.CariGunlukSatislar(con, DateTime.Now, DateTime.Now, false));
-                Assert.Equal("ALIŞ 10", alinan.Tip + " " + alinan.Miktar.ToString("0"));
+                Assert.Equal("ALIŞ Müşteri Kebap 10 120", $"{alinan.Tip} {alinan.CariAdi} {alinan.UrunAdi} {alinan.Miktar:0} {alinan.Tutar:0}");
                 Assert.Equal("", Hatalar(con));
             }
         }
@@ -284,7 +289,8 @@ namespace Tests
             using (var con = Gun())
             {
                 // one row for each product sold: kebab, ayran and the cover
-                Assert.Equal(3, VT.ListRprKarZarar(con, bas, bit, 1).Count);
+                Assert.Equal(new[] { "Ayran 4 40 0 40", "Kebap 4 80 0 80", "KUVER 1 5 0 5" },
+                    VT.ListRprKarZarar(con, bas, bit, 1).Select(k => $"{k.UrunAdi} {k.Miktar:0} {k.Satis:0} {k.Maliyet:0} {k.Kar:0}"));
                 Assert.Empty(VT.ListRprKarZarar(con, bas.AddDays(-1), bas.AddSeconds(-1), 1));
 
                 Ekle.SubeKodsuz(con, new frSubeKodsuzList { UrunId = kebap, Tip = "Barkod", Kod = "K-1", Ad = "Kebap", SubeId = 1 }, false);

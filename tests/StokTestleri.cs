@@ -65,7 +65,7 @@ namespace Tests
                 Satis(con, ekmek, 2, Bugun.AddSeconds(1), fisNo: 7);
 
                 var h = VT.StokHareketleri(con, Bugun, Bugun.AddDays(1));
-                Assert.Equal(new[] { "Fatura Giriş", "Fiş Çıkış" }, h.Select(x => x._EvrakTipi + " " + x._IslemTipi));
+                Assert.Equal(new[] { "Fatura Giriş Un 10 4 Değirmen", "Fiş Çıkış Ekmek 2 2 Fiş 7" }, h.Select(x => $"{x._EvrakTipi} {x._IslemTipi} {x.UrunAdi} {x.Miktar:0.#} {x.Fiyat:0.#} {x.Aciklama}"));
 
                 // the flour taken by the loaves' recipe is among the exits
                 var ozet = VT.ListStokHareket(con, Bugun, Bugun, 0, 1);
@@ -107,7 +107,7 @@ namespace Tests
 
                 // yesterday's sheet: 10 on record, 7 counted, 3 short, valued at the purchase price 4
                 var say = VT.ListStokSay(con, Dun, 0, 1, 0, 0, 0);
-                Assert.Equal(new[] { "0 0 0 0", "10 7 -3 -12" }, say.Select(s => $"{s.EskiMiktar:0.#} {s.SayimMiktari:0.#} {s.Fark:0.#} {s.FarkTutari:0.#}"));
+                Assert.Equal(new[] { "Ekmek 0 0 0 0", "Un 10 7 -3 -12" }, say.Select(s => $"{s.UrunAdi} {s.EskiMiktar:0.#} {s.SayimMiktari:0.#} {s.Fark:0.#} {s.FarkTutari:0.#}"));
                 Assert.Equal(40m, say[1].StokDegeri);
                 Ayar.StokDegeriSatisFiyatindan = true;
                 Assert.Equal(0m, VT.ListStokSay(con, Dun, 0, 1, un, 0, 0).Single().StokDegeri);

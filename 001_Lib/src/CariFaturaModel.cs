@@ -1,6 +1,7 @@
 namespace Lib
 {
-    public class CariFaturaModel
+    public class CariFaturaModel : frFatura
     {
+        public string Cari { get; set; }
     }
 }

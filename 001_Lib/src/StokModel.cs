@@ -2,6 +2,9 @@ namespace Lib
 {
     public class StokModel
     {
+        public int UrunId { get; set; }
+        public string UrunAdi { get; set; }
+        public string Birim { get; set; }
         public decimal EskiMiktar { get; set; }
         public decimal SayimMiktari { get; set; }
         public decimal MinSeviye { get; set; }

@@ -6,6 +6,8 @@ namespace Lib
     {
         public DateTime Tarih { get; set; }
         public string Tip { get; set; }
+        public string Aciklama { get; set; }
         public decimal Tutar { get; set; }
+        public string MasrafTipi { get; set; }
     }
 }

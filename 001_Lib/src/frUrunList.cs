@@ -1,10 +1,10 @@
 namespace Lib
 {
     /// <summary>
-    /// Row of the product list that SP_ListeleUrun returns. No line of the library reads a column of
-    /// it, so it carries none yet.
+    /// Row of the product list that SP_ListeleUrun returns: the product (u.*) with its category and
+    /// unit names, which frUrun already carries.
     /// </summary>
-    public class frUrunList
+    public class frUrunList : frUrun
     {
     }
 }

@@ -1,10 +1,15 @@
 namespace Lib
 {
     /// <summary>
-    /// Row of the profit and loss report that sp_rprKarZarar returns. No line of the library reads
-    /// a column of it, so it carries none yet.
+    /// Row of the profit and loss report that sp_rprKarZarar returns.
     /// </summary>
     public class rprKarZararModel
     {
+        public int UrunId { get; set; }
+        public string UrunAdi { get; set; }
+        public decimal Miktar { get; set; }
+        public decimal Satis { get; set; }
+        public decimal Maliyet { get; set; }
+        public decimal Kar { get; set; }
     }
 }

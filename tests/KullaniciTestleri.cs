@@ -209,6 +209,13 @@ namespace Tests
                 Assert.True(VT.Bakim(con));
                 Assert.Equal(0, Say(con, "frKullaniciLog") + Say(con, "frTabletMutfak"));
                 Assert.Empty(VT.ListLog(con));
+                // an index or a table that does not exist fails as on SQL Server
+                VT.Exec(con, "ALTER INDEX [PK_frYok] ON [dbo].[frFis] REBUILD");
+                VT.Exec(con, "ALTER INDEX [PK_frFis] ON [dbo].[frYok] REORGANIZE");
+                var log = VT.ListLog(con);
+                Assert.Equal(2, log.Count);
+                Assert.Contains("Cannot find the object \"frYok\"", log[0].Exc);
+                Assert.Contains("Cannot find index 'PK_frYok'.", log[1].Exc);
 
                 // only walk-in receipts of the branch in the window go, with their payments
                 Satir(con, 1, k);

@@ -147,7 +147,7 @@ CREATE TABLE [dbo].[frAyar] (
 GO
 
 CREATE TABLE [dbo].[frBankaHareket] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frBankaHareket] PRIMARY KEY,
     [Tutar] decimal(18,2),
     [KullaniciId] int,
     [Aciklama] nvarchar(max),
@@ -241,7 +241,7 @@ CREATE TABLE [dbo].[frCallerLog] (
 GO
 
 CREATE TABLE [dbo].[frCari] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frCari] PRIMARY KEY,
     [Tip] int,
     [Ad] nvarchar(250),
     [Kod] nvarchar(50),
@@ -374,7 +374,7 @@ CREATE TABLE [dbo].[frDoviz] (
 GO
 
 CREATE TABLE [dbo].[frFatura] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frFatura] PRIMARY KEY,
     [SubeId] int,
     [CariId] int,
     [Tip] int,
@@ -402,7 +402,7 @@ CREATE TABLE [dbo].[frFatura] (
 GO
 
 CREATE TABLE [dbo].[frFaturaDetay] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frFaturaDetay] PRIMARY KEY,
     [FaturaId] int,
     [UrunId] int,
     [Fiyat] decimal(18,3),
@@ -425,7 +425,7 @@ GO
 -- SP_FisEkle takes no value for Ikram, Iptal, CariId, Seri and Sira, while the code's queries test
 -- them against 0 and ''; the defaults keep such rows in those queries.
 CREATE TABLE [dbo].[frFis] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frFis] PRIMARY KEY,
     [SubeId] int,
     [FisNo] int,
     [UrunId] int,
@@ -627,7 +627,7 @@ CREATE TABLE [dbo].[frKasaDevir] (
 GO
 
 CREATE TABLE [dbo].[frKasaHareket] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frKasaHareket] PRIMARY KEY,
     [Tarih] datetime,
     [KullaniciId] int,
     [Tutar] decimal(18,2),
@@ -871,7 +871,7 @@ CREATE TABLE [dbo].[frMenu] (
 GO
 
 CREATE TABLE [dbo].[frOdeme] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frOdeme] PRIMARY KEY,
     [OdemeTipiId] int,
     [Tutar] decimal(18,2),
     [Tarih] datetime,
@@ -1150,7 +1150,7 @@ CREATE TABLE [dbo].[frUretim] (
 GO
 
 CREATE TABLE [dbo].[frUrun] (
-    [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Id] int IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frUrun] PRIMARY KEY,
     [UrunAdi] nvarchar(250),
     [TezgahFiyat] decimal(18,3),
     [MasaFiyat] decimal(18,3),

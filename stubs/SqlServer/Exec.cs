@@ -253,8 +253,24 @@ sealed class Exec
                 if (ps.Options.HasFlag(SetOptions.NoCount)) f.NoCount = ps.IsOn;
                 break;
             case SetOnOffStatement: case SetCommandStatement:
-            case UseStatement: case AlterIndexStatement: case DbccStatement: case CreateIndexStatement: case DropIndexStatement:
+            case UseStatement: case CreateIndexStatement: case DropIndexStatement:
             case CreateStatisticsStatement: case UpdateStatisticsStatement: case CheckpointStatement:
+                break;
+            case AlterIndexStatement ai:
+                {
+                    if (ai.AlterIndexType is not (AlterIndexType.Rebuild or AlterIndexType.Reorganize)) throw Unsupported(st);
+                    string tn = ai.OnName.BaseIdentifier.Value;
+                    if (!db.Tables.TryGetValue(tn, out var t)) throw new TsqlError(1088, $"Cannot find the object \"{tn}\" because it does not exist or you do not have permissions.");
+                    // an index is a named constraint, kept in the table's SQLite text
+                    string sch = t.Temp ? "temp." : "main.", ddl = db.Rows($"SELECT sql FROM {sch}sqlite_master WHERE type = 'table' AND name = @t", new() { ["@t"] = t.Name })[0][0] as string;
+                    if (!ai.All && !ddl.Contains("CONSTRAINT " + Db.Q(ai.Name.Value), StringComparison.OrdinalIgnoreCase)) throw new TsqlError(2727, $"Cannot find index '{ai.Name.Value}'.", 11);
+                    db.Exec0($"REINDEX {sch}{Db.Q(t.Name)}");
+                    break;
+                }
+            case DbccStatement dbcc:
+                if (dbcc.Command is not (DbccCommand.ShrinkFile or DbccCommand.ShrinkDatabase)) throw Unsupported(st);
+                // SQLite can't VACUUM inside a transaction: the shrink, which only gives space back, is then left out
+                if (SQLitePCL.raw.sqlite3_get_autocommit(db.Con.Handle) != 0) db.Exec0("VACUUM");
                 break;
             case BeginTransactionStatement:
                 if (tran++ == 0) db.Exec0("BEGIN");
@@ -907,9 +923,14 @@ sealed class Exec
                 case UniqueConstraintDefinition u:
                     {
                         var cols = u.Columns.Select(c => c.Column.MultiPartIdentifier.Identifiers[^1].Value).ToList();
-                        if (u.IsPrimaryKey && cols.Count == 1 && cols[0].Equals(identity, StringComparison.OrdinalIgnoreCase)) break;
+                        if (u.IsPrimaryKey && cols.Count == 1 && cols[0].Equals(identity, StringComparison.OrdinalIgnoreCase))
+                        {
+                            int i = def.ColumnDefinitions.ToList().FindIndex(c => c.IdentityOptions != null);
+                            parts[i] = parts[i].Replace(" INTEGER PRIMARY", " INTEGER" + Named(u) + " PRIMARY");
+                            break;
+                        }
                         // the identity is SQLite's primary key, so another primary key becomes a unique key
-                        parts.Add($"{(u.IsPrimaryKey && identity == null ? "PRIMARY KEY" : "UNIQUE")} ({string.Join(", ", cols.Select(Db.Q))})");
+                        parts.Add($"{Named(u).TrimStart()} {(u.IsPrimaryKey && identity == null ? "PRIMARY KEY" : "UNIQUE")} ({string.Join(", ", cols.Select(Db.Q))})");
                         break;
                     }
                 case ForeignKeyConstraintDefinition fk:
@@ -929,7 +950,7 @@ sealed class Exec
         identity = c.IdentityOptions != null;
         var t = c.DataType == null ? SqlT.Unknown : TypeOf(c.DataType);
         var sb = new System.Text.StringBuilder(Db.Q(c.ColumnIdentifier.Value));
-        if (identity) sb.Append(" INTEGER PRIMARY KEY AUTOINCREMENT");
+        if (identity) sb.Append(" INTEGER").Append(Named(c.Constraints.OfType<UniqueConstraintDefinition>().FirstOrDefault(u => u.IsPrimaryKey))).Append(" PRIMARY KEY AUTOINCREMENT");
         else
         {
             // SQLite takes no "(max)" in a type name: "nvarchar max" keeps the meaning and the affinity
@@ -943,7 +964,7 @@ sealed class Exec
             switch (k)
             {
                 case NullableConstraintDefinition n when !n.Nullable: sb.Append(" NOT NULL"); break;
-                case UniqueConstraintDefinition u when !identity: sb.Append(u.IsPrimaryKey && !tableHasIdentity ? " PRIMARY KEY" : " UNIQUE"); break;
+                case UniqueConstraintDefinition u when !identity: sb.Append(Named(u)).Append(u.IsPrimaryKey && !tableHasIdentity ? " PRIMARY KEY" : " UNIQUE"); break;
                 case ForeignKeyConstraintDefinition fk:
                     sb.Append($" REFERENCES {Db.Q(fk.ReferenceTableName.BaseIdentifier.Value)}" + (fk.ReferencedTableColumns.Count > 0 ? $" ({string.Join(", ", fk.ReferencedTableColumns.Select(x => Db.Q(x.Value)))})" : ""));
                     break;
@@ -952,6 +973,9 @@ sealed class Exec
         if (defs.Count > 0) sb.Append(" DEFAULT (").Append(DefaultSql(defs[^1], t, f)).Append(')');
         return sb.ToString();
     }
+
+    // a named PRIMARY KEY / UNIQUE constraint keeps its name in SQLite's text, for ALTER INDEX
+    static string Named(ConstraintDefinition k) => k?.ConstraintIdentifier == null ? "" : " CONSTRAINT " + Db.Q(k.ConstraintIdentifier.Value);
 
     string DefaultSql(ScalarExpression e, SqlT t, Frame f)
     {

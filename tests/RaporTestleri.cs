@@ -323,7 +323,8 @@ namespace Tests
         }
 
         // A cancelled line is in no total; a complimentary one only in IkramToplam and the İkram
-        // operations. A receipt not paid in full is open for what is still owed, not sold.
+        // operations. A receipt not paid in full is open for what is still owed, not sold. A line's
+        // extras count in the Z report as the bill charges them, a complimentary line's not at all.
         [Fact]
         public void IptalIkramVeAcikFis()
         {
@@ -332,20 +333,27 @@ namespace Tests
                 Login.Kullanicim = new frKullanici { Id = DB.EkleKullanici(con, new frKullanici { Ad = "Kasa", Aktif = true, SubeId = 1 }) };
                 int urun = DB.EkleUrun(con, new frUrun { UrunAdi = "Çorba", KategoriId = DB.EkleKategori(con, new frKategori { Kategori = "Sıcak", Aktif = true }) });
                 int fis = VT.YeniFis(con);
-                VT.Sat(con, urun, 30, fis, 0, 0, false, 1, "", 0);
+                int satir = VT.Sat(con, urun, 30, fis, 0, 0, false, 1, "", 0);
                 DB.EkleFis(con, new frFis { FisNo = fis, UrunId = urun, SatisFiyat = 30, Miktar = 2, Tarih = DateTime.Now, Aciklama = "", Iptal = true, SubeId = 1 });
-                DB.EkleFis(con, new frFis { FisNo = fis, UrunId = urun, SatisFiyat = 30, Miktar = 1, Tarih = DateTime.Now, Aciklama = "", Ikram = true, SubeId = 1 });
-                Assert.True(VT.OdemeAl(con, fis, 0, 0, 0, 30, 0, null, 1, 0));
+                int ikram = DB.EkleFis(con, new frFis { FisNo = fis, UrunId = urun, SatisFiyat = 30, Miktar = 1, Tarih = DateTime.Now, Aciklama = "", Ikram = true, SubeId = 1 });
+                int ekmek = DB.EkleUrunIlave(con, new frIlave { UrunId = urun, IlaveAdi = "Ekmek", Fiyat = 3, Arti = true });
+                int limonsuz = DB.EkleUrunIlave(con, new frIlave { UrunId = urun, IlaveAdi = "Limonsuz", Fiyat = 1, Eksi = true });
+                foreach (var (id, ilave) in new[] { (satir, ekmek), (satir, limonsuz), (ikram, ekmek) })
+                    DB.EkleFisIlave(con, new frFisIlave { FisId = id, FisNo = fis, UrunId = urun, IlaveId = ilave, SubeId = 1 });
+                Assert.Equal(32m, VT.SatisBilgi(con, fis, 0, 1, false, 0).Sum(s => s.Tutar));
+                Assert.True(VT.OdemeAl(con, fis, 0, 0, 0, 32, 0, null, 1, 0));
                 int acik = VT.YeniFis(con);
-                VT.Sat(con, urun, 12, acik, 0, 0, false, 1, "", 0);
+                DB.EkleFisIlave(con, new frFisIlave { FisId = VT.Sat(con, urun, 12, acik, 0, 0, false, 1, "", 0), FisNo = acik, UrunId = urun, IlaveId = ekmek, SubeId = 1 });
                 DB.EkleOdeme(con, new frOdeme { FisNo = acik, Tutar = 5, Tarih = DateTime.Now, SubeId = 1 });
 
                 var z = Z.ZCek(con, bas, bit, 1, false);
-                Assert.Equal(new[] { 30m, 30m, 1m, 7m, 1m }, new[] { z.Toplam, z.IkramToplam, z.FisSay, z.AcikFisTutari, z.AcikFisSayisi });
+                Assert.Equal(new[] { 32m, 32m, 30m, 1m, 10m, 1m }, new[] { z.Toplam, z.Tezgah, z.IkramToplam, z.FisSay, z.AcikFisTutari, z.AcikFisSayisi });
                 Assert.Equal(new[] { 30m, 30m }, new[] { z.KategoriCirolar.Single().Tutar, z.UrunSatislari.Single().Tutar });
                 Assert.Equal(1m, z.UrunSatislari.Single().Miktar);
                 Assert.Equal(new[] { "IKRAM", "IPTAL" }, z.Ikramlar.Concat(z.Iptaller).Select(i => i.Tip));
-                var ist = (rprIstatistik)VT.ZModel(con, bas, bit, 1, false).Istatistikler;
+                var r = VT.ZModel(con, bas, bit, 1, false);
+                Assert.Equal(z.Toplam, r.ToplamTutar);
+                var ist = (rprIstatistik)r.Istatistikler;
                 Assert.Equal(new[] { 30m, 60m, 30m }, new[] { ist.SatisToplam, ist.IptalToplam, ist.IkramToplam });
                 Assert.Equal(new[] { 30m }, VT.ListeleFis(con, bas, bit, 1, 0).Select(f => f.Tutar));
                 Assert.Equal(new[] { 0m, 30m }, VT.ListGununSatislari(con, bas, bit, 1, 0).Select(f => f.Tutar).OrderBy(t => t));

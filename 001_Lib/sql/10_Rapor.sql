@@ -14,7 +14,9 @@
 -- discounts; FisSay: the receipts sold; CiroFis: what a receipt comes to on average (Toplam /
 -- FisSay); AcikFisSayisi, AcikFisTutari: the receipts of the range still open (their lines less
 -- discounts come to more than was paid, as on the tables) and what is still owed on them;
--- IkramToplam: the complimentary lines.
+-- IkramToplam: the complimentary lines. A line that is not complimentary counts with its extras
+-- (il) as the bill charges them (VT.SatisBilgi): those of its product priced above 0, an Arti one
+-- adding Fiyat x Miktar and an Eksi one taking that off unless it comes to more than SatisFiyat.
 CREATE PROCEDURE [dbo].[sp_Z]
     @SubeId int,
     @Bas datetime,
@@ -27,14 +29,23 @@ BEGIN
         S.FisSay, A.AcikFisTutari, A.AcikFisSayisi, S.IkramToplam, I.Iskonto
     FROM (
         SELECT
-            ISNULL(SUM(CASE WHEN f.Ikram = 0 AND ISNULL(f.KasiyerId, 0) > 0 AND ISNULL(s.Tip, 0) NOT IN (1, 2) THEN f.SatisFiyat * f.Miktar ELSE 0 END), 0) AS Tezgah,
-            ISNULL(SUM(CASE WHEN f.Ikram = 0 AND ISNULL(f.KasiyerId, 0) > 0 AND s.Tip = 1 THEN f.SatisFiyat * f.Miktar ELSE 0 END), 0) AS Masa,
-            ISNULL(SUM(CASE WHEN f.Ikram = 0 AND ISNULL(f.KasiyerId, 0) > 0 AND s.Tip = 2 THEN f.SatisFiyat * f.Miktar ELSE 0 END), 0) AS Paket,
+            ISNULL(SUM(CASE WHEN f.Ikram = 0 AND ISNULL(f.KasiyerId, 0) > 0 AND ISNULL(s.Tip, 0) NOT IN (1, 2) THEN f.SatisFiyat * f.Miktar + ISNULL(il.Ilave, 0) ELSE 0 END), 0) AS Tezgah,
+            ISNULL(SUM(CASE WHEN f.Ikram = 0 AND ISNULL(f.KasiyerId, 0) > 0 AND s.Tip = 1 THEN f.SatisFiyat * f.Miktar + ISNULL(il.Ilave, 0) ELSE 0 END), 0) AS Masa,
+            ISNULL(SUM(CASE WHEN f.Ikram = 0 AND ISNULL(f.KasiyerId, 0) > 0 AND s.Tip = 2 THEN f.SatisFiyat * f.Miktar + ISNULL(il.Ilave, 0) ELSE 0 END), 0) AS Paket,
             COUNT(DISTINCT CASE WHEN f.Ikram = 0 AND ISNULL(f.KasiyerId, 0) > 0 THEN f.FisNo END) AS FisSay,
             ISNULL(SUM(CASE WHEN f.Ikram = 1 THEN f.SatisFiyat * f.Miktar ELSE 0 END), 0) AS IkramToplam
         FROM [dbo].[frFis] f
         LEFT JOIN [dbo].[frMasa] m ON m.Id = f.MasaId
         LEFT JOIN [dbo].[frSalon] s ON s.Id = m.SalonId
+        LEFT JOIN (
+            SELECT fi.FisId, SUM(CASE WHEN i.Arti = 1 THEN i.Fiyat * x.Miktar ELSE 0 END
+                - CASE WHEN i.Eksi = 1 AND i.Fiyat * x.Miktar <= x.SatisFiyat THEN i.Fiyat * x.Miktar ELSE 0 END) AS Ilave
+            FROM [dbo].[frFisIlave] fi
+            INNER JOIN [dbo].[frFis] x ON x.Id = fi.FisId AND x.UrunId = fi.UrunId
+            INNER JOIN [dbo].[frIlave] i ON i.Id = fi.IlaveId
+            WHERE fi.SubeId = @SubeId AND i.Fiyat > 0
+            GROUP BY fi.FisId
+        ) il ON il.FisId = f.Id
         WHERE f.SubeId = @SubeId AND f.Tarih BETWEEN @Bas AND @Bit AND f.Iptal = 0
     ) S
     CROSS JOIN (
@@ -46,10 +57,19 @@ BEGIN
     CROSS JOIN (
         SELECT ISNULL(SUM(R.Tutar - R.Iskonto - R.Odenen), 0) AS AcikFisTutari, COUNT(R.FisNo) AS AcikFisSayisi FROM (
             SELECT f.FisNo,
-                SUM(CASE WHEN f.Iptal = 0 AND f.Ikram = 0 THEN f.SatisFiyat * f.Miktar ELSE 0 END) AS Tutar,
+                SUM(CASE WHEN f.Iptal = 0 AND f.Ikram = 0 THEN f.SatisFiyat * f.Miktar + ISNULL(il.Ilave, 0) ELSE 0 END) AS Tutar,
                 ISNULL((SELECT SUM(i.Tutar) FROM [dbo].[frFisIskonto] i WHERE i.FisNo = f.FisNo AND i.SubeId = @SubeId AND i.Tutar > 0), 0) AS Iskonto,
                 ISNULL((SELECT SUM(o.Tutar) FROM [dbo].[frOdeme] o WHERE o.FisNo = f.FisNo AND o.SubeId = @SubeId), 0) AS Odenen
             FROM [dbo].[frFis] f
+            LEFT JOIN (
+                SELECT fi.FisId, SUM(CASE WHEN i.Arti = 1 THEN i.Fiyat * x.Miktar ELSE 0 END
+                    - CASE WHEN i.Eksi = 1 AND i.Fiyat * x.Miktar <= x.SatisFiyat THEN i.Fiyat * x.Miktar ELSE 0 END) AS Ilave
+                FROM [dbo].[frFisIlave] fi
+                INNER JOIN [dbo].[frFis] x ON x.Id = fi.FisId AND x.UrunId = fi.UrunId
+                INNER JOIN [dbo].[frIlave] i ON i.Id = fi.IlaveId
+                WHERE fi.SubeId = @SubeId AND i.Fiyat > 0
+                GROUP BY fi.FisId
+            ) il ON il.FisId = f.Id
             WHERE f.SubeId = @SubeId AND f.Tarih BETWEEN @Bas AND @Bit
             GROUP BY f.FisNo
         ) R

@@ -259,6 +259,7 @@ namespace Tests
                 var alis = new frFatura { CariId = musteri, Tip = 1, EvrakTipi = 3, Tarih = DateTime.Now, VadeTarihi = DateTime.Today, SubeId = 1, ToplamTutar = 120, SeriNo = "", SiraNo = "" };
                 Assert.True(DB.EkleFatura(con, alis, new List<frFaturaDetay> { new frFaturaDetay { UrunId = kebap, Fiyat = 12, Miktar = 10, KdvliTutar = 120 } }) > 0);
                 DB.EkleKasaHareket(con, new frKasaHareket { Tarih = DateTime.Now, Tutar = 12, Aciklama = "bahşiş", FisTipiId = 6, IsGiris = true, SubeId = 1 });
+                DB.EkleKasaHareket(con, new frKasaHareket { Tarih = DateTime.Now, Tutar = 5, Aciklama = "temizlik", FisTipiId = 6, SubeId = 1 });
 
                 var m = VT.RprCariSatis(con, bas, bit, 1).Single(c => c.CariId == musteri);
                 Assert.Equal(new[] { 20m, 120m, 30m, 7m }, new[] { m.SatisTutari, m.AlisTutari, m.Gelir, m.Gider });
@@ -267,7 +268,7 @@ namespace Tests
                 // customer and the general cash-book row
                 var toplamlar = VT.CariBazliToplamlarModel(con, bas, bit, true, 1);
                 Assert.Equal(new[] { "Merkez 105", "Müşteri 0", "GENEL 0" }, toplamlar.Select(c => c.CariAdi + " " + c.PosNakit.ToString("0")));
-                Assert.Equal(12m, toplamlar[2].Gelir);
+                Assert.Equal(new[] { 12m, 5m }, new[] { toplamlar[2].Gelir, toplamlar[2].Gider });
                 Assert.Equal(4, VT.CariBazliToplamlarModel(con, bas, bit, false, 1).Count);
 
                 var satis = Assert.Single(VT.CariGunlukSatislar(con, DateTime.Now, DateTime.Now, true));

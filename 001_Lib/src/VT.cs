@@ -146,10 +146,11 @@ namespace Lib
 
                 var kayitlar = KasaHareketleri(con, bas, bit, 0, subeId);
                 var genel = new CariSatisRaporuModel();
-                // Cash movements whose Cari is "Genel" are grouped into one extra GENEL row. It is
-                // added before filtering, so it can be dropped too when hareketGorenler is set.
+                // Incoming cash movements whose Cari is "Genel" and outgoing ones whose Hedef is
+                // "Genel" are grouped into one extra GENEL row. It is added before filtering, so it
+                // can be dropped too when hareketGorenler is set.
                 genel.Gelir = kayitlar.Where(u => u.Cari == "Genel" && u.IsGiris).Sum(u => u.Tutar);
-                genel.Gider = kayitlar.Where(u => u.Cari == "Genel" && !u.IsGiris).Sum(u => u.Tutar);
+                genel.Gider = kayitlar.Where(u => u.Hedef == "Genel" && !u.IsGiris).Sum(u => u.Tutar);
                 genel.CariAdi = "GENEL";
                 liste.Add(genel);
 

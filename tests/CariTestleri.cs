@@ -412,8 +412,8 @@ namespace Tests
             }
         }
 
-        // Only invoices due in 1 to VadeHatirlatGunSayisi - 1 days are listed, earliest first; a
-        // VAT-inclusive one shows its lines' total.
+        // Only invoices due in 1 to VadeHatirlatGunSayisi - 1 days are listed, earliest first, each
+        // with its lines' total, VAT added where prices exclude it.
         [Fact]
         public void VadesiYaklasanGunler()
         {
@@ -423,9 +423,10 @@ namespace Tests
                 foreach (int gun in new[] { 6, 0, -2, 7, 2 })
                     Fatura(con, ali, 2, 10 + gun, Gun1, "", DateTime.Today.AddDays(gun));
                 Fatura(con, ali, 2, 5, Gun1, "", new DateTime(2100, 1, 2));
+                Fatura(con, ali, 2, 100, Gun1, "", DateTime.Today.AddDays(3), false);
                 var liste = VT.ListVadesiYaklasanFaturalar(con, 1);
-                Assert.Equal(new[] { 2, 6 }, liste.Select(v => v.KalanGun));
-                Assert.Equal(new[] { 12m, 16m }, liste.Select(v => v.Tutar));
+                Assert.Equal(new[] { 2, 3, 6 }, liste.Select(v => v.KalanGun));
+                Assert.Equal(new[] { 12m, 118m, 16m }, liste.Select(v => v.Tutar));
                 Ayar.VadeHatirlatGunSayisi = 3;
                 Assert.Equal(new[] { 2 }, VT.ListVadesiYaklasanFaturalar(con, 1).Select(v => v.KalanGun));
                 Assert.Equal("", Loglar(con));

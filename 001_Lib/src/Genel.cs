@@ -28,8 +28,8 @@ namespace Lib
         /// <summary>
         /// Fills an invoice line's discount amounts and VAT. Isk1, Isk2 and Isk3 are percentages
         /// applied in a chain, each to what the previous ones left: Toplam 100 with 10 and 5 gives
-        /// 10 and 4.5. KdvTutari is KdvOran percent of the net after the discounts. Toplam is
-        /// taken as Miktar × Fiyat when it was not filled.
+        /// 10 and 4.5. KdvTutari is KdvOran percent of the net after the discounts, and KdvliTutar
+        /// that net with its VAT. Toplam is taken as Miktar × Fiyat when it was not filled.
         /// </summary>
         public static void IskHesapla(frFaturaDetay fd)
         {
@@ -49,6 +49,7 @@ namespace Lib
 
             decimal oran = Convert.ToDecimal(fd.KdvOran != 0 ? fd.KdvOran : fd.Kdv);
             fd.KdvTutari = Math.Round(kalan * oran / 100, 2);
+            fd.KdvliTutar = kalan + fd.KdvTutari;
         }
 
         /// <summary>

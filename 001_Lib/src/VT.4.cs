@@ -285,7 +285,7 @@ namespace Lib
                         Genel.IskHesapla(item);
                         item.Tutar = item.Toplam - item.Isk1Tutari - item.Isk2Tutari - item.Isk3Tutari;
                         // KdvliTutar is overwritten only for VAT-inclusive invoices. Otherwise it
-                        // keeps the value read from the table.
+                        // keeps the net plus VAT that Genel.IskHesapla worked out.
                         if (fatura.KdvDahil)
                         {
                             item.KdvliTutar = item.Tutar;

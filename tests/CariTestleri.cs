@@ -433,9 +433,10 @@ namespace Tests
             }
         }
 
-        // What makes a balance: movements up to the bound only, in the branch only; on-account
-        // receipts (type 99) unpaid, other payments paying; a payment type of the branch owed what
-        // was paid with it; money through the bank; returns against the invoice's side.
+        // What makes a balance: movements up to the bound only, in the branch only; a receipt's
+        // payments paying only as money taken from the account into the cash box (as OdemeAl does
+        // for cash), so the balance is where the statement ends; a payment type of the branch owed
+        // what was paid with it; money through the bank; returns against the invoice's side.
         [Fact]
         public void BakiyeKurallari()
         {
@@ -455,18 +456,25 @@ namespace Tests
                 DB.EkleOdeme(con, new frOdeme { FisNo = 1, Tutar = 30, OdemeTipiId = 99, CariId = ali, Tarih = Gun1, SubeId = 1 });
                 DB.EkleOdeme(con, new frOdeme { FisNo = 2, Tutar = 20, OdemeTipiId = kart, CariId = ali, Tarih = Gun2, SubeId = 1 });
                 DB.EkleOdeme(con, new frOdeme { FisNo = 2, Tutar = 15, OdemeTipiId = baskaKart, CariId = ali, Tarih = Gun2, SubeId = 1 });
-                Assert.Equal(55m, Bakiye(con, ali, Gun2));
+                Assert.Equal(90m, Bakiye(con, ali, Gun2));
                 Assert.Equal(new[] { 20m, 0m }, new[] { Bakiye(con, kart, Gun2), Bakiye(con, baskaKart, Gun2) });
 
                 Tahsilat(con, ali, 5, Gun2, true, kart);
-                Assert.Equal(new[] { 50m, 25m }, new[] { Bakiye(con, ali), Bakiye(con, kart) });
+                Assert.Equal(new[] { 85m, 25m }, new[] { Bakiye(con, ali), Bakiye(con, kart) });
                 DB.EkleBankaHareket(con, new frBankaHareket { Tutar = 8, KaynakId = banka, HedefId = ali, Tarih = Gun2, SubeId = 1 });
-                Assert.Equal(new[] { 58m, -8m }, new[] { Bakiye(con, ali), Bakiye(con, banka) });
+                Assert.Equal(new[] { 93m, -8m }, new[] { Bakiye(con, ali), Bakiye(con, banka) });
                 DB.EkleFatura(con, new frFatura { CariId = ali, Tip = 1, Tarih = Gun2, VadeTarihi = Gun2, SubeId = 1, ToplamTutar = 6 }, new List<frFaturaDetay>());
                 DB.EkleFatura(con, new frFatura { CariId = ali, Tip = 2, Iade = true, Tarih = Gun2, VadeTarihi = Gun2, SubeId = 1, ToplamTutar = 2 }, new List<frFaturaDetay>());
-                Assert.Equal(50m, Bakiye(con, ali));
+                Assert.Equal(85m, Bakiye(con, ali));
                 Assert.True(VT.CariListYenile(con));
-                Assert.Equal(new[] { 50m, 25m, -8m, 0m }, new[] { ali, kart, banka, baskaKart }.Select(c => Bakiye(con, c)));
+                Assert.Equal(new[] { 85m, 25m, -8m, 0m }, new[] { ali, kart, banka, baskaKart }.Select(c => Bakiye(con, c)));
+
+                int burak = Cari(con, "Burak");
+                Login.Kullanicim = new frKullanici { Id = 1 };
+                Fis(con, 4, burak, 30, Gun2);
+                Assert.True(VT.OdemeAl(con, 4, 0, 0, 0, 30, burak, null, 1, 0));
+                Assert.Equal(new[] { 30m, 0m }, VT.CariHareket(con, burak, Gun2.Date, DateTime.Today, 1).Select(h => h.Bakiye));
+                Assert.Equal(0m, Bakiye(con, burak));
                 Assert.Equal("", Loglar(con));
             }
         }

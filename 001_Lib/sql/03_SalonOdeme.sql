@@ -151,8 +151,10 @@ END
 GO
 
 -- A payment on a receipt, dated trh: odemeYeri is the payment type (0 cash, an account Id, 99 on
--- account), cariId the paying account, bolge the table region. A cover count above 0 is written on
--- the receipt's lines. Returns the payment's Id.
+-- account), cariId the paying account, bolge the table region. Cash paid by an account is also
+-- written as its collection in the cash box (frKasaHareket FisTipiId 2, KaynakId cariId): so its
+-- statement (VT.CariHareket) and the day's cash, which counts only payments without an account,
+-- see it. A cover count above 0 is written on the receipt's lines. Returns the payment's Id.
 CREATE PROCEDURE [dbo].[SP_OdemeAlWithTarih]
     @tutar decimal(18,2),
     @fisNo int,
@@ -173,6 +175,9 @@ BEGIN
         (@odemeYeri, @tutar, @trh, @fisNo, @dovizTipi, @subeId, 0, @cariId, @bolge)
     DECLARE @Id int
     SET @Id = SCOPE_IDENTITY()
+    IF @cariId > 0 AND @odemeYeri = 0
+        INSERT INTO [dbo].[frKasaHareket] ([Tarih], [KullaniciId], [Tutar], [Aciklama], [OdemeTipiId], [IsGiris], [FisTipiId], [KaynakId], [SubeId], [Gon])
+        VALUES (@trh, @kasiyerId, @tutar, CAST(@fisNo AS nvarchar(20)) + N' nolu fiş', 0, 1, 2, @cariId, @subeId, 0)
     IF @kuver > 0
         UPDATE [dbo].[frFis] SET Kuver = @kuver WHERE FisNo = @fisNo AND SubeId = @subeId
     SELECT @Id

@@ -9,9 +9,9 @@
 -- VT.KasaHareketleri reads them) or into it at the bank (frBankaHareket HedefId), money taken into
 -- the cash box through it (frKasaHareket OdemeTipiId) and, for a payment type of the branch (Tip 5,
 -- SubeKodu the branch's code), the receipts paid with it (frOdeme OdemeTipiId); on the credit side
--- (Alacak), a purchase invoice or a sale return, the discounts on its receipts, what it paid on a
--- receipt (frOdeme CariId, other than on account: payment type 99), money taken from it into the
--- cash box or paid out through it, and money sent from it at the bank (frBankaHareket KaynakId).
+-- (Alacak), a purchase invoice or a sale return, the discounts on its receipts, money taken from it
+-- into the cash box (cash it paid on a receipt too, SP_OdemeAlWithTarih) or paid out through it,
+-- and money sent from it at the bank (frBankaHareket KaynakId).
 -- Besides frFisIskonto, these are the tables whose trg_ListCari_* triggers refresh frListCari.
 
 -- VT.ListSevkiyat (@Tip 1), sp_BakiyeCek, sp_BakiyeCekDetayli, sp_ListCariYenileTek: an account's
@@ -37,8 +37,6 @@ BEGIN
         WHERE CariId = @CariId AND SubeId = @SubeId AND Tarih BETWEEN @Bas AND @Bit
         AND ISNULL(Iptal, 0) = 0 AND ISNULL(Seri, '') = '' AND ISNULL(Sira, '') = '')
 
-    SELECT @Alacak = @Alacak + ISNULL(SUM(Tutar), 0)
-    FROM [dbo].[frOdeme] WHERE CariId = @CariId AND OdemeTipiId <> 99 AND SubeId = @SubeId AND Tarih BETWEEN @Bas AND @Bit
     IF EXISTS (SELECT Id FROM [dbo].[frCari] WHERE Id = @CariId AND Tip = 5 AND SubeKodu = @SubeKod)
         SELECT @Borc = @Borc + ISNULL(SUM(Tutar), 0)
         FROM [dbo].[frOdeme] WHERE OdemeTipiId = @CariId AND SubeId = @SubeId AND Tarih BETWEEN @Bas AND @Bit

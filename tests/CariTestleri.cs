@@ -413,8 +413,8 @@ namespace Tests
             }
         }
 
-        // Only invoices due in 1 to VadeHatirlatGunSayisi - 1 days are listed, earliest first; a
-        // VAT-inclusive one shows its lines' total.
+        // Only invoices due in 1 to VadeHatirlatGunSayisi - 1 days are listed, earliest first, each
+        // with its lines' total, VAT added where prices exclude it.
         [Fact]
         public void VadesiYaklasanGunler()
         {
@@ -424,18 +424,20 @@ namespace Tests
                 foreach (int gun in new[] { 6, 0, -2, 7, 2 })
                     Fatura(con, ali, 2, 10 + gun, Gun1, "", DateTime.Today.AddDays(gun));
                 Fatura(con, ali, 2, 5, Gun1, "", new DateTime(2100, 1, 2));
+                Fatura(con, ali, 2, 100, Gun1, "", DateTime.Today.AddDays(3), false);
                 var liste = VT.ListVadesiYaklasanFaturalar(con, 1);
-                Assert.Equal(new[] { 2, 6 }, liste.Select(v => v.KalanGun));
-                Assert.Equal(new[] { 12m, 16m }, liste.Select(v => v.Tutar));
+                Assert.Equal(new[] { 2, 3, 6 }, liste.Select(v => v.KalanGun));
+                Assert.Equal(new[] { 12m, 118m, 16m }, liste.Select(v => v.Tutar));
                 Ayar.VadeHatirlatGunSayisi = 3;
                 Assert.Equal(new[] { 2 }, VT.ListVadesiYaklasanFaturalar(con, 1).Select(v => v.KalanGun));
                 Assert.Equal("", Loglar(con));
             }
         }
 
-        // What makes a balance: movements up to the bound only, in the branch only; on-account
-        // receipts (type 99) unpaid, other payments paying; a payment type of the branch owed what
-        // was paid with it; money through the bank; returns against the invoice's side.
+        // What makes a balance: movements up to the bound only, in the branch only; a receipt's
+        // payments paying only as money taken from the account into the cash box (as OdemeAl does
+        // for cash), so the balance is where the statement ends; a payment type of the branch owed
+        // what was paid with it; money through the bank; returns against the invoice's side.
         [Fact]
         public void BakiyeKurallari()
         {
@@ -455,18 +457,25 @@ namespace Tests
                 DB.EkleOdeme(con, new frOdeme { FisNo = 1, Tutar = 30, OdemeTipiId = 99, CariId = ali, Tarih = Gun1, SubeId = 1 });
                 DB.EkleOdeme(con, new frOdeme { FisNo = 2, Tutar = 20, OdemeTipiId = kart, CariId = ali, Tarih = Gun2, SubeId = 1 });
                 DB.EkleOdeme(con, new frOdeme { FisNo = 2, Tutar = 15, OdemeTipiId = baskaKart, CariId = ali, Tarih = Gun2, SubeId = 1 });
-                Assert.Equal(55m, Bakiye(con, ali, Gun2));
+                Assert.Equal(90m, Bakiye(con, ali, Gun2));
                 Assert.Equal(new[] { 20m, 0m }, new[] { Bakiye(con, kart, Gun2), Bakiye(con, baskaKart, Gun2) });
 
                 Tahsilat(con, ali, 5, Gun2, true, kart);
-                Assert.Equal(new[] { 50m, 25m }, new[] { Bakiye(con, ali), Bakiye(con, kart) });
+                Assert.Equal(new[] { 85m, 25m }, new[] { Bakiye(con, ali), Bakiye(con, kart) });
                 DB.EkleBankaHareket(con, new frBankaHareket { Tutar = 8, KaynakId = banka, HedefId = ali, Tarih = Gun2, SubeId = 1 });
-                Assert.Equal(new[] { 58m, -8m }, new[] { Bakiye(con, ali), Bakiye(con, banka) });
+                Assert.Equal(new[] { 93m, -8m }, new[] { Bakiye(con, ali), Bakiye(con, banka) });
                 DB.EkleFatura(con, new frFatura { CariId = ali, Tip = 1, Tarih = Gun2, VadeTarihi = Gun2, SubeId = 1, ToplamTutar = 6 }, new List<frFaturaDetay>());
                 DB.EkleFatura(con, new frFatura { CariId = ali, Tip = 2, Iade = true, Tarih = Gun2, VadeTarihi = Gun2, SubeId = 1, ToplamTutar = 2 }, new List<frFaturaDetay>());
-                Assert.Equal(50m, Bakiye(con, ali));
+                Assert.Equal(85m, Bakiye(con, ali));
                 Assert.True(VT.CariListYenile(con));
-                Assert.Equal(new[] { 50m, 25m, -8m, 0m }, new[] { ali, kart, banka, baskaKart }.Select(c => Bakiye(con, c)));
+                Assert.Equal(new[] { 85m, 25m, -8m, 0m }, new[] { ali, kart, banka, baskaKart }.Select(c => Bakiye(con, c)));
+
+                int burak = Cari(con, "Burak");
+                Login.Kullanicim = new frKullanici { Id = 1 };
+                Fis(con, 4, burak, 30, Gun2);
+                Assert.True(VT.OdemeAl(con, 4, 0, 0, 0, 30, burak, null, 1, 0));
+                Assert.Equal(new[] { 30m, 0m }, VT.CariHareket(con, burak, Gun2.Date, DateTime.Today, 1).Select(h => h.Bakiye));
+                Assert.Equal(0m, Bakiye(con, burak));
                 Assert.Equal("", Loglar(con));
             }
         }

@@ -24,6 +24,15 @@ CREATE PROCEDURE [dbo].[sp_Z]
 AS
 BEGIN
     SET NOCOUNT ON
+    ;WITH il AS (
+        SELECT fi.FisId, SUM(CASE WHEN i.Arti = 1 THEN i.Fiyat * x.Miktar ELSE 0 END
+            - CASE WHEN i.Eksi = 1 AND i.Fiyat * x.Miktar <= x.SatisFiyat THEN i.Fiyat * x.Miktar ELSE 0 END) AS Ilave
+        FROM [dbo].[frFisIlave] fi
+        INNER JOIN [dbo].[frFis] x ON x.Id = fi.FisId AND x.UrunId = fi.UrunId
+        INNER JOIN [dbo].[frIlave] i ON i.Id = fi.IlaveId
+        WHERE fi.SubeId = @SubeId AND i.Fiyat > 0
+        GROUP BY fi.FisId
+    )
     SELECT S.Tezgah, S.Masa, S.Paket, S.Tezgah + S.Masa + S.Paket - I.Iskonto AS Toplam,
         CASE WHEN S.FisSay > 0 THEN (S.Tezgah + S.Masa + S.Paket - I.Iskonto) / S.FisSay ELSE 0 END AS CiroFis,
         S.FisSay, A.AcikFisTutari, A.AcikFisSayisi, S.IkramToplam, I.Iskonto
@@ -37,15 +46,7 @@ BEGIN
         FROM [dbo].[frFis] f
         LEFT JOIN [dbo].[frMasa] m ON m.Id = f.MasaId
         LEFT JOIN [dbo].[frSalon] s ON s.Id = m.SalonId
-        LEFT JOIN (
-            SELECT fi.FisId, SUM(CASE WHEN i.Arti = 1 THEN i.Fiyat * x.Miktar ELSE 0 END
-                - CASE WHEN i.Eksi = 1 AND i.Fiyat * x.Miktar <= x.SatisFiyat THEN i.Fiyat * x.Miktar ELSE 0 END) AS Ilave
-            FROM [dbo].[frFisIlave] fi
-            INNER JOIN [dbo].[frFis] x ON x.Id = fi.FisId AND x.UrunId = fi.UrunId
-            INNER JOIN [dbo].[frIlave] i ON i.Id = fi.IlaveId
-            WHERE fi.SubeId = @SubeId AND i.Fiyat > 0
-            GROUP BY fi.FisId
-        ) il ON il.FisId = f.Id
+        LEFT JOIN il ON il.FisId = f.Id
         WHERE f.SubeId = @SubeId AND f.Tarih BETWEEN @Bas AND @Bit AND f.Iptal = 0
     ) S
     CROSS JOIN (
@@ -61,15 +62,7 @@ BEGIN
                 ISNULL((SELECT SUM(i.Tutar) FROM [dbo].[frFisIskonto] i WHERE i.FisNo = f.FisNo AND i.SubeId = @SubeId AND i.Tutar > 0), 0) AS Iskonto,
                 ISNULL((SELECT SUM(o.Tutar) FROM [dbo].[frOdeme] o WHERE o.FisNo = f.FisNo AND o.SubeId = @SubeId), 0) AS Odenen
             FROM [dbo].[frFis] f
-            LEFT JOIN (
-                SELECT fi.FisId, SUM(CASE WHEN i.Arti = 1 THEN i.Fiyat * x.Miktar ELSE 0 END
-                    - CASE WHEN i.Eksi = 1 AND i.Fiyat * x.Miktar <= x.SatisFiyat THEN i.Fiyat * x.Miktar ELSE 0 END) AS Ilave
-                FROM [dbo].[frFisIlave] fi
-                INNER JOIN [dbo].[frFis] x ON x.Id = fi.FisId AND x.UrunId = fi.UrunId
-                INNER JOIN [dbo].[frIlave] i ON i.Id = fi.IlaveId
-                WHERE fi.SubeId = @SubeId AND i.Fiyat > 0
-                GROUP BY fi.FisId
-            ) il ON il.FisId = f.Id
+            LEFT JOIN il ON il.FisId = f.Id
             WHERE f.SubeId = @SubeId AND f.Tarih BETWEEN @Bas AND @Bit
             GROUP BY f.FisNo
         ) R

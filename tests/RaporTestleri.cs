@@ -249,7 +249,7 @@ namespace Tests
                 // a receipt written to an account without payment is a transfer
                 DB.EkleFis(con, new frFis { FisNo = 89, UrunId = kebap, SatisFiyat = 20, Miktar = 3, Tarih = DateTime.Now, CariId = musteri, Aciklama = "", SubeId = 1 });
                 var islemler = VT.ListelePosIslem(con, DateTime.Today);
-                Assert.Equal(new[] { "Fire 2", "İkram 1", "Cari Transfer 3" }, islemler.Select(i => i.Islem + " " + i.Miktar.ToString("0")));
+                Assert.Equal(new[] { "Fire Kebap 2", "İkram Ayran 1", "Cari Transfer Kebap 3" }, islemler.Select(i => i.Islem + " " + i.UrunAdi + " " + i.Miktar.ToString("0")));
                 var r = VT.ZModel(con, bas, bit, 1, false);
                 Assert.Equal(new[] { "Fire", "Cari Transfer" }, r.PosIslemDetaylari.Concat(r.PosTransferler).Select(i => i.Islem));
                 Assert.Equal("", Hatalar(con));

@@ -138,7 +138,8 @@ namespace Tests
                 Assert.Empty(VT.MutfakSiparisleriCek(con, "Mutfak"));
                 VT.Exec(con, $"update frTabletMutfak set Onaylandi = 1 where FisNo = {fisNo}");
                 Assert.Empty(VT.MutfakSiparisleriCek(con, "Bar"));
-                Assert.Single(VT.MutfakSiparisleriCek(con, "Mutfak"));
+                var mutfak = Assert.Single(VT.MutfakSiparisleriCek(con, "Mutfak"));
+                Assert.Equal($"{fisNo} Çay 1", $"{mutfak.FisNo} {mutfak.UrunAdi} {mutfak.Miktar:0.#}");
                 Assert.Empty(VT.MutfakSiparisleriCek(con, "Mutfak"));
 
                 // a counter sale's ticket (Ayar.BekletteMutfakFisi) is the counter's

@@ -84,7 +84,7 @@ namespace Tests
 
                 // cost: the last purchase, else the recipe's (half a unit of flour at 4)
                 var fiyat = VT.ListFiyatRaporu(con, 0, 0, 1, 0);
-                Assert.Equal(new[] { $"{ekmek} 0 0 2", $"{un} 4 4 4" }, fiyat.Select(x => $"{x.Id} {x.AlisFiyati:0.#} {x.SonAlis:0.#} {x.Maliyet:0.#}"));
+                Assert.Equal(new[] { $"{ekmek} Ekmek 0 0 2", $"{un} Un 4 4 4" }, fiyat.Select(x => $"{x.Id} {x.UrunAdi} {x.AlisFiyati:0.#} {x.SonAlis:0.#} {x.Maliyet:0.#}"));
                 Assert.Equal(new[] { un }, VT.ListFiyatRaporu(con, 2, 0, 1, 0).Select(x => x.Id));
                 Assert.Equal(new[] { ekmek }, VT.ListFiyatRaporu(con, 0, 1, 1, ekmek).Select(x => x.Id));
                 Assert.Empty(VT.ListFiyatRaporu(con, 0, 2, 1, 0));
@@ -140,8 +140,8 @@ namespace Tests
                 Satis(con, ekmek, 4, Bugun.AddHours(1));
 
                 var u = VT.ListUretim(con, Bugun, 1).Single();
-                Assert.Equal(new object[] { ekmek, 3m, 15m, 4m, 1m, 1m, 2m, 2m },
-                    new object[] { u.UrunId, u.Dunden, u.Uretim, u.PosSatis, u.Fire, u.Personel, u.Kalan, u.TezgahFiyat });
+                Assert.Equal(new object[] { ekmek, "Ekmek", 3m, 15m, 4m, 1m, 1m, 2m, 2m },
+                    new object[] { u.UrunId, u.UrunAdi, u.Dunden, u.Uretim, u.PosSatis, u.Fire, u.Personel, u.Kalan, u.TezgahFiyat });
                 // 3 from yesterday + 15 made - (4 sold + 1 waste + 1 staff + 2 left) = 10 on the counter
                 Assert.Equal(new[] { 10m, 20m }, new[] { u.Tezgah, u.TezgahTutar });
 
@@ -167,7 +167,7 @@ namespace Tests
 
                 Alis(con, un, 10, 3, Bugun);
                 var d = VT.ListReceteDetay(con, 1, ekmek, Bugun).Single();
-                Assert.Equal(new object[] { un, 3m, 1.5m }, new object[] { d.KullanilanUrunId, d.SonAlis, d.BirimMaliyet });
+                Assert.Equal(new object[] { un, "Un", 3m, 1.5m }, new object[] { d.KullanilanUrunId, d.UrunAdi, d.SonAlis, d.BirimMaliyet });
                 Assert.Equal(new[] { "Un" }, VT.TepsiBarkodHammadde(con, ekmek).Select(x => x.UrunAdi));
 
                 // a bill of 3 loaves (6) less a discount of 1: a walk-in pays exactly 5, an account 5 or more

@@ -4,6 +4,7 @@ namespace Lib
     {
         public string Islem { get; set; }
         public int UrunId { get; set; }
+        public string UrunAdi { get; set; }
         public decimal Miktar { get; set; }
         public decimal Fiyat { get; set; }
         public decimal Tutar { get; set; }

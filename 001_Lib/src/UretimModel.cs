@@ -3,6 +3,8 @@ namespace Lib
     public class UretimModel
     {
         public int UrunId { get; set; }
+        public string UrunAdi { get; set; }
+        public string Birim { get; set; }
         public decimal TezgahFiyat { get; set; }
         public decimal Dunden { get; set; }
         public decimal Uretim { get; set; }

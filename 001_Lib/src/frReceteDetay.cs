@@ -1,8 +1,9 @@
 namespace Lib
 {
     /// <summary>
-    /// One ingredient line of a product's recipe. SonAlis (last purchase cost) comes from
-    /// sp_ListReceteDetay; BirimMaliyet is worked out by VT.ListReceteDetay.
+    /// One ingredient line of a product's recipe. SonAlis (last purchase cost) and UrunAdi (the
+    /// ingredient's name) come from sp_ListReceteDetay; BirimMaliyet is worked out by
+    /// VT.ListReceteDetay.
     /// </summary>
     public class frReceteDetay : Entity
     {
@@ -13,6 +14,7 @@ namespace Lib
         public int KullanilanBirimId { get; set; }
         public decimal KullanilanMiktar { get; set; }
 
+        public string UrunAdi { get; set; }
         public decimal SonAlis { get; set; }
         public decimal BirimMaliyet { get; set; }
     }

@@ -67,6 +67,11 @@ namespace Tests
             Assert.Contains("data-garsonadi=\"Ali\"", c.Post("LoginControl", ("garsonId", garsonId)));
             c.Post("GarsonLogout");
             Assert.Equal("\"geribas\"", c.Post("GarsonSeciliMi"));
+            // from the list a waiter signs in with the password only, and the session then restores
+            Assert.Equal("\"geribas\"", c.Post("LoginControl", ("garsonId", garsonId)));
+            Assert.Equal("\"geribas\"", c.Post("LoginControl", ("garsonId", garsonId + 1000), ("parola", "1234")));
+            Assert.Contains("data-garsonadi=\"Ali\"", c.Post("LoginControl", ("garsonId", garsonId), ("parola", "1234")));
+            Assert.Equal(garsonId.ToString(), c.Post("GarsonSeciliMi"));
         }
 
         [Fact]

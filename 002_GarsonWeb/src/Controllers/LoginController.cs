@@ -618,11 +618,16 @@ namespace GarsonWeb.Controllers
         }
 
         [HttpPost]
-        public ActionResult LoginControl(int garsonId)
+        public ActionResult LoginControl(int garsonId, string parola)
         {
-            frKullanici garson = VT.Garsonlar(db.con()).Where(u => u.Id == garsonId).FirstOrDefault();
+            // A waiter picked from the list gives the password; a restored session uses its own.
+            parola = parola ?? Session["GarsonParola"] as string;
+            frKullanici garson = VT.Garsonlar(db.con()).Where(u => u.Id == garsonId && u.Parola == parola).FirstOrDefault();
+            if (garson == null || parola == null)
+                return Json("geribas");
             Session["Kullanici"] = garson;
             Session["GarsonId"] = garsonId;
+            Session["GarsonParola"] = parola;
             Session["GarsonAdi"] = garson.Ad;
             List<frSalon> salonlar = VT.Salonlar(db.con());
 

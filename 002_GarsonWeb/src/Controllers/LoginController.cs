@@ -501,10 +501,10 @@ namespace GarsonWeb.Controllers
                     if (fis != null)
                     {
                         VT.Exec(db.con(), string.Format("delete from frFisIlave where FisId = {0} and SubeId = {1}", fisId, Ayar.SubeId));
-                        receiptIds = receiptIds.Substring(0, receiptIds.Length - 1);
+                        receiptIds = string.IsNullOrEmpty(receiptIds) ? "" : receiptIds.Substring(0, receiptIds.Length - 1);
 
 
-                        string[] items = receiptIds.Split(',');
+                        string[] items = receiptIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string itemId in items)
                         {
                             try
@@ -554,7 +554,10 @@ namespace GarsonWeb.Controllers
         {
             try
             {
-
+                if (Ayar.SubeId == 0)
+                {
+                    SubeAyarla();
+                }
                 frMasa masadakiBir = VT.MasaBilgiEnt(db.con(), masaId);
                 List<frMasa> masalar = VT.Masalar(db.con(), Ayar.SubeId, masadakiBir.SalonId);
                 frMasa masaEnt = masalar.Where(u => u.Id == masaId).FirstOrDefault();
@@ -572,10 +575,6 @@ namespace GarsonWeb.Controllers
 
                 Session["FisNo"] = fisNo;
 
-                if (Ayar.SubeId == 0)
-                {
-                    SubeAyarla();
-                }
                 if (Ayar.SubeId > 0)
                 {
                     decimal fiyat = VT.FiyatOgren(db.con(), urunId);

@@ -317,9 +317,9 @@ namespace Lib
                 var tek = con.Query<int>(q, new { adSoyad, firmaAdi, email, telefon }, buffered: false).FirstOrDefault();
                 return tek;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Log.Yzdb(con, ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 return 0;
             }
         }
@@ -966,6 +966,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
+                Log.Yzdb(con, ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 return 0;
             }
         }
@@ -1011,6 +1012,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
+                Log.Yzdb(con, ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 return 0;
             }
         }
@@ -1045,6 +1047,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
+                Log.Yzdb(con, ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 return 0;
             }
         }

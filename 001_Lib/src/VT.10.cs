@@ -587,7 +587,7 @@ namespace Lib
             }
             catch (Exception x)
             {
-                // No log is written here, so null means either no account or an error.
+                Log.Yzdb(con, x, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, "");
                 return null;
             }
         }

@@ -137,12 +137,21 @@ namespace Tests
                 // cash left: takings 85 - (account payment 7 + rent 15) + collection 30; less the cover 5
                 Assert.Equal(new[] { 93m, 88m }, new[] { z.tplNakitKalan, z.tplNakitKalanServisle });
                 Assert.Same(z, Genel.Z);
+                Assert.Empty(Z.ZCek(con, bas.AddDays(-1), bit.AddDays(-1), 1, false).PosIslemDetaylari);
 
                 var r = VT.ZModel(con, bas, bit, 1, true);
                 Assert.Equal(new[] { 30m, 75m, 20m, 125m, 93m, 20m, 15m }, new[] { r.TezgahTutar, r.MasaTutar, r.PaketTutar, r.ToplamTutar, r.NakitSatis, r.KKSatis, r.MasrafToplam });
                 var ist = (rprIstatistik)r.Istatistikler;
                 Assert.Equal(new[] { 5m, 125m, 10m, 10m, 20m }, new[] { ist.FisSayisi, ist.SatisToplam, ist.IptalToplam, ist.IkramToplam, ist.VeresiyeToplam });
                 Assert.Equal(85m, VT.ZModel(con, bas, bit, 1, false).NakitSatis);
+
+                // a line whose note was cleared; a cover of another branch; none after the day's receipts
+                VT.FiseNotEkle(con, con.Query<int>("select top 1 Id from frFis where FisNo = @f1 and UrunId = @kebap", new { f1, kebap }).Single(), null);
+                Assert.Equal("Ali 5", string.Join(",", Z.ZGarsonKuver(con, bas, bit, 1).Select(g => g.Garson + " " + g.Tutar.ToString("0"))));
+                DB.EkleFis(con, new frFis { FisNo = 77, UrunId = kebap, SatisFiyat = 20, Miktar = 1, Tarih = DateTime.Now, Aciklama = "", SubeId = 2 });
+                Ekle.FisKuver(con, new frFisKuver { FisNo = 77, Kuver = 3, SubeId = 2 });
+                Assert.Equal(new[] { f1 }, Z.ZKuver(con, bas, bit, 1).Select(k => k.FisNo));
+                Assert.Empty(Z.ZKuver(con, DateTime.Now.AddSeconds(2), bit, 1));
 
                 Ekle.FitnessHareket(con, new frFitnessHareket { FitnessCariId = 1, Miktar = 10, Tutar = 100, IslemTipiId = 1, SKT = DateTime.Today.AddDays(30) });
                 Ekle.FitnessHareket(con, new frFitnessHareket { FitnessCariId = 1, Miktar = 5, Tutar = 50, IslemTipiId = 1, OdemeTipiId = kart, SKT = DateTime.Today.AddDays(30) });
@@ -252,6 +261,8 @@ namespace Tests
                 Assert.Equal(new[] { "Fire Kebap 2", "İkram Ayran 1", "Cari Transfer Kebap 3" }, islemler.Select(i => i.Islem + " " + i.UrunAdi + " " + i.Miktar.ToString("0")));
                 var r = VT.ZModel(con, bas, bit, 1, false);
                 Assert.Equal(new[] { "Fire", "Cari Transfer" }, r.PosIslemDetaylari.Concat(r.PosTransferler).Select(i => i.Islem));
+                var dun = VT.ZModel(con, bas.AddDays(-1), bit.AddDays(-1), 1, false);
+                Assert.Empty(dun.PosIslemDetaylari.Concat(dun.PosTransferler));
                 Assert.Equal("", Hatalar(con));
             }
         }

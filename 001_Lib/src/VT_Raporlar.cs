@@ -95,7 +95,7 @@ namespace Lib
                 model.IkramDetaylar = RaporModel.IkramDetaylar(con, bas, bit, subeId);
                 model.UrunSatisDetaylar = RaporModel.UrunSatisDetay(con, bas, bit, subeId);
                 model.GarsonDetaylar = RaporModel.GarsonDetaylar(con, bas, bit, subeId);
-                var posIslemList = VT.ListelePosIslem(con, DateTime.Today);
+                var posIslemList = VT.ListelePosIslem(con, bas);
                 // The names are compared exactly, including the dotted capital İ. Complimentary
                 // entries are left out, and account transfers go to their own list.
                 model.PosIslemDetaylari = posIslemList.Where(u => u.Islem != "Cari Transfer" && u.Islem != "İkram").ToList();

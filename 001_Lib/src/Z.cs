@@ -255,9 +255,9 @@ namespace Lib
                     m.PosIslemDetaylari = new List<PosIslemDetayModel>();
                     if (Ayar.ZStokIslemleri)
                     {
-                        // POS operations are always listed for today, whatever range is asked for.
-                        // Current-account transfers and "İkram" rows are dropped.
-                        var dt = VT.ListelePosIslem(con, DateTime.Today);
+                        // POS operations are listed for the day the report starts. Current-account
+                        // transfers and "İkram" rows are dropped.
+                        var dt = VT.ListelePosIslem(con, bas);
                         m.PosIslemDetaylari = dt.Where(u => u.Islem != "Cari Transfer" && u.Islem != "İkram").ToList();
                     }
 
@@ -722,7 +722,8 @@ namespace Lib
         {
             try
             {
-                // Covers are included only for tickets with a non-cancelled line in the range.
+                // Covers are included only for tickets with a non-cancelled line of the branch in
+                // the range.
                 // Date, waiter and table come from the first ticket line found, with defaults when
                 // it is missing.
                 string sorgu = string.Format(@"select
@@ -738,10 +739,10 @@ namespace Lib
                                 from frFisKuver k
                                 where k.FisNo in 
                                 (
-                                select distinct FisNo from frFis where Iptal = 0 and Tarih between {0} and {1}
-                                )", Format.Trh(bas, false), Format.Trh(bit, true));
+                                select distinct FisNo from frFis where Iptal = 0 and Tarih between {0} and {1} and SubeId = @SubeId
+                                )", Format.Trh(bas, true), Format.Trh(bit, true));
 
-                List<ZKuver> liste = con.Query<ZKuver>(sorgu).ToList();
+                List<ZKuver> liste = con.Query<ZKuver>(sorgu, new { SubeId = subeId }).ToList();
 
                 return liste;
             }
@@ -843,7 +844,7 @@ namespace Lib
                                 {
                                     // This is just a TimeSpan of dakika minutes. For 90 minutes,
                                     // hours is 1 and min is 90.
-                                    TimeSpan t = DateTime.Now.AddMinutes(dakika) - DateTime.Now;
+                                    TimeSpan t = TimeSpan.FromMinutes(dakika);
                                     int dak = (int)t.TotalMinutes;
                                     if (dak > 0)
                                     {
@@ -936,7 +937,7 @@ namespace Lib
                                 }
                                 else if (dakika > 60)
                                 {
-                                    TimeSpan t = DateTime.Now.AddMinutes(dakika) - DateTime.Now;
+                                    TimeSpan t = TimeSpan.FromMinutes(dakika);
                                     int dak = (int)t.TotalMinutes;
                                     if (dak > 0)
                                     {
@@ -1081,11 +1082,12 @@ namespace Lib
                     foreach (var t in detay)
                     {
                         t.Tutar = t.Miktar * t.SatisFiyat;
+                        t.Aciklama = t.Aciklama ?? "";
                     }
 
                     decimal fisTutar = detay.Sum(u => u.Tutar);
-                    // Lines are split on the "KUVER" prefix of Aciklama. A line with a null
-                    // Aciklama throws here and ends in the catch.
+                    // Lines are split on the "KUVER" prefix of Aciklama; a line without one is
+                    // not a cover line.
                     decimal uTutar = detay.Where(u => !u.Aciklama.StartsWith("KUVER")).Sum(u => u.Tutar);
                     decimal kTutar = detay.Where(u => u.Aciklama.StartsWith("KUVER")).Sum(u => u.Tutar);
 

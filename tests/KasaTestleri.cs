@@ -195,12 +195,13 @@ namespace Tests
                 Assert.Equal(new[] { "Kira" }, VT.ListMasrafTipi(con).Select(m => m.MasrafTipi));
                 Assert.False(VT.MasrafTipiBilgi(con, elektrik).Aktif);
 
-                DB.EkleKasaHareket(con, new frKasaHareket { Tarih = Gun.AddHours(11), Tutar = 100, FisTipiId = 1, KaynakId = kira, SubeId = 1, Aciklama = "ocak" });
+                for (int i = 0; i < 2; i++)
+                    DB.EkleKasaHareket(con, new frKasaHareket { Tarih = Gun.AddHours(11), Tutar = 100, FisTipiId = 1, KaynakId = kira, SubeId = 1, Aciklama = "ocak" });
                 Banka(con, Gun.AddHours(9), 15, banka, kira, masraf: true);
                 Kasa(con, Gun.AddHours(10), 30, false, 1, elektrik);
                 Kasa(con, Gun.AddDays(-3), 60, false, 1, kira);
                 Kasa(con, Gun.AddHours(12), 45, false, 1, kira, sube: 2);
-                Assert.Equal(new[] { "Banka 15 h15", "Nakit 100 OCAK" },
+                Assert.Equal(new[] { "Banka 15 h15", "Nakit 100 OCAK", "Nakit 100 OCAK" },
                     VT.ListMasrafEkstre(con, Gun, Gun, kira, 1).Select(m => $"{m.Tip} {m.Tutar:0} {m.Aciklama}"));
             }
         }

@@ -343,12 +343,12 @@ namespace Lib
         {
             try
             {
-                // UNION drops rows that match in Tarih, Tutar, Aciklama and Tip, both across the
-                // cash and bank sources and within each one.
+                // UNION ALL keeps every row, so two expenses alike in Tarih, Tutar, Aciklama and
+                // Tip are both listed.
                 var sqr1 = @"
                         select Tarih, Tutar, Aciklama, 'Nakit' as Tip from frKasaHareket where IsGiris = 0 and SubeId = @subeId and FisTipiId = 1 and KaynakId = @Id
                         and Tarih between @bas and @bit
-                        union
+                        union all
                         select Tarih, Tutar, Aciklama, 'Banka' as Tip from frBankaHareket where Masraf = 1 and SubeId = @subeId and HedefId = @Id 
                         and Tarih between @bas and @bit";
 
@@ -483,11 +483,9 @@ namespace Lib
                 {
                     var r2 = item.VadeTarih - DateTime.Today;
                     int f = 0;
-                    // KalanGun is set only when TotalDays prints as a whole number, which needs
-                    // VadeTarih to have no time of day because Today is midnight. Ten days ahead
-                    // at midnight gives "10" and 10, but a half-day remainder does not parse and f
-                    // stays 0.
-                    var cv = int.TryParse(r2.TotalDays.ToString(), out f);
+                    // KalanGun is the whole days left, a part day cut off: ten days ahead at
+                    // midnight gives 10, and so does ten and a half.
+                    f = (int)r2.TotalDays;
                     item.KalanGun = f;
                     // Unset maturity dates far in the past, such as DateTime.MinValue, give 0 days
                     // left.

@@ -273,6 +273,11 @@ namespace Tests
                 var kayitli = Assert.Single(VT.ListSevkiyat(con, DateTime.Today, plasiyer, 0, false, 1));
                 Assert.Equal(new object[] { "Ali", "Plasiyer", "adet", 10m }, new object[] { kayitli.Cari, kayitli.PlasiyerAdi, kayitli.Birim, kayitli.Miktar });
                 Assert.Equal(sevk.Id, Assert.Single(VT.ListSevkiyat(con, DateTime.Today, 0, 0, true, 1)).Id);
+                // a new price: the day's row is listed at it with its own quantity
+                DB.EkleCariFiyat(con, new frCariFiyat { CariId = ali, UrunId = urun, Fiyat = 5, KdvDahil = true });
+                var yeni = Assert.Single(VT.ListSevkiyat(con, DateTime.Today, 0, 0, true, 1));
+                Assert.Equal(new object[] { sevk.Id, 5m, 10m, 12m }, new object[] { yeni.Id, yeni.Fiyat, yeni.Miktar, yeni.Bakiye });
+                DB.EkleCariFiyat(con, new frCariFiyat { CariId = ali, UrunId = urun, Fiyat = 4, KdvDahil = true });
 
                 Assert.Equal(40m, Assert.Single(VT.ListSevkiyatForIrsaliye(con, DateTime.Today, plasiyer, 0)).SatisTutari);
                 Assert.Equal(40m, Assert.Single(VT.ListSevkFaturaKes(con, DateTime.Today, DateTime.Today.AddDays(1), plasiyer, true)).Tutar);
@@ -407,7 +412,7 @@ namespace Tests
                     new frSevkiyat { Miktar = 10, Fiyat = 5, KdvOran = 18, KdvDurumu = false },
                     new frSevkiyat { Miktar = 10, Fiyat = 5, KdvOran = 18, KdvDurumu = true, Iade = 2 }
                 });
-                Assert.Equal(new[] { 59m, 9m, 50m }, new[] { sevk[0].SatisTutari, sevk[0].KdvTutari, sevk[0].Kdv18Toplam - sevk[0].Kdv18 });
+                Assert.Equal(new[] { 59m, 9m, 50m, 50m }, new[] { sevk[0].SatisTutari, sevk[0].KdvTutari, sevk[0].Kdv18Toplam - sevk[0].Kdv18, sevk[0].SatisTutariKdvHaric });
                 Assert.Equal(new[] { 40m, 7.63m, 10m }, new[] { sevk[1].SatisTutari, sevk[1].KdvTutari, sevk[1].IadeTutari });
                 Assert.Equal("", Loglar(con));
             }

@@ -66,7 +66,8 @@ namespace Lib
                     // tutar 50 at 18% gives brut 42.37288 (rounded to 5 places below) and
                     // KdvTutari round(50 - 42.37288, 2) = 7.63.
                     decimal brut = tutar / kdvHesap;
-                    decimal fiyat = sevk.Fiyat / kdvHesap;
+                    // The price without VAT: a price that excludes VAT already is one.
+                    decimal fiyat = sevk.KdvDurumu ? sevk.Fiyat / kdvHesap : sevk.Fiyat;
                     sevk.KdvsizFiyat = fiyat;
                     brut = Math.Round(brut, 5);
                     if (sevk.KdvDurumu == false)
@@ -228,8 +229,9 @@ namespace Lib
                         if (veri == null)
                         {
                             // Fallback for a changed price or VAT flag: the day's record for the
-                            // same customer, product and rep is reused. It keeps its Id, so it is
-                            // updated rather than inserted again.
+                            // same customer, product and rep is reused with the price list's price,
+                            // VAT flag, names and balance; it keeps its own shipment data and its Id,
+                            // so it is updated rather than inserted again.
                             var eskiVeri = kontroller.Where(u => u.CariId == item.CariId && u.UrunId == item.UrunId && u.PlasiyerId == item.PlasiyerId).FirstOrDefault();
                             if (eskiVeri != null)
                             {
@@ -240,18 +242,7 @@ namespace Lib
                                 eskiVeri.Cari = item.Cari;
                                 eskiVeri.Urun = item.Urun;
                                 eskiVeri.Birim = item.Birim;
-                                eskiVeri.Servis = item.Servis;
-                                eskiVeri.FaturaSeri = item.FaturaSeri;
-                                eskiVeri.FaturaSira = item.FaturaSira;
-                                eskiVeri.IrsaliyeSeri = item.IrsaliyeSeri;
-                                eskiVeri.IrsaliyeSira = item.IrsaliyeSira;
-                                eskiVeri.BankaTahsilat = item.BankaTahsilat;
-                                eskiVeri.CekTahsilat = item.CekTahsilat;
-                                eskiVeri.Miktar = item.Miktar;
-                                eskiVeri.Iade = item.Iade;
-                                eskiVeri.ServisId = item.ServisId;
-                                eskiVeri.Tahsilat = item.Tahsilat;
-                                eskiVeri.Tarih = item.Tarih;
+                                eskiVeri.Bakiye = item.Bakiye;
                                 sevkList.Add(eskiVeri);
 
                             }

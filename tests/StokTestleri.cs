@@ -354,6 +354,7 @@ namespace Tests
                 Assert.Equal("770000201234", VT.KoliBarkodOlustur(con, 0, 1234, 1, 1, true).Barkod);
                 Assert.Null(VT.KoliBarkodOlustur(con, 0, 123456, 1, 1, false));
                 Assert.Equal("", VT.KoliBilgi(con, 3).Barkod);
+                Assert.Equal("770000400020", VT.KoliBarkodOlustur(con, 0, 20, 1, 1, true).Barkod);
             }
         }
     }

@@ -127,25 +127,25 @@ namespace Lib
 
                     if (!adetli)
                     {
-                        // Quantity digits are the "n3" text with its separators removed and the
-                        // zero decimals cut away. With invariant separators, 2 gives "2.000", then
-                        // "2", then "00002". 12.5 gives "12.500", then "12500", then "125" after
-                        // two trailing zeros are cut, then "00125".
-                        mMik = mik.ToString("n3");
-                        mMik = mMik.Replace(",", ".").Replace(".000", "").Replace(".00", "").Replace(".0", "").Replace(".", "");
+                        // Quantity digits are the "f3" text (no thousands separator) with its
+                        // decimal point removed and the zero decimals cut away. 2 gives "2.000",
+                        // then "2", then "00002", and 20 gives "00020". 12.5 gives "12.500", then
+                        // "12500", then "125" after two trailing zeros are cut, then "00125".
+                        mMik = mik.ToString("f3");
+                        mMik = mMik.Replace(",", ".").Replace(".000", "").Replace(".", "");
                         // sondan 2 sıfır kaldır
-                        if (mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
+                        if (mik % 1 != 0 && mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
                         // ikinci defa
-                        if (mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
+                        if (mik % 1 != 0 && mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
                     }
                     else
                     {
-                        mMik = mik.ToString("n3");
-                        mMik = mMik.Replace(",", ".").Replace(".000", "").Replace(".00", "").Replace(".0", "").Replace(".", "");
+                        mMik = mik.ToString("f3");
+                        mMik = mMik.Replace(",", ".").Replace(".000", "").Replace(".", "");
                         // sondan 2 sıfır kaldır
-                        if (mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
+                        if (mik % 1 != 0 && mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
                         // ikinci defa
-                        if (mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
+                        if (mik % 1 != 0 && mMik.Length > 0 && mMik.EndsWith("0")) mMik = mMik.Substring(0, mMik.Length - 1);
                     }
 
                     // A quantity string longer than 5 characters, or an empty one, leaves miktar

@@ -116,11 +116,11 @@ namespace Tests
                 var sonra = Bildirim(con, "H-1001");
                 Assert.Equal("Onaylandı", sonra.BaslikDurumu);
                 Assert.All(sonra.Detaylar, d => Assert.Equal("Alındı", d.Durum));
-                // What the service received: the business as sender, the shipper as receiver, both items.
+                // What the service received: the business's GLN and, in the header, it as sender, the shipper as receiver, both items.
                 var onay = JObject.Parse(File.ReadAllText(Path.Combine(bkts.VeriKlasoru, "bkts.json")))["Onaylar"].Single(o => (string)o["BaslikId"] == "H-1001");
                 var baslik = JObject.Parse((string)onay["DocumentHeader"]);
-                Assert.Equal((Uretici, Gln, "P", "IRS2024001", b.Tarih.ToString("yyyy-MM-dd")),
-                    ((string)onay["Gln"], (string)baslik["sender"], (string)baslik["actionType"], (string)baslik["documentNumber"], (string)baslik["documentDate"]));
+                Assert.Equal((Gln, Gln, Uretici, "P", "IRS2024001", b.Tarih.ToString("yyyy-MM-dd")),
+                    ((string)onay["Gln"], (string)baslik["sender"], (string)baslik["receiver"], (string)baslik["actionType"], (string)baslik["documentNumber"], (string)baslik["documentDate"]));
                 Assert.Equal(new[] { "SN0001", "SN0002" }, JArray.Parse((string)onay["DocumentDetail"]).Select(x => (string)x["serialNumber"]));
             }
         }

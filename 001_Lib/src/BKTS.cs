@@ -371,9 +371,8 @@ namespace Lib
 
                         if (detail != "")
                         {
-                            // The notice's own sender GLN is passed as the Gln field, not
-                            // Ayar.BktsGln.
-                            var res = sendNotificationAndDetail(con, frBktsGelenBildirim.IslemiYapanGln, Ayar.BktsKey, header, detail);
+                            // The business's own GLN goes with its key, as the header's sender.
+                            var res = sendNotificationAndDetail(con, Ayar.BktsGln, Ayar.BktsKey, header, detail);
                             if (!res.Result)
                             {
                                 // error message is in Data property
@@ -567,7 +566,7 @@ namespace Lib
                                     SeriNo = b.SERIALNUMBER,
                                     UretimTarihi = Convert.ToDateTime(pDate),
                                     SKT = Convert.ToDateTime(ExPDate),
-                                    SonIslemTuru = item.BaslikId,
+                                    SonIslemTuru = item.IslemTuru,
                                     PaletNo = palet,
                                     KoliNo = koli,
                                     Durum = b.STATUS,

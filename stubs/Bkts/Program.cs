@@ -123,7 +123,7 @@ app.MapPut("/api/main/setTransactionAndDetail", (HttpRequest r, Gonderi g) =>
     var bs = JsonSerializer.Deserialize<Baslik>(g.DocumentHeader, json);
     var satirlar = JsonSerializer.Deserialize<List<Satir>>(g.DocumentDetail, json);
     if (bs.ActionType != "P") return Hata("11021", "Bildirim türü yanlış: " + bs.ActionType);
-    if (!Anahtar(h, bs.Sender, bs.Key)) return Hata("11101", "Key ile GLN uyuşmuyor.");
+    if (!Anahtar(h, g.Gln, g.Key) || !Anahtar(h, bs.Sender, bs.Key)) return Hata("11101", "Key ile GLN uyuşmuyor.");
     if (FirmaAdi(bs.Receiver) == null) return Hata("11102", "GLN kayıtlı değil: " + bs.Receiver);
     lock (kilit)
     {

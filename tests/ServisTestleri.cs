@@ -165,6 +165,10 @@ namespace Tests
             Assert.Equal("Firma İzinlerinde Hata Vardı", Ftp.Bas("yedek.zip", 0));
             using (var con = sunucu.YeniVeritabani())
                 Assert.Equal("Lütfen farklı bir lokasyon seçip tekrar deneyiniz!", AutoYedek.Yedekle(@"C:\AZPOSBackupYok\1", con));
+            // a backup that fails (the server is gone) gives no zip
+            using (var yok = new SqlConnection($"Data Source=.,{SqlSunucu.BosPort()};Initial Catalog=yok;User ID=sa;Password=x;Connect Timeout=2"))
+                Assert.Equal("", AutoYedek.Baslat(yok));
+            YedekYerleriniSil();
         }
 
         // YedekSor backs up only in the hours 14, 21, 23 and 02.

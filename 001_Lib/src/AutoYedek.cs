@@ -15,7 +15,8 @@ namespace Lib
     {
 
         /// <summary>
-        /// Returns the zip path, or "" when the folder could not be made or zipping failed.
+        /// Returns the zip path, or "" when the folder could not be made, the backup failed or
+        /// zipping failed.
         /// </summary>
         public static string Baslat(SqlConnection con)
         {
@@ -32,6 +33,11 @@ namespace Lib
                 }
 
                 string db = Yedekle(yolu, con);
+                if (db != "Yedek Alındı")
+                {
+                    Log.YazTxt("Yedek Alınamadığı İçin Geri Dönüldü");
+                    return "";
+                }
 
                 string ziplenen = Ziple(yolu);
                 if (ziplenen == "")

@@ -57,7 +57,8 @@ namespace Lib
             }
         }
         /// <summary>
-        /// Uploads a backup file for a company and returns the service reply or an error text. A
+        /// Uploads a backup file for a company and returns the service reply, or an error text
+        /// ("Hata : ...") when the upload fails or the service answers with an error status. A
         /// null path passes the empty check.
         /// </summary>
         public static string Bas(string yol, int firmaId)
@@ -79,6 +80,7 @@ namespace Lib
                     request.AddFile(Path.GetFileNameWithoutExtension(yol), yol);
                     request.AddParameter("FirmaId", firmaId.ToString());
                     RestSharp.IRestResponse response = client.Execute(request);
+                    if (!response.IsSuccessful) return "Hata : " + (response.ErrorMessage ?? (int)response.StatusCode + " " + response.StatusDescription);
                     return response.Content;
                 }
                 return "Firma İzinlerinde Hata Vardı";

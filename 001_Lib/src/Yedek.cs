@@ -40,8 +40,9 @@ namespace Lib
                 }
                 return false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.YazTxt("Yedek Gönderilirken Hata : " + ex.Message);
                 return false;
             }
         }
@@ -75,8 +76,9 @@ namespace Lib
 
                 return false;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.YazTxt("Yedek Gönderilirken Hata : " + ex.Message);
                 return false;
             }
         }

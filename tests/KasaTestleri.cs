@@ -88,6 +88,13 @@ namespace Tests
                 Assert.Equal("Dünden Tezgah Devir", gun[3].Aciklama);
                 Assert.Equal(new[] { 260m, 40m }, VT.KasaHareketleri(con, Gun, Tarih.GunSonu(Gun), ali, 1).Select(k => k.Tutar));
                 Assert.Equal(4, VT.TSKasaHareket(con, 1).Count);
+
+                // lines whose account is gone keep their place; a sales rep's money (type 7) is cash
+                Kasa(con, Gun.AddHours(13), 15, false, 3, 999);
+                Kasa(con, Gun.AddHours(14), 5, true, 2, ali, 999);
+                Kasa(con, Gun.AddHours(15), 12, true, 7, 0, Cari(con, "Araç", 7));
+                Assert.Equal(new[] { "KASA>Kira Nakit Gider 100", "Ali>KASA Nakit Gelir 260", "Ali>Kart Kart Gelir 40", "KASA> Nakit Gider 15", "Ali>KASA  Gelir 5", "> Nakit Gelir 12", "> Nakit Gelir 70" },
+                    VT.KasaHareketleri(con, Gun, Tarih.GunSonu(Gun), 0, 1).Select(Satir));
             }
         }
 

@@ -30,8 +30,7 @@ namespace Lib
                 // rows are typed "Banka" and are picked up by the POS KASASI filter into
                 // bankaGiris.
                 kd = PosNakitHesapla(con, kd);
-                // kkCirolarHesapla returns null on failure, which would make the next line throw
-                // and the whole method return null.
+                // kkCirolarHesapla, like PosNakitHesapla, hands kd back on failure after logging.
                 kd = kkCirolarHesapla(con, kd);
                 // Type 99 rows are left out of cash income and expense here; they only reach the
                 // bank totals through the branch and "Personel Ödemesi -" filters below.
@@ -73,14 +72,13 @@ namespace Lib
                 kd.bankaGirisHareketler = new List<KasaModel>();
                 var kasadanbanka = kd.KasaHareketleri.Where(u => !u.IsGiris && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.FisTipiId == 8).ToList();
                 var posBankaGirisHareketleri = kd.KasaHareketleri.Where(u => u.Cari == "POS KASASI" && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.GelirGider == "Gelir" && u.Tip == "Banka" && u.IsGiris).ToList();
-                // Unlike the bankaGiris total, these movement lists do not filter on the branch
-                // id, so they can hold rows the totals leave out.
-                var supereciden = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.HedefCariTip == (int)CariTip.Banka).ToList();
+                // Like the bank totals, these movement lists keep only this branch's banks.
+                var supereciden = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.HedefCariTip == (int)CariTip.Banka && u.HedefBankaSubeId == subeId).ToList();
                 kd.bankaGirisHareketler.AddRange(kasadanbanka);
                 kd.bankaGirisHareketler.AddRange(posBankaGirisHareketleri);
                 kd.bankaGirisHareketler.AddRange(supereciden);
                 kd.bankaCikisHareketler = new List<KasaModel>();
-                var superegiden = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.KaynakCariTip == (int)CariTip.Banka).ToList();
+                var superegiden = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.KaynakCariTip == (int)CariTip.Banka && u.KaynakBankaSubeId == subeId).ToList();
                 var bankadanKasa = kd.KasaHareketleri.Where(u => u.FisTipiId == 98 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih)).ToList();
                 var bankadanKasa2 = kd.KasaHareketleri.Where(u => u.IsGiris && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.FisTipiId == 8).ToList();
                 kd.bankaCikisHareketler.AddRange(superegiden);
@@ -190,7 +188,7 @@ namespace Lib
                             SubeId = Ayar.SubeId,
                             IslemTuru = "Girdi",
                             Cari = "POS KASASI",
-                            Hedef = VT.CariBilgi(con, item.CariId).Ad,
+                            Hedef = VT.CariBilgi(con, item.CariId)?.Ad,
                             GelirGider = "Gelir",
                             Tip = "Banka"
                         };
@@ -203,7 +201,7 @@ namespace Lib
             catch (Exception ex)
             {
                 Log.Yzdb(con, ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, "");
-                return null;
+                return kd;
             }
         }
     }

@@ -89,10 +89,9 @@ namespace Lib
 
                         foreach (var item in subCari)
                         {
-                            // The branch name is read through CariBilgi using the branch id. If
-                            // that lookup returns null, .Ad throws and the whole call falls into
-                            // the catch, returning an empty list.
-                            string aciklama = CariBilgi(con, item.SubeId).Ad + " ŞUBEDEN";
+                            // The branch name is read through CariBilgi using the branch id. A
+                            // branch with no account row leaves the name empty.
+                            string aciklama = CariBilgi(con, item.SubeId)?.Ad + " ŞUBEDEN";
                             if (item.Aciklama != "")
                             {
                                 aciklama = aciklama + " (" + item.Aciklama + ")";
@@ -193,10 +192,11 @@ namespace Lib
                 foreach (var item in list)
                 {
                     item.GelirGider = item.IsGiris ? "Gelir" : "Gider";
-                    // Precedence: type 8 is always "Banka", then OdemeTipiId 0 means "Nakit", and
-                    // otherwise the payment type name is looked up. Type 10 is forced to "Banka"
-                    // on the next line.
-                    item.Tip = item.FisTipiId == 8 ? "Banka" : item.OdemeTipiId == 0 ? "Nakit" : OdemeTipiBilgi(con, item.OdemeTipiId).OdemeTipi;
+                    // Precedence: type 8 is always "Banka", then OdemeTipiId 0 means "Nakit", as
+                    // does type 7, whose OdemeTipiId holds the sales rep's account and not a
+                    // payment type; otherwise the payment type name is looked up (empty when that
+                    // account is gone). Type 10 is forced to "Banka" on the next line.
+                    item.Tip = item.FisTipiId == 8 ? "Banka" : item.OdemeTipiId == 0 || item.FisTipiId == 7 ? "Nakit" : OdemeTipiBilgi(con, item.OdemeTipiId)?.OdemeTipi;
                     if (item.FisTipiId == 10) item.Tip = "Banka";
 
 
@@ -208,7 +208,7 @@ namespace Lib
                     if (item.FisTipiId == 1) //masraf
                     {
                         cari = "KASA";
-                        hedef = MasrafTipiBilgi(con, item.KaynakId).MasrafTipi;
+                        hedef = MasrafTipiBilgi(con, item.KaynakId)?.MasrafTipi;
                         item.IslemTuru = "Çıktı";
                         item.HedefTipi = "Masraf";
                     }
@@ -240,9 +240,9 @@ namespace Lib
                     if (item.FisTipiId == 3) //personel kasa çıktı
                     {
                         cari = "KASA";
-                        // Here and in the type 7, 8, 10 and 11 branches, .Ad is read without a
-                        // null check. A missing cari empties the whole result through the catch.
-                        hedef = CariBilgi(con, item.KaynakId).Ad;
+                        // Here and in the type 7, 8, 10 and 11 branches, a missing cari leaves
+                        // the name empty and the line is kept.
+                        hedef = CariBilgi(con, item.KaynakId)?.Ad;
                         item.IslemTuru = "Çıktı";
                         item.HedefTipi = "Personel";
                     }
@@ -258,14 +258,14 @@ namespace Lib
                     if (item.FisTipiId == 7 && Modul.Sevkiyat) //kasa Plasiyer
                     {
                         cari = "Plasiyer";
-                        hedef = CariBilgi(con, item.OdemeTipiId).Ad;
+                        hedef = CariBilgi(con, item.OdemeTipiId)?.Ad;
                         item.IslemTuru = item.IsGiris ? "Girdi" : "Çıktı";
                         item.HedefTipi = "Plasiyer";
                     }
                     if (item.FisTipiId == 8) //Banka
                     {
-                        cari = item.IsGiris ? CariBilgi(con, item.KaynakId).Ad : "KASA";
-                        hedef = item.IsGiris ? "KASA" : CariBilgi(con, item.KaynakId).Ad;
+                        cari = item.IsGiris ? CariBilgi(con, item.KaynakId)?.Ad : "KASA";
+                        hedef = item.IsGiris ? "KASA" : CariBilgi(con, item.KaynakId)?.Ad;
                         item.IslemTuru = item.IsGiris ? "Girdi" : "Çıktı";
                         item.HedefTipi = "Banka";
                     }
@@ -279,13 +279,13 @@ namespace Lib
                     if (item.FisTipiId == 10 && Modul.Pos) //Pos
                     {
                         cari = "Kasiyer Kasası";
-                        hedef = CariBilgi(con, item.OdemeTipiId).Ad;
+                        hedef = CariBilgi(con, item.OdemeTipiId)?.Ad;
                         item.IslemTuru = "Girdi";
                         item.HedefTipi = "Pos";
                     }
                     if (item.FisTipiId == 11 && Modul.Sube) //Şubeden
                     {
-                        cari = CariBilgi(con, item.SubeId).Ad;
+                        cari = CariBilgi(con, item.SubeId)?.Ad;
                         hedef = "KASA";
                         item.IslemTuru = "Girdi";
                         item.HedefTipi = "Şubeden";
@@ -296,10 +296,10 @@ namespace Lib
                     item.Cari = cari;
                     item.Hedef = hedef;
 
-                    // When both cari types are 0, the line is relabelled as "Virman". This
-                    // overrides any IslemTuru set above. HedefTipi changes only if it is still the
-                    // empty string.
-                    if (item.HedefCariTip == 0 && item.KaynakCariTip == 0)
+                    // When both cari types are 0 and no IslemTuru was set above or when the line
+                    // was made, the line is labelled as "Virman". HedefTipi changes only if it is
+                    // still the empty string.
+                    if (item.HedefCariTip == 0 && item.KaynakCariTip == 0 && string.IsNullOrEmpty(item.IslemTuru))
                     {
                         item.IslemTuru = "Virman";
                         if (item.HedefTipi == "") item.HedefTipi = "Virman";

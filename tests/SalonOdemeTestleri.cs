@@ -79,6 +79,11 @@ namespace Tests
                 Assert.Equal(m2, DB.EkleMasa(con, masa));
                 Assert.True(VT.Masalar(con, 1, salon)[1].Kilitli);
                 Assert.Equal("", Loglar(con));
+
+                // a second table of the same name goes with its own receipt; the first keeps its one
+                Satir(con, 502, Masa(con, salon, "B1"), 5);
+                Assert.Equal(new[] { "B1 501", "B2 0" }, VT.Masalar(con, 1, salon).Select(m => m.Masa + " " + m.FisNo));
+                Assert.Equal(new[] { 501, 501 }, con.Query<int>("select FisNo from frFis order by Id"));
             }
         }
 

@@ -691,8 +691,8 @@ namespace Lib
                             }
                             // A second entry with the same table name is logged and deleted. If
                             // several tables share that name in the hall, the last one is removed,
-                            // and the receipt number held by the entry already in the list is
-                            // deleted.
+                            // with the receipt of the dropped entry; the entry already in the list
+                            // keeps its receipt.
                             var findMasa = list.Where(u => u.Masa == item.Masa).FirstOrDefault();
                             if (findMasa != null)
                             {
@@ -702,7 +702,7 @@ namespace Lib
                                     Islem = "Masalar",
                                     SubeId = Ayar.SubeId,
                                     Tarih = DateTime.Now,
-                                    Detay = findMasa.Masa + " masasında " + findMasa.FisNo + " numaralı fiş mükerrer!"
+                                    Detay = findMasa.Masa + " masasında " + item.FisNo + " numaralı fiş mükerrer!"
                                 });
 
                                 var masalar2 = Liste.MasaByName(con, item.SalonId, item.Masa);
@@ -711,7 +711,7 @@ namespace Lib
                                 {
                                     Sil.Masa(con, masalar2.LastOrDefault().Id);
                                 }
-                                Exec(con, string.Format("delete from frFis where FisNo = {0} and SubeId = {1}", findMasa.FisNo, Ayar.SubeId));
+                                Exec(con, string.Format("delete from frFis where FisNo = {0} and SubeId = {1}", item.FisNo, Ayar.SubeId));
                             }
                             else
                             {
@@ -738,7 +738,7 @@ namespace Lib
                             }
                         }
                         // An empty table also loses its temporary name, both in the database and
-                        // in the returned row.
+                        // in the returned row, which shows the table's own name again.
                         if (!string.IsNullOrEmpty(item.GeciciAd) && item.FisNo == 0)
                         {
                             var masa = Bilgi.Masa(con, item.Id);
@@ -747,7 +747,7 @@ namespace Lib
                             {
                                 masa.GeciciAd = "";
                                 DB.EkleMasa(con, masa);
-                                item.Masa = "";
+                                item.Masa = masa.Masa;
                             }
                         }
                     }

@@ -268,6 +268,7 @@ namespace Tests
                 Assert.True(sevk.Id > 0, Loglar(con));
                 Assert.Equal(new object[] { "Ali", "Ekmek", 12m, 0m }, new object[] { sevk.Cari, sevk.Urun, sevk.Bakiye, sevk.Miktar });
                 sevk.Miktar = 10;
+                sevk.Tarih = DateTime.Today.AddHours(10);
                 Assert.Equal(sevk.Id, DB.EkleSevkiyat(con, sevk));
                 Assert.Equal(10m, VT.SevkiyatBilgi(con, sevk.Id).Miktar);
                 var kayitli = Assert.Single(VT.ListSevkiyat(con, DateTime.Today, plasiyer, 0, false, 1));
@@ -276,6 +277,7 @@ namespace Tests
 
                 Assert.Equal(40m, Assert.Single(VT.ListSevkiyatForIrsaliye(con, DateTime.Today, plasiyer, 0)).SatisTutari);
                 Assert.Equal(40m, Assert.Single(VT.ListSevkFaturaKes(con, DateTime.Today, DateTime.Today.AddDays(1), plasiyer, true)).Tutar);
+                Assert.Equal(40m, Assert.Single(VT.ListSevkFaturaKes(con, DateTime.Today, DateTime.Today, 0, true)).Tutar);
                 var faturalik = VT.ListSevkiyatForFatura(con, DateTime.Today, DateTime.Today.AddDays(1), 0, ali, true);
                 Assert.Equal(40m, Assert.Single(VT.SevkCfOlanlariTirasla(con, faturalik)).SatisTutari);
                 Assert.Equal(40m, Assert.Single(VT.SevkHareketleri(con, DateTime.Today, DateTime.Today.AddDays(1), ali)).Borc);

@@ -324,8 +324,7 @@ namespace Lib
         {
             try
             {
-                // Dates are formatted without a time, so the range ends at midnight at the start
-                // of bit. A Tarih later in that day is outside the range.
+                // The range runs from midnight at the start of bas to the end of bit's day.
                 string sorgu = string.Format(@"SELECT 
                                     c.Id as CariId,
                                     c.Ad as CariAd,
@@ -350,7 +349,7 @@ namespace Lib
                                     and s.FaturaSeri = ''
                                     and s.FaturaSira = ''
                                     group by c.Id, c.Ad, c.Unvan, p.Ad, p.Id, c.FaturaAdresi, c.VD, c.VN, c.Il, c.Ilce",
-                   bas.ToString("yyyy-MM-dd"), bit.ToString("yyyy-MM-dd"),
+                   bas.ToString("yyyy-MM-dd"), Tarih.GunSonu(bit).ToString("yyyy-MM-dd HH:mm:ss"),
                    plasiyerId);
 
 
@@ -380,7 +379,7 @@ namespace Lib
                                     and s.FaturaSira = ''
                                     and s.Tarih between '{0}' and '{1}'
                                     group by c.Id, c.Ad, c.Unvan, c.FaturaAdresi, c.VD, c.VN, c.Il, c.Ilce",
-                     bas.ToString("yyyy-MM-dd"), bit.ToString("yyyy-MM-dd"));
+                     bas.ToString("yyyy-MM-dd"), Tarih.GunSonu(bit).ToString("yyyy-MM-dd HH:mm:ss"));
                 }
 
                 // By default only shipments that already have a waybill series and number are

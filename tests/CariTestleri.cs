@@ -197,11 +197,24 @@ namespace Tests
                 Assert.Equal(new[] { "Devir", "Açılış Bakiyesi", null }, gunluk.Select(g => g.Aciklama));
                 Assert.Equal(new[] { 100m, 130m, 150m }, gunluk.Select(g => g.Bakiye));
                 var gunler = VT.ListCariGunlukEkstre(con, Gun1.Date, Gun2.Date.AddDays(1), ali, 1, false);
-                Assert.Equal(new[] { 30m, 70m }, gunler.Select(g => g.SatisTutari));
-                Assert.Equal(new[] { 0m, 50m }, gunler.Select(g => g.Tahsilat));
+                Assert.Equal(new[] { 30m, 70m, 0m }, gunler.Select(g => g.SatisTutari));
+                Assert.Equal(new[] { 0m, 50m, 0m }, gunler.Select(g => g.Tahsilat));
+                // a range without movements still shows the balances it opens with
+                var bos = VT.CariGunlukEkstre(con, ali, Gun2.Date.AddDays(1), Gun2.Date.AddDays(2));
+                Assert.Equal(new[] { 100m, 150m }, bos.Select(g => g.Bakiye));
 
                 Assert.Equal(50m, Assert.Single(VT.ListeleCariFisVeresiye(con, ali, Gun2.Date, Gun2.Date.AddDays(1))).Tutar);
                 Assert.Equal(25m, Assert.Single(VT.SubedenGelenNakitParalar(con, 1, 7, Gun2, Gun2)).Tahsilat);
+
+                // a Tip 6 account shows its Tip 4 accounts' statements, each opening balance once
+                int ust = Cari(con, "Grup", 6);
+                int bayi = DB.EkleCari(con, new frCari { Ad = "Bayi", Tip = 4, Aktif = true, SubeId = 1, UstCari = ust });
+                int bayi2 = DB.EkleCari(con, new frCari { Ad = "Bayi 2", Tip = 4, Aktif = true, SubeId = 1, UstCari = ust });
+                EU.AcilisBakiye(con, 1, bayi, 100, 0);
+                EU.AcilisBakiye(con, 1, bayi2, 0, 40);
+                Fis(con, 12, bayi, 30, Gun1);
+                Fis(con, 13, bayi, 20, Gun2);
+                Assert.Equal(new[] { 130m, 90m, 110m }, VT.CariHareket(con, ust, Gun2.Date, Gun2, 1).Select(h => h.Bakiye));
                 Assert.Equal("", Loglar(con));
             }
         }

@@ -366,9 +366,8 @@ namespace Lib
                 if (modelAb != null)
                 {
                     // The opening row is dated one day before the earliest ordinary row so it
-                    // sorts ahead of them; if the only other row is Devir, FirstOrDefault yields
-                    // null and the NullReferenceException is caught, returning an empty list.
-                    modelAb.Tarih = k1.Where(u => u.Aciklama != "Açılış Bakiyesi" && u.Aciklama != "Devir").OrderBy(u => u.Tarih).FirstOrDefault().Tarih.AddDays(-1);
+                    // sorts ahead of them; with no movement in the range, one day before bas.
+                    modelAb.Tarih = (k1.Where(u => u.Aciklama != "Açılış Bakiyesi" && u.Aciklama != "Devir").OrderBy(u => u.Tarih).FirstOrDefault()?.Tarih ?? Tarih.GunBasi(bas)).AddDays(-1);
                 }
 
                 decimal bakiye = 0;

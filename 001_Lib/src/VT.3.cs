@@ -208,7 +208,7 @@ namespace Lib
                     if (cari.Bakiye < 0)
                     {
                         acilis = cari.Bakiye;
-                        alacakHareket = cari.Bakiye;
+                        alacakHareket = -cari.Bakiye;
                     }
                     if (cari.Bakiye > 0)
                     {
@@ -234,14 +234,15 @@ namespace Lib
 
 
                 // An opening row is added only when the opening figure is nonzero. Its date is
-                // never earlier than Ayar.IlkFis.
+                // never earlier than Ayar.IlkFis. Its Borc less its Alacak is the opening figure:
+                // the carried balance already holds AB and AA, so they are not added to it.
                 if (acilis != 0)
                 {
                     CariHareket acilisModel = new CariHareket()
                     {
                         Aciklama = "Açılış Bakiyesi",
-                        Borc = cari.AB + borcHaraket,
-                        Alacak = cari.AA + alacakHareket,
+                        Borc = (AcilisSifirlanmissa ? 0 : cari.AB) + borcHaraket,
+                        Alacak = (AcilisSifirlanmissa ? 0 : cari.AA) + alacakHareket,
                         Bakiye = acilis,
                         Tarih = bas > Ayar.IlkFis ? bas : Ayar.IlkFis
                     };
@@ -615,11 +616,13 @@ namespace Lib
                     }
 
                     // The balance is recomputed across the merged children in date order. For
-                    // example, child rows Borc 100 then Alacak 40 give Bakiye 100 then 60. The
-                    // Sira values already set by the recursive calls are kept.
+                    // example, child rows Borc 100 then Alacak 40 give Bakiye 100 then 60. Sira
+                    // is numbered again in the same order.
                     decimal bakiye = 0;
+                    int altSira = 1;
                     foreach (var ch in returnAltCariList.OrderBy(u => u.Tarih).ToList())
                     {
+                        ch.Sira = altSira++;
                         bakiye -= ch.Alacak;
                         bakiye += ch.Borc;
                         ch.Bakiye = bakiye;
@@ -869,10 +872,10 @@ namespace Lib
                                 {
                                     item.Aciklama = "Giriş - ";
                                 }
-                                // "n2" uses the current culture. Under a culture whose decimal
-                                // separator is a comma, 5 becomes "5,00" and then "5", while 2.5
-                                // stays "2,50".
-                                item.Aciklama += item.Miktar.ToString("n2").Replace(",00", "")
+                                // "n2" uses the current culture, and a zero fraction is dropped
+                                // with that culture's decimal separator: 5 becomes "5,00" and then
+                                // "5" (or "5.00" and "5"), while 2.5 stays "2,50".
+                                item.Aciklama += item.Miktar.ToString("n2").Replace(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator + "00", "")
                                                 + " " + item.Birim + " " + item.UrunAdi;
                                 // A zero quantity replaces the whole description with "Tahsilat".
                                 if (item.Miktar == 0)

@@ -153,17 +153,18 @@ namespace Lib
                 if (devir == false)
                 {
                     var tempEkstre = new List<CariFaturaliEkstreModel>();
-                    // The day count comes from the raw bas and bit, not from day-rounded values.
-                    var gun = (bit - bas);
+                    // The day count runs from the start of bas's day to the end of bit's day, so
+                    // bit's day is always counted.
+                    var gun = (Tarih.GunSonu(bit) - Tarih.GunBasi(bas));
                     DateTime tempBas = Tarih.GunBasi(bas);
                     DateTime tempBit = Tarih.GunSonu(bit);
 
                     // Rows dated before bas are dropped here, including rows from the same day but
                     // earlier in the time.
                     satisHareketleri = satisHareketleri.Where(u => u.Tarih >= bas).ToList();
-                    // Runs once for each started day in bit minus bas. For example, bas on the 1st
-                    // at 10:00 and bit on the 3rd at 10:00 gives TotalDays 2, so there are two
-                    // iterations, for the 1st and the 2nd.
+                    // Runs once for each day from bas's to bit's. For example, bas on the 1st at
+                    // 10:00 and bit on the 3rd at 10:00 gives three iterations, for the 1st, the
+                    // 2nd and the 3rd.
                     for (int i = 0; i < gun.TotalDays; i++)
                     {
                         // Stops emitting rows once the cursor passes the start of bit's day. Days

@@ -89,10 +89,9 @@ namespace Lib
 
                         foreach (var item in subCari)
                         {
-                            // The branch name is read through CariBilgi using the branch id. If
-                            // that lookup returns null, .Ad throws and the whole call falls into
-                            // the catch, returning an empty list.
-                            string aciklama = CariBilgi(con, item.SubeId).Ad + " ŞUBEDEN";
+                            // The branch name is read through CariBilgi using the branch id. A
+                            // branch with no account row leaves the name empty.
+                            string aciklama = CariBilgi(con, item.SubeId)?.Ad + " ŞUBEDEN";
                             if (item.Aciklama != "")
                             {
                                 aciklama = aciklama + " (" + item.Aciklama + ")";
@@ -193,10 +192,11 @@ namespace Lib
                 foreach (var item in list)
                 {
                     item.GelirGider = item.IsGiris ? "Gelir" : "Gider";
-                    // Precedence: type 8 is always "Banka", then OdemeTipiId 0 means "Nakit", and
-                    // otherwise the payment type name is looked up. Type 10 is forced to "Banka"
-                    // on the next line.
-                    item.Tip = item.FisTipiId == 8 ? "Banka" : item.OdemeTipiId == 0 ? "Nakit" : OdemeTipiBilgi(con, item.OdemeTipiId).OdemeTipi;
+                    // Precedence: type 8 is always "Banka", then OdemeTipiId 0 means "Nakit", as
+                    // does type 7, whose OdemeTipiId holds the sales rep's account and not a
+                    // payment type; otherwise the payment type name is looked up (empty when that
+                    // account is gone). Type 10 is forced to "Banka" on the next line.
+                    item.Tip = item.FisTipiId == 8 ? "Banka" : item.OdemeTipiId == 0 || item.FisTipiId == 7 ? "Nakit" : OdemeTipiBilgi(con, item.OdemeTipiId)?.OdemeTipi;
                     if (item.FisTipiId == 10) item.Tip = "Banka";
 
 
@@ -208,7 +208,7 @@ namespace Lib
                     if (item.FisTipiId == 1) //masraf
                     {
                         cari = "KASA";
-                        hedef = MasrafTipiBilgi(con, item.KaynakId).MasrafTipi;
+                        hedef = MasrafTipiBilgi(con, item.KaynakId)?.MasrafTipi;
                         item.IslemTuru = "Çıktı";
                         item.HedefTipi = "Masraf";
                     }
@@ -240,9 +240,9 @@ namespace Lib
                     if (item.FisTipiId == 3) //personel kasa çıktı
                     {
                         cari = "KASA";
-                        // Here and in the type 7, 8, 10 and 11 branches, .Ad is read without a
-                        // null check. A missing cari empties the whole result through the catch.
-                        hedef = CariBilgi(con, item.KaynakId).Ad;
+                        // Here and in the type 7, 8, 10 and 11 branches, a missing cari leaves
+                        // the name empty and the line is kept.
+                        hedef = CariBilgi(con, item.KaynakId)?.Ad;
                         item.IslemTuru = "Çıktı";
                         item.HedefTipi = "Personel";
                     }
@@ -258,14 +258,14 @@ namespace Lib
                     if (item.FisTipiId == 7 && Modul.Sevkiyat) //kasa Plasiyer
                     {
                         cari = "Plasiyer";
-                        hedef = CariBilgi(con, item.OdemeTipiId).Ad;
+                        hedef = CariBilgi(con, item.OdemeTipiId)?.Ad;
                         item.IslemTuru = item.IsGiris ? "Girdi" : "Çıktı";
                         item.HedefTipi = "Plasiyer";
                     }
                     if (item.FisTipiId == 8) //Banka
                     {
-                        cari = item.IsGiris ? CariBilgi(con, item.KaynakId).Ad : "KASA";
-                        hedef = item.IsGiris ? "KASA" : CariBilgi(con, item.KaynakId).Ad;
+                        cari = item.IsGiris ? CariBilgi(con, item.KaynakId)?.Ad : "KASA";
+                        hedef = item.IsGiris ? "KASA" : CariBilgi(con, item.KaynakId)?.Ad;
                         item.IslemTuru = item.IsGiris ? "Girdi" : "Çıktı";
                         item.HedefTipi = "Banka";
                     }
@@ -279,13 +279,13 @@ namespace Lib
                     if (item.FisTipiId == 10 && Modul.Pos) //Pos
                     {
                         cari = "Kasiyer Kasası";
-                        hedef = CariBilgi(con, item.OdemeTipiId).Ad;
+                        hedef = CariBilgi(con, item.OdemeTipiId)?.Ad;
                         item.IslemTuru = "Girdi";
                         item.HedefTipi = "Pos";
                     }
                     if (item.FisTipiId == 11 && Modul.Sube) //Şubeden
                     {
-                        cari = CariBilgi(con, item.SubeId).Ad;
+                        cari = CariBilgi(con, item.SubeId)?.Ad;
                         hedef = "KASA";
                         item.IslemTuru = "Girdi";
                         item.HedefTipi = "Şubeden";
@@ -296,10 +296,10 @@ namespace Lib
                     item.Cari = cari;
                     item.Hedef = hedef;
 
-                    // When both cari types are 0, the line is relabelled as "Virman". This
-                    // overrides any IslemTuru set above. HedefTipi changes only if it is still the
-                    // empty string.
-                    if (item.HedefCariTip == 0 && item.KaynakCariTip == 0)
+                    // When both cari types are 0 and no IslemTuru was set above or when the line
+                    // was made, the line is labelled as "Virman". HedefTipi changes only if it is
+                    // still the empty string.
+                    if (item.HedefCariTip == 0 && item.KaynakCariTip == 0 && string.IsNullOrEmpty(item.IslemTuru))
                     {
                         item.IslemTuru = "Virman";
                         if (item.HedefTipi == "") item.HedefTipi = "Virman";
@@ -324,8 +324,7 @@ namespace Lib
         {
             try
             {
-                // Dates are formatted without a time, so the range ends at midnight at the start
-                // of bit. A Tarih later in that day is outside the range.
+                // The range runs from midnight at the start of bas to the end of bit's day.
                 string sorgu = string.Format(@"SELECT 
                                     c.Id as CariId,
                                     c.Ad as CariAd,
@@ -350,7 +349,7 @@ namespace Lib
                                     and s.FaturaSeri = ''
                                     and s.FaturaSira = ''
                                     group by c.Id, c.Ad, c.Unvan, p.Ad, p.Id, c.FaturaAdresi, c.VD, c.VN, c.Il, c.Ilce",
-                   bas.ToString("yyyy-MM-dd"), bit.ToString("yyyy-MM-dd"),
+                   bas.ToString("yyyy-MM-dd"), Tarih.GunSonu(bit).ToString("yyyy-MM-dd HH:mm:ss"),
                    plasiyerId);
 
 
@@ -380,7 +379,7 @@ namespace Lib
                                     and s.FaturaSira = ''
                                     and s.Tarih between '{0}' and '{1}'
                                     group by c.Id, c.Ad, c.Unvan, c.FaturaAdresi, c.VD, c.VN, c.Il, c.Ilce",
-                     bas.ToString("yyyy-MM-dd"), bit.ToString("yyyy-MM-dd"));
+                     bas.ToString("yyyy-MM-dd"), Tarih.GunSonu(bit).ToString("yyyy-MM-dd HH:mm:ss"));
                 }
 
                 // By default only shipments that already have a waybill series and number are
@@ -691,8 +690,8 @@ namespace Lib
                             }
                             // A second entry with the same table name is logged and deleted. If
                             // several tables share that name in the hall, the last one is removed,
-                            // and the receipt number held by the entry already in the list is
-                            // deleted.
+                            // with the receipt of the dropped entry; the entry already in the list
+                            // keeps its receipt.
                             var findMasa = list.Where(u => u.Masa == item.Masa).FirstOrDefault();
                             if (findMasa != null)
                             {
@@ -702,7 +701,7 @@ namespace Lib
                                     Islem = "Masalar",
                                     SubeId = Ayar.SubeId,
                                     Tarih = DateTime.Now,
-                                    Detay = findMasa.Masa + " masasında " + findMasa.FisNo + " numaralı fiş mükerrer!"
+                                    Detay = findMasa.Masa + " masasında " + item.FisNo + " numaralı fiş mükerrer!"
                                 });
 
                                 var masalar2 = Liste.MasaByName(con, item.SalonId, item.Masa);
@@ -711,7 +710,7 @@ namespace Lib
                                 {
                                     Sil.Masa(con, masalar2.LastOrDefault().Id);
                                 }
-                                Exec(con, string.Format("delete from frFis where FisNo = {0} and SubeId = {1}", findMasa.FisNo, Ayar.SubeId));
+                                Exec(con, string.Format("delete from frFis where FisNo = {0} and SubeId = {1}", item.FisNo, Ayar.SubeId));
                             }
                             else
                             {
@@ -738,7 +737,7 @@ namespace Lib
                             }
                         }
                         // An empty table also loses its temporary name, both in the database and
-                        // in the returned row.
+                        // in the returned row, which shows the table's own name again.
                         if (!string.IsNullOrEmpty(item.GeciciAd) && item.FisNo == 0)
                         {
                             var masa = Bilgi.Masa(con, item.Id);
@@ -747,7 +746,7 @@ namespace Lib
                             {
                                 masa.GeciciAd = "";
                                 DB.EkleMasa(con, masa);
-                                item.Masa = "";
+                                item.Masa = masa.Masa;
                             }
                         }
                     }

@@ -231,8 +231,9 @@ namespace Tests
                 Assert.Equal(3, Assert.Single(VT.ListVadesiYaklasanFaturalar(con, 1)).KalanGun);
 
                 int alis = DB.EkleFaturaTS(con, new frFatura { CariId = veli, Tip = 1, Tarih = Gun2, VadeTarihi = Gun2, SeriNo = "A", SiraNo = "2", SubeId = 1, ToplamTutar = 8 },
-                    new List<frFaturaDetay> { new frFaturaDetay { UrunId = urun, BirimId = birim, Miktar = 4, Fiyat = 2 } });
+                    new List<frFaturaDetay> { new frFaturaDetay { UrunId = urun, BirimId = birim, Miktar = 4, Fiyat = 2, Aciklama = "Kutu" } });
                 Assert.Equal(alis, VT.FaturaSorBySeriSira(con).Id);
+                Assert.Equal("Kutu", Assert.Single(VT.TSFaturaDetaylar(con, alis)).Aciklama);
                 Assert.Equal(3, VT.SonFatNo(con, 1));
                 Assert.Equal("A", VT.SonFatSeri(con, 1));
                 var son = Assert.Single(VT.ListSonAlislar(con, 1, urun));

@@ -85,6 +85,12 @@ namespace Tests
                 Assert.True(resimId > 0, Hatalar(con));
                 Assert.Equal(resimId, con.Query<int>("select ResimId from frKategori where Id = @icki", new { icki }).Single());
                 Assert.Equal(resim, con.Query<byte[]>("select Resim from frKategoriResim where KategoriId = @icki", new { icki }).Single());
+                // a file the server cannot read keeps the image; a readable one replaces it
+                Assert.Equal(0, VT.KategoriResimEkle(con, GeciciDosya(resim) + ".yok", icki));
+                Assert.Equal(1, con.Execute("delete from frLog")); // the failure, logged
+                Assert.Equal(resim, con.Query<byte[]>("select Resim from frKategoriResim where KategoriId = @icki", new { icki }).Single());
+                Assert.True(VT.KategoriResimEkle(con, GeciciDosya(new byte[] { 9 }), icki) > resimId);
+                Assert.Equal(new byte[] { 9 }, con.Query<byte[]>("select Resim from frKategoriResim where KategoriId = @icki", new { icki }).Single());
 
                 // share of each category in the period's sales; a category without sales is listed at 0
                 DB.EkleFis(con, new frFis { FisNo = 1, UrunId = cay, SatisFiyat = 2, Miktar = 3, KasiyerId = 1, SubeId = 1, Tarih = DateTime.Now });

@@ -91,12 +91,12 @@ namespace Lib
             {
                 Lib.Ekle.KullaniciLog(con, Islem.Sil, $"frFis FisNo : {fisNo + " SubeId: " + subeId}", fisNo);
                 string sqlSt = $@"delete from frFis where FisNo = {fisNo} and SubeId = {subeId}
-                                    update frTepsi set FisId = 0, FisNo = 0 where FisNo = {fisNo}
+                                    update frTepsi set FisId = 0, FisNo = 0 where FisNo = {fisNo} and SubeId = {subeId}
                                     delete from frFisAdisyon where FisNo = {fisNo} 
                                     delete from frFisIlave where FisNo = {fisNo} and SubeId = {subeId}
                                     delete from frFisIskonto where FisNo = {fisNo} and SubeId = {subeId}
                                     delete from frPaketFis where FisNo = {fisNo} and SubeId = {subeId}
-                                    delete from frTabletMutfak where FisNo = {fisNo}
+                                    delete from frTabletMutfak where FisNo = {fisNo} and FisId not in (select Id from frFis where FisNo = {fisNo})
                                     delete from frOdeme where FisNo = {fisNo} and SubeId = {subeId}
                                     ";
                 int dd = con.Execute(sqlSt);
@@ -2671,6 +2671,7 @@ namespace Lib
                         fd.Parca = item.Parca;
                         fd.AlisFatId = item.AlisFatId;
                         fd.KdvOran = item.KdvOran;
+                        fd.Aciklama = item.Aciklama;
 
                         int xx = EkleFaturaDetay(con, fd);
                     }

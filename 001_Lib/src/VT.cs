@@ -33,18 +33,19 @@ namespace Lib
         {
             try
             {
-                // Runs as one batch: the existing image for the category is removed first, so each
-                // category keeps at most one frKategoriResim row. The file is read by SQL Server
+                // Runs as one batch: the new image is inserted first and then the category's other
+                // images are removed, so each category keeps at most one frKategoriResim row and a
+                // failed insert (SCOPE_IDENTITY() NULL) removes none. The file is read by SQL Server
                 // itself through OPENROWSET BULK, so the path must be reachable from the database
                 // server, not the client. SCOPE_IDENTITY returns the new row id from this batch
                 // only.
-                int resimId = con.Query<int>(string.Format(@"delete from frKategoriResim where KategoriId = {0}                                                         
-                                                    INSERT INTO frKategoriResim (KategoriId, Resim) 
+                int resimId = con.Query<int>(string.Format(@"INSERT INTO frKategoriResim (KategoriId, Resim) 
                                                     SELECT {1}, BulkColumn 
                                                     FROM Openrowset( Bulk '{2}', Single_Blob) as image 
+                                                    delete from frKategoriResim where KategoriId = {0} and Id <> SCOPE_IDENTITY()
                                                     select SCOPE_IDENTITY()", kategId, kategId, (yol ?? "").Replace("'", "''"))).FirstOrDefault();
-                // Zero or less means no row was inserted. The category is then left pointing at
-                // its old ResimId, even though the old image row has already been deleted.
+                // Zero or less means no row was inserted. The category then keeps its old ResimId
+                // and its old image row.
                 if (resimId > 0)
                 {
                     int guncellendi = con.Execute(string.Format("update frKategori set ResimId = {0} where Id = {1}", resimId, kategId));
@@ -523,9 +524,9 @@ namespace Lib
                 DateTime dt = new DateTime(DateTime.Today.Year, 1, 1);
                 string q = "select top(1) * from frFis order by Tarih";
                 var it = con.Query<frFis>(q).FirstOrDefault();
-                // The first table is taken without the 50-year check; the final check on dt covers
-                // that case.
-                if (it != null) dt = it.Tarih;
+                // The first table takes the same 50-year check as the others, so a placeholder date
+                // there does not hide the real earliest date of a later table.
+                if (it != null && it.Tarih > DateTime.Today.AddYears(-50)) dt = it.Tarih;
 
                 q = "select top(1) * from frFatura order by Tarih";
                 var ft = con.Query<frFatura>(q).FirstOrDefault();
@@ -634,8 +635,7 @@ namespace Lib
                     }
                 }
 
-                // Re-applies the 50-year limit because the value taken from frFis was never
-                // checked against it.
+                // The same 50-year limit, on the date found.
                 if (dt > DateTime.Today.AddYears(-50))
                 {
                     return dt;

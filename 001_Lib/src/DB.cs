@@ -39,8 +39,14 @@ namespace Lib
                 Lib.Ekle.KullaniciLog(con, Islem.Sil, $"frFatura Seri : {seri + " Sira: " + sira + " SubeId: " + subeId}", id);
 
                 VT.Exec(con, "ALTER TABLE frFatura DISABLE TRIGGER trg_ListCari_frFatura_Delete");
-                con.Execute(sqlSt);
-                VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Delete");
+                try
+                {
+                    con.Execute(sqlSt);
+                }
+                finally
+                {
+                    VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Delete");
+                }
 
                 if (Modul.Pos)
                 {
@@ -190,10 +196,16 @@ namespace Lib
                     if(qw!=null)
                     {
                         VT.Exec(con, "ALTER TABLE frBankaHareket DISABLE TRIGGER trg_ListCari_frBankaHareket_Delete");
-                        dd = con.Execute(sqlSt);
-                        if (qw.KaynakId > 0) VT.CariListYenileTek(con, qw.KaynakId);
-                        if (qw.HedefId > 0) VT.CariListYenileTek(con, qw.HedefId);
-                        VT.Exec(con, "ALTER TABLE frBankaHareket ENABLE TRIGGER trg_ListCari_frBankaHareket_Delete");
+                        try
+                        {
+                            dd = con.Execute(sqlSt);
+                            if (qw.KaynakId > 0) VT.CariListYenileTek(con, qw.KaynakId);
+                            if (qw.HedefId > 0) VT.CariListYenileTek(con, qw.HedefId);
+                        }
+                        finally
+                        {
+                            VT.Exec(con, "ALTER TABLE frBankaHareket ENABLE TRIGGER trg_ListCari_frBankaHareket_Delete");
+                        }
                     }
                    
                     Lib.Ekle.KullaniciLog(con, Islem.Sil, $"{tableName + " SubeId: "}" + Ayar.SubeId, id);
@@ -335,10 +347,17 @@ namespace Lib
                                        ,{Format.Bit(t.Masraf)}
                                        ) select SCOPE_IDENTITY()";
                     VT.Exec(con, "ALTER TABLE frBankaHareket DISABLE TRIGGER trg_ListCari_frBankaHareket_Insert");
-                    int dd = con.Query<int>(sqlSt).FirstOrDefault();
-                    if (t.KaynakId > 0) VT.CariListYenileTek(con, t.KaynakId);
-                    if (t.HedefId > 0) VT.CariListYenileTek(con, t.HedefId);
-                    VT.Exec(con, "ALTER TABLE frBankaHareket ENABLE TRIGGER trg_ListCari_frBankaHareket_Insert");
+                    int dd = 0;
+                    try
+                    {
+                        dd = con.Query<int>(sqlSt).FirstOrDefault();
+                        if (t.KaynakId > 0) VT.CariListYenileTek(con, t.KaynakId);
+                        if (t.HedefId > 0) VT.CariListYenileTek(con, t.HedefId);
+                    }
+                    finally
+                    {
+                        VT.Exec(con, "ALTER TABLE frBankaHareket ENABLE TRIGGER trg_ListCari_frBankaHareket_Insert");
+                    }
                     return dd;
                 }
 
@@ -760,11 +779,17 @@ namespace Lib
                     {
                         VT.Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
                     }
-                    int dd = con.Execute(sqlSt);
-                    if (t.CariId > 0)
+                    try
                     {
-                        VT.Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
-                        VT.CariListYenileTek(con, t.CariId);
+                        int dd = con.Execute(sqlSt);
+                    }
+                    finally
+                    {
+                        if (t.CariId > 0)
+                        {
+                            VT.Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
+                            VT.CariListYenileTek(con, t.CariId);
+                        }
                     }
                     return t.Id;
                 }
@@ -817,11 +842,18 @@ namespace Lib
                     {
                         VT.Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Insert");
                     }
-                    int dd = con.Query<int>(sqlSt).FirstOrDefault();
-                    if (t.CariId > 0)
+                    int dd = 0;
+                    try
                     {
-                        VT.Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Insert");
-                        VT.CariListYenileTek(con, t.CariId);
+                        dd = con.Query<int>(sqlSt).FirstOrDefault();
+                    }
+                    finally
+                    {
+                        if (t.CariId > 0)
+                        {
+                            VT.Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Insert");
+                            VT.CariListYenileTek(con, t.CariId);
+                        }
                     }
                     return dd;
                 }
@@ -1282,8 +1314,14 @@ namespace Lib
                                   ,[Gon] = 0
                              WHERE Id = {t.Id}";
                     VT.Exec(con, "ALTER TABLE frKasaHareket DISABLE TRIGGER trg_ListCari_frKasaHareket_Update");
-                    int dd = con.Execute(sqlSt);
-                    VT.Exec(con, "ALTER TABLE frKasaHareket ENABLE TRIGGER trg_ListCari_frKasaHareket_Update");
+                    try
+                    {
+                        int dd = con.Execute(sqlSt);
+                    }
+                    finally
+                    {
+                        VT.Exec(con, "ALTER TABLE frKasaHareket ENABLE TRIGGER trg_ListCari_frKasaHareket_Update");
+                    }
                     VT.CariListYenileTek(con, t.KaynakId);
                     VT.CariListYenileTek(con, t.OdemeTipiId);
                     return t.Id;
@@ -1314,8 +1352,15 @@ namespace Lib
                                                ,0
                                                 ) SELECT SCOPE_IDENTITY()";
                     VT.Exec(con, "ALTER TABLE frKasaHareket DISABLE TRIGGER trg_ListCari_frKasaHareket_Insert");
-                    int dd = con.Query<int>(sqlSt).FirstOrDefault();
-                    VT.Exec(con, "ALTER TABLE frKasaHareket ENABLE TRIGGER trg_ListCari_frKasaHareket_Insert");
+                    int dd = 0;
+                    try
+                    {
+                        dd = con.Query<int>(sqlSt).FirstOrDefault();
+                    }
+                    finally
+                    {
+                        VT.Exec(con, "ALTER TABLE frKasaHareket ENABLE TRIGGER trg_ListCari_frKasaHareket_Insert");
+                    }
                     VT.CariListYenileTek(con, t.KaynakId);
                     VT.CariListYenileTek(con, t.OdemeTipiId);
                     return dd;
@@ -2716,13 +2761,15 @@ namespace Lib
                 VT.Exec(con, "ALTER TABLE frFatura DISABLE TRIGGER trg_ListCari_frFatura_Update");
                 if (t.Id > 0)
                 {
-                    frFatura fakt = VT.FaturaBilgi(con, t.Id);
-                    if(fakt != null)
+                    try
                     {
-                        string skPosx = $"update frFis set Seri = @SeriNo, Sira = @SiraNo where Seri = @EskiSeri and Sira = @EskiSira and SubeId = {t.SubeId}";
-                        int ddPosx = con.Execute(skPosx, new { SeriNo = t.SeriNo ?? "", SiraNo = t.SiraNo ?? "", EskiSeri = fakt.SeriNo ?? "", EskiSira = fakt.SiraNo ?? "" });
-                    }
-                    string sqlSt = $@"UPDATE [dbo].[frFatura]
+                        frFatura fakt = VT.FaturaBilgi(con, t.Id);
+                        if(fakt != null)
+                        {
+                            string skPosx = $"update frFis set Seri = @SeriNo, Sira = @SiraNo where Seri = @EskiSeri and Sira = @EskiSira and SubeId = {t.SubeId}";
+                            int ddPosx = con.Execute(skPosx, new { SeriNo = t.SeriNo ?? "", SiraNo = t.SiraNo ?? "", EskiSeri = fakt.SeriNo ?? "", EskiSira = fakt.SiraNo ?? "" });
+                        }
+                        string sqlSt = $@"UPDATE [dbo].[frFatura]
                                        SET [CariId] = {t.CariId}
                                           ,[Tip] ={t.Tip}
                                           ,[ToplamTutar] = {Format.Dec(t.ToplamTutar)}
@@ -2747,20 +2794,23 @@ namespace Lib
                                           ,[XmlYol] = @XmlYol
                                           ,[PdfYol] = @PdfYol
                                      WHERE Id = {t.Id}";
-                    dd = con.Execute(sqlSt, p);
-                    foreach (var x in satirlar)
-                    {
-                        x.FaturaId = t.Id;
-                        int y = EkleFaturaDetay(con, x);
+                        dd = con.Execute(sqlSt, p);
+                        foreach (var x in satirlar)
+                        {
+                            x.FaturaId = t.Id;
+                            int y = EkleFaturaDetay(con, x);
+                        }
+
+
+
+                        string ssqlSt = $"update frFatura set CariId = {t.CariId} where Id = {t.Id}";
+                        int dexd = con.Execute(ssqlSt);
                     }
-
-
-
-                    string ssqlSt = $"update frFatura set CariId = {t.CariId} where Id = {t.Id}";
-                    int dexd = con.Execute(ssqlSt);
-
-                    VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Insert");
-                    VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Update");
+                    finally
+                    {
+                        VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Insert");
+                        VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Update");
+                    }
                     VT.CariListYenileTek(con, t.CariId);
                     return t.Id;
 
@@ -2768,7 +2818,9 @@ namespace Lib
                 }
                 else
                 {
-                    string sqlSt = $@"INSERT INTO [dbo].[frFatura]
+                    try
+                    {
+                        string sqlSt = $@"INSERT INTO [dbo].[frFatura]
                                                                    ([CariId]
                                                                    ,[Tip]
                                                                    ,[ToplamTutar]
@@ -2818,36 +2870,39 @@ namespace Lib
                                                                    ,@PdfYol
                                                                    )
                                                select @@IDENTITY";
-                    dd = con.Query<int>(sqlSt, p).FirstOrDefault();
-                    if (dd > 0)
-                    {
-                        foreach (var item in satirlar)
+                        dd = con.Query<int>(sqlSt, p).FirstOrDefault();
+                        if (dd > 0)
                         {
-                            frFaturaDetay fd = new frFaturaDetay();
-                            fd.BirimId = item.BirimId;
-                            fd.FaturaId = dd;
-                            fd.Fiyat = item.Fiyat;
-                            fd.Miktar = item.Miktar;
-                            fd.UrunId = item.UrunId;
-                            fd.Isk1 = item.Isk1;
-                            fd.Isk2 = item.Isk2;
-                            fd.Isk3 = item.Isk3;
-                            fd.TepsiBarkod = item.TepsiBarkod;
-                            fd.KoliBarkod = item.KoliBarkod;
-                            fd.Parca = item.Parca;
-                            fd.AlisFatId = item.AlisFatId;
-                            fd.KdvOran = item.KdvOran;
-                            fd.Aciklama = item.Aciklama;
+                            foreach (var item in satirlar)
+                            {
+                                frFaturaDetay fd = new frFaturaDetay();
+                                fd.BirimId = item.BirimId;
+                                fd.FaturaId = dd;
+                                fd.Fiyat = item.Fiyat;
+                                fd.Miktar = item.Miktar;
+                                fd.UrunId = item.UrunId;
+                                fd.Isk1 = item.Isk1;
+                                fd.Isk2 = item.Isk2;
+                                fd.Isk3 = item.Isk3;
+                                fd.TepsiBarkod = item.TepsiBarkod;
+                                fd.KoliBarkod = item.KoliBarkod;
+                                fd.Parca = item.Parca;
+                                fd.AlisFatId = item.AlisFatId;
+                                fd.KdvOran = item.KdvOran;
+                                fd.Aciklama = item.Aciklama;
 
-                            int xx = EkleFaturaDetay(con, fd);
+                                int xx = EkleFaturaDetay(con, fd);
+                            }
                         }
+
+                        string ssqlSt = $"update frFatura set CariId = {t.CariId} where Id = {dd}";
+                        int dexd = con.Execute(ssqlSt);
                     }
-
-                    string ssqlSt = $"update frFatura set CariId = {t.CariId} where Id = {dd}";
-                    int dexd = con.Execute(ssqlSt);
-
-                    VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Insert");
-                    VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Update");
+                    finally
+                    {
+                        VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Insert");
+                        VT.Exec(con, "ALTER TABLE frFatura ENABLE TRIGGER trg_ListCari_frFatura_Update");
+                    }
                     VT.CariListYenileTek(con, t.CariId);
                     return dd;
                 }

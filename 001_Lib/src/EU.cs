@@ -125,11 +125,17 @@ namespace Lib
                                           Format.Dec(acilisAlacak)
                   );
                     // The insert trigger is off only around this insert, and the single-account
-                    // list refresh below runs in its place. If the insert throws, the enable line
-                    // is skipped and the trigger stays off.
+                    // list refresh below runs in its place. If the insert throws, the trigger is
+                    // still turned back on.
                     VT.Exec(con, "ALTER TABLE frAcilisBakiye DISABLE TRIGGER trg_ListCari_frAcilisBakiye_Insert");
-                    res = con.Query<int>(qry).FirstOrDefault();
-                    VT.Exec(con, "ALTER TABLE frAcilisBakiye ENABLE TRIGGER trg_ListCari_frAcilisBakiye_Insert");
+                    try
+                    {
+                        res = con.Query<int>(qry).FirstOrDefault();
+                    }
+                    finally
+                    {
+                        VT.Exec(con, "ALTER TABLE frAcilisBakiye ENABLE TRIGGER trg_ListCari_frAcilisBakiye_Insert");
+                    }
                     VT.CariListYenileTek(con, cariId);
                     return res;
                 }
@@ -148,10 +154,16 @@ namespace Lib
                                           Format.Dec(acilisAlacak),
                                           d.Id
                                       );
-                    // Same pattern for the update trigger; a failing update leaves it disabled.
+                    // Same pattern for the update trigger, turned back on after a failing update too.
                     VT.Exec(con, "ALTER TABLE frAcilisBakiye DISABLE TRIGGER trg_ListCari_frAcilisBakiye_Update");
-                    int cnt = con.Execute(qry);
-                    VT.Exec(con, "ALTER TABLE frAcilisBakiye ENABLE TRIGGER trg_ListCari_frAcilisBakiye_Update");
+                    try
+                    {
+                        int cnt = con.Execute(qry);
+                    }
+                    finally
+                    {
+                        VT.Exec(con, "ALTER TABLE frAcilisBakiye ENABLE TRIGGER trg_ListCari_frAcilisBakiye_Update");
+                    }
                     VT.CariListYenileTek(con, cariId);
                     return d.Id;
                 }

@@ -77,12 +77,19 @@ and f.CariId = {3} and f.Seri = '' and f.Sira = '' and f.Iptal = 0 and f.Ikram =
                     Exec(con, string.Format("ALTER TABLE {0} DISABLE TRIGGER {1}", tabloAdi, triggerAdi));
                 }
                 // The update runs between the disable and enable statements. Moving it outside
-                // them would fire the trigger on the flag change.
+                // them would fire the trigger on the flag change. The enable runs even if the
+                // update throws.
                 var sql = string.Format("update {0} set Gon = 1 where Id = {1}", tabloAdi, Id);
-                con.Execute(sql);
-                if (trigger)
+                try
                 {
-                    Exec(con, string.Format("ALTER TABLE {0} ENABLE TRIGGER {1}", tabloAdi, triggerAdi));
+                    con.Execute(sql);
+                }
+                finally
+                {
+                    if (trigger)
+                    {
+                        Exec(con, string.Format("ALTER TABLE {0} ENABLE TRIGGER {1}", tabloAdi, triggerAdi));
+                    }
                 }
                 return true;
             }

@@ -313,6 +313,7 @@ namespace Tests
                 Assert.Equal(pm, Assert.Single(VT.PaketciMasalar(con, paket, 1)).Id);
                 Assert.Equal(pf, Assert.Single(DB.PaketFisDoldur(con, pm, 1, 0)).Id);
                 var liste = Assert.Single(VT.ListelePaketFis(con, DateTime.Today, DateTime.Today, 1, cari));
+                Assert.Empty(VT.ListelePaketFis(con, DateTime.Today.AddDays(-2), DateTime.Today.AddDays(-1), 1, cari));
                 Assert.Equal(24m, liste.Tutar);
                 Assert.Equal("Ali", liste.Cari);
                 Assert.Equal(pm, Assert.Single(VT.BekletPaketler(con, 2, 1)).Id);

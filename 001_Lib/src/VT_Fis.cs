@@ -375,7 +375,7 @@ and f.CariId = {3} and f.Seri = '' and f.Sira = '' and f.Iptal = 0 and f.Ikram =
                                         isnull(((select CAST((sum(SatisFiyat) * sum(Miktar)) as decimal(18,8)) from frFis where Id = f.Id and SubeId = {Ayar.SubeId})),0) as Tutar,
                                         isnull(((select isnull((sum(Tutar)),0) from frOdeme where OdemeTipiId = 0 and SubeId = {Ayar.SubeId} and FisNo = f.FisNo and CariId = 0)),0) as Nakit,
                                         isnull(((select isnull((sum(Tutar)),0) from frOdeme where OdemeTipiId > 0 and OdemeTipiId != 99 and SubeId = {Ayar.SubeId} and FisNo = f.FisNo and CariId = 0)),0) as Pos
-                                        from frFis f where f.SubeId = {Ayar.SubeId} and f.Tarih between '2020-01-01' and '2050-01-01' and f.FisNo = {pf.FisNo}
+                                        from frFis f where f.SubeId = {Ayar.SubeId} and f.Tarih between '{Tarih.GunBasi(bas):yyyy-MM-dd HH:mm:ss}' and '{Tarih.GunSonu(bit):yyyy-MM-dd HH:mm:ss}' and f.FisNo = {pf.FisNo}
                                         ) as T
                                         group by T.FisNo, T.Masa, T.MasaTip, T.Cari, T.Seri, T.Sira, T.YuzdeIsk, T.TutarIsk, T.Nakit, T.Pos
                                         ) as E

@@ -183,6 +183,9 @@ namespace Tests
                 int f1 = satis(Masa(con, salon, "1"), true);
                 Assert.Equal(new[] { 8m }, kuverler(f1));
                 Assert.Contains(VT.SatisBilgi(con, f1, 0, 1, false, 0), f => f.Aciklama.StartsWith("KUVER (%10) "));
+                // the reading that writes or rewrites the cover line returns it
+                int f5 = VT.YeniFis(con), m6 = Masa(con, salon, "6");
+                Assert.Equal(new[] { 4m, 8m }, new[] { 1, 2 }.Select(_ => { VT.Sat(con, yemek, 40, f5, m6, 0, false, 1, "", 0); return VT.SatisBilgi(con, f5, 0, 1, false, 0).Single(f => f.Aciklama.StartsWith("KUVER")).SatisFiyat; }));
                 // after writing the cover line the frFis update trigger is back on: it refreshes the account's cached balance
                 con.Execute("update frFis set CariId = 5 where FisNo = @f1", new { f1 });
                 int kuversiz = DB.EkleMasa(con, new frMasa { Masa = "2", SalonId = salon, SubeId = 1, Kuversiz = true });

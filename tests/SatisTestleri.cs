@@ -227,6 +227,9 @@ namespace Tests
                 Assert.Equal(new[] { "Çay", "Kahve" }, grup.Select(u => u.UrunAdi));
                 Assert.Equal(new[] { 3m, 1m }, grup.Select(u => u.Miktar));
                 Assert.Equal(new[] { 7.5m, 0m }, grup.Select(u => u.Tutar));
+                // reading the bill leaves the frFis update trigger on
+                con.Execute("update frFis set CariId = 8 where Id = @ikram", new { ikram });
+                Assert.Contains(8, con.Query<int>("select CariId from frListCari"));
 
                 // a timed product's note is its start time, left as it is on the first reading
                 int bilardo = DB.EkleUrun(con, new frUrun { UrunAdi = "Bilyard", MasaFiyat = 10, Sureli = true, Aktif = true });
@@ -234,6 +237,12 @@ namespace Tests
                 int sureli = VT.Sat(con, bilardo, 10, fisNo2, masa, garson, false, 1, "", 0);
                 Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), VT.FisIdToFis(con, sureli).Aciklama);
                 Assert.Equal(new object[] { true, 1m }, new object[] { VT.SatisBilgi(con, fisNo2, 0, 1, false, 0).Single().Sureli, VT.FisIdToFis(con, sureli).Miktar });
+                // read later, its quantity is the hours since it started, at a price of 0 too; the frFis update trigger stays on
+                int sifir = DB.EkleFis(con, new frFis { FisNo = fisNo2, UrunId = bilardo, SatisFiyat = 0, Miktar = 1, MasaId = masa, SubeId = 1, Tarih = DateTime.Now.AddSeconds(-5430), Aciklama = "" });
+                Assert.Equal(2, VT.SatisBilgi(con, fisNo2, 0, 1, false, 0).Count);
+                Assert.Equal(1.5m, VT.FisIdToFis(con, sifir).Miktar);
+                con.Execute("update frFis set CariId = 7 where Id = @sifir", new { sifir });
+                Assert.Contains(7, con.Query<int>("select CariId from frListCari"));
 
                 // regions count only with Ayar.MasaBolge
                 Ayar.MasaBolge = true;

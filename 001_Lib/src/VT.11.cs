@@ -185,10 +185,9 @@ namespace Lib
                             // always comes last in UrunAdi.
                             item.UrunAdi += " " + yzlk;
 
-                            // Quantity becomes elapsed time in hours, because the price is
-                            // multiplied in and then divided out again. For example, 90 minutes
-                            // gives 90 × Fiyat / 60 / Fiyat = 1.5.
-                            var m = (decimal)dk * item.Fiyat / 60 / item.Fiyat;
+                            // Quantity becomes elapsed time in hours, whatever the price, 0
+                            // included. For example, 90 minutes gives 1.5.
+                            var m = (decimal)dk / 60;
                             var a = yzlk;
 
                             // The trigger is switched off only around this one update, so that

@@ -195,47 +195,18 @@ namespace Lib
                                                 if (kt > 0)
                                                 {
                                                     Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
-                                                    var aciklama = $@"KUVER (%{Ayar.KuverYuzde}) {kt.ToString("n2")}AZN";
-
-                                                    // Only one cover line is kept per bill. If one
-                                                    // exists, its text and price are rewritten in place
-                                                    // instead of a second line being sold.
-                                                    var kuver_varmi = fisBilgi.Where(u => u.Aciklama.StartsWith("KUVER")).FirstOrDefault();
-                                                    if (kuver_varmi == null)
+                                                    try
                                                     {
-                                                        var kurie = Sat(con, kuver.Id, kt, fisNo, fb.MasaId, Login.KullaniciId, false, 1, aciklama, bolge);
-                                                    }
-                                                    else
-                                                    {
-                                                        var strSql = $@"update frFis set Aciklama = '{aciklama}', 
-                                                                                    SatisFiyat = {Format.Dec(kt)}
-                                                                                    where Id = {kuver_varmi.Id} SELECT 1";
+                                                        var aciklama = $@"KUVER (%{Ayar.KuverYuzde}) {kt.ToString("n2")}AZN";
 
-                                                        var bk = ExecInt(con, strSql);
-                                                    }
-
-                                                    // The bill is reloaded so the new or updated cover
-                                                    // line is reflected. The result is assigned only to
-                                                    // the local parameter, so the caller's list is not
-                                                    // replaced.
-                                                    fisBilgi = con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).ToList();
-                                                    Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
-                                                }
-                                            }
-                                            else
-                                            {
-                                                if (Login.Kullanicim.KuverFaiz > 0)
-                                                {
-                                                    decimal kt = (kuverTutar * Login.Kullanicim.KuverFaiz) / 100;
-                                                    if (kt > 0)
-                                                    {
-                                                        Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
-                                                        var aciklama = $@"KUVER (%{Login.Kullanicim.KuverFaiz}) {kt.ToString("n2")}AZN";
-
+                                                        // Only one cover line is kept per bill. If one
+                                                        // exists, its text and price are rewritten in place
+                                                        // instead of a second line being sold.
                                                         var kuver_varmi = fisBilgi.Where(u => u.Aciklama.StartsWith("KUVER")).FirstOrDefault();
+                                                        int kuverId = kuver_varmi?.Id ?? 0;
                                                         if (kuver_varmi == null)
                                                         {
-                                                            var kurie = Sat(con, kuver.Id, kt, fisNo, fb.MasaId, Login.KullaniciId, false, 1, aciklama, bolge);
+                                                            kuverId = Sat(con, kuver.Id, kt, fisNo, fb.MasaId, Login.KullaniciId, false, 1, aciklama, bolge);
                                                         }
                                                         else
                                                         {
@@ -246,8 +217,52 @@ namespace Lib
                                                             var bk = ExecInt(con, strSql);
                                                         }
 
-                                                        fisBilgi = con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).ToList();
+                                                        // The new or updated cover line is read back and
+                                                        // takes the old one's place in the caller's list,
+                                                        // so the bill SatisBilgi returns carries it.
+                                                        fisBilgi.Remove(kuver_varmi);
+                                                        fisBilgi.AddRange(con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).Where(u => u.Id == kuverId));
+                                                    }
+                                                    finally
+                                                    {
                                                         Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
+                                                    }
+                                                }
+                                            }
+                                            else
+                                            {
+                                                if (Login.Kullanicim.KuverFaiz > 0)
+                                                {
+                                                    decimal kt = (kuverTutar * Login.Kullanicim.KuverFaiz) / 100;
+                                                    if (kt > 0)
+                                                    {
+                                                        Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
+                                                        try
+                                                        {
+                                                            var aciklama = $@"KUVER (%{Login.Kullanicim.KuverFaiz}) {kt.ToString("n2")}AZN";
+
+                                                            var kuver_varmi = fisBilgi.Where(u => u.Aciklama.StartsWith("KUVER")).FirstOrDefault();
+                                                            int kuverId = kuver_varmi?.Id ?? 0;
+                                                            if (kuver_varmi == null)
+                                                            {
+                                                                kuverId = Sat(con, kuver.Id, kt, fisNo, fb.MasaId, Login.KullaniciId, false, 1, aciklama, bolge);
+                                                            }
+                                                            else
+                                                            {
+                                                                var strSql = $@"update frFis set Aciklama = '{aciklama}', 
+                                                                                    SatisFiyat = {Format.Dec(kt)}
+                                                                                    where Id = {kuver_varmi.Id} SELECT 1";
+
+                                                                var bk = ExecInt(con, strSql);
+                                                            }
+
+                                                            fisBilgi.Remove(kuver_varmi);
+                                                            fisBilgi.AddRange(con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).Where(u => u.Id == kuverId));
+                                                        }
+                                                        finally
+                                                        {
+                                                            Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
+                                                        }
                                                     }
                                                 }
                                             }
@@ -283,16 +298,22 @@ namespace Lib
                 };
 
                 Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
-                var fisBilgi = con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).ToList();
-
-                // Region filtering happens only when a region is given and MasaBolge is enabled.
-                // Otherwise every line of the bill is returned.
-                if (bolge > 0 && Ayar.MasaBolge)
+                List<frFis> fisBilgi;
+                try
                 {
-                    fisBilgi = fisBilgi.Where(u => u.BolgeNo == bolge).ToList();
-                }
+                    fisBilgi = con.Query<frFis>("SP_SatisBilgi", param: param, commandType: CommandType.StoredProcedure, commandTimeout: int.MaxValue).ToList();
 
-                Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
+                    // Region filtering happens only when a region is given and MasaBolge is enabled.
+                    // Otherwise every line of the bill is returned.
+                    if (bolge > 0 && Ayar.MasaBolge)
+                    {
+                        fisBilgi = fisBilgi.Where(u => u.BolgeNo == bolge).ToList();
+                    }
+                }
+                finally
+                {
+                    Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
+                }
                 // The customer's cached balance row is refreshed before any timed or cover updates
                 // are made in this call.
                 VT.CariListYenileTek(con, cariId);
@@ -335,10 +356,9 @@ namespace Lib
                             // database row gets the bare duration in Aciklama.
                             item.UrunAdi = strsure + " " + item.UrunAdi;
 
-                            // Hours billed as a quantity of the unit price: SatisFiyat cancels
-                            // out, so miktar is sureTut / 60. For example, 90 minutes gives 1.5,
-                            // and a zero SatisFiyat divides by zero and lands in the catch.
-                            decimal miktar = (sureTut * item.SatisFiyat / 60) / item.SatisFiyat;
+                            // Hours billed as a quantity of the unit price. For example, 90
+                            // minutes gives 1.5, whatever the price, 0 included.
+                            decimal miktar = (decimal)sureTut / 60;
                             var aciklama = strsure;
 
                             Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
@@ -350,7 +370,7 @@ namespace Lib
 
                 // The cover charge is worked out after the timed quantities are written but before
                 // extras are added, so it sees the list as loaded here. Its boolean result is
-                // ignored, and any list it reloads internally does not replace fisBilgi here.
+                // ignored; the cover line it writes or rewrites is put into fisBilgi.
                 KuverHesapla(con, fisBilgi, fisNo, subeId, param, bolge);
 
                 foreach (var item in fisBilgi)

@@ -115,6 +115,7 @@ namespace Tests
                 Assert.Equal(masraf, Assert.Single(VT.BankaMasrafHareketler(con, Gun, Gun, a, 1)).Id);
                 // the bank's own transfers of this branch, then the salary it paid (not stored)
                 Assert.Equal(new[] { 500m, 90m, 700m }, VT.CariVirmanHareketleri(con, Gun, Gun, a, 1).Select(h => h.Tutar));
+                Assert.Equal(new[] { virman }, VT.CariVirmanHareketleri(con, Gun, Gun, b, 1).Select(h => h.Id)); // as the target
                 Assert.Equal(gelen, Assert.Single(VT.CariVirmanHareketleriGelen(con, Gun, Gun, a, 1)).Id);
                 Assert.Equal(gelen, Assert.Single(VT.CariVirmanHareketleriGG(con, Gun, Gun, a, s2, true)).Id);
                 Assert.Equal(virman, Assert.Single(VT.CariVirmanHareketleriGG(con, Gun, Gun, 1, s2, false)).Id);

@@ -245,6 +245,9 @@ namespace Lib
                     {
                         var param = new { tutar = mik, fisNo, odemeYeri = odemeYon, kasiyerId = Login.KullaniciId, dovizTipi = doviztipi, kuver, subeId = Ayar.SubeId, cariId, bolge };
                         int odemeId = OdemeIdAl(con, param);
+                        // No payment recorded: no line is marked as taken or tied to it.
+                        if (odemeId <= 0)
+                            return false;
                         // With a region above 0, every line SatisBilgi returned is marked as taken
                         // and tied to this payment, before any selection below is looked at.
                         if(bolge > 0)
@@ -258,9 +261,8 @@ namespace Lib
                         {
                             // Every frFis update in this method runs with
                             // trg_ListCari_frFis_Update disabled; the balance that trigger would
-                            // keep is refreshed once by CariListYenileTek at the end instead. If
-                            // an update throws, the catch does not re-enable the trigger, so it
-                            // stays off for later writes.
+                            // keep is refreshed once by CariListYenileTek at the end instead. Exec
+                            // logs and swallows its own errors, so each enable runs.
                             Exec(con, $@"ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
                             Exec(con, $@"update frFis set CariId = {cariId} where FisNo = {fisNo} and SubeId = {Ayar.SubeId}");
                             Exec(con, $@"ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
@@ -368,11 +370,17 @@ namespace Lib
             int fisId = 0;
             try
             {
-                // The insert trigger is turned off only around SP_FisEkle. If the procedure
-                // throws, it is not turned back on.
+                // The insert trigger is turned off only around SP_FisEkle, and back on even if
+                // the procedure throws.
                 Exec(con, $@"ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Insert");
-                fisId = con.Query<int>("SP_FisEkle", param, null, true, int.MaxValue, CommandType.StoredProcedure).FirstOrDefault();
-                Exec(con, $@"ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Insert");
+                try
+                {
+                    fisId = con.Query<int>("SP_FisEkle", param, null, true, int.MaxValue, CommandType.StoredProcedure).FirstOrDefault();
+                }
+                finally
+                {
+                    Exec(con, $@"ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Insert");
+                }
                 return fisId;
             }
             catch (Exception ex)
@@ -614,12 +622,10 @@ namespace Lib
                                 and b.Tarih between '{bas.ToString("yyyy-MM-dd HH:mm:ss")}' and '{bit.ToString("yyyy-MM-dd HH:mm:ss")}'
                                 and b.Masraf = 0 and b.SubeId = {subeId}";
                 var res = con.Query<frBankaHareket>(sql).ToList();
-                // The second query is the same text with KaynakId swapped for HedefId, so the
-                // result holds movements where the account is the source and then those where it
-                // is the target. Both the where clause and the subselects are rewritten, so in the
-                // second set KaynakCariTip and KaynakBankaKodu both describe the target side. Any
-                // new column or condition that mentions KaynakId is swapped too.
-                sql = sql.Replace("KaynakId", "HedefId");
+                // The second query is the same text with the where clause's KaynakId swapped for
+                // HedefId, so the result holds movements where the account is the source and then
+                // those where it is the target. The subselects keep describing each side.
+                sql = sql.Replace("where b.KaynakId", "where b.HedefId");
                 var res1 = con.Query<frBankaHareket>(sql).ToList();
                 res.AddRange(res1);
 

@@ -268,6 +268,7 @@ namespace Tests
                 Assert.True(sevk.Id > 0, Loglar(con));
                 Assert.Equal(new object[] { "Ali", "Ekmek", 12m, 0m }, new object[] { sevk.Cari, sevk.Urun, sevk.Bakiye, sevk.Miktar });
                 sevk.Miktar = 10;
+                sevk.Tarih = DateTime.Today.AddHours(9);
                 Assert.Equal(sevk.Id, DB.EkleSevkiyat(con, sevk));
                 Assert.Equal(10m, VT.SevkiyatBilgi(con, sevk.Id).Miktar);
                 var kayitli = Assert.Single(VT.ListSevkiyat(con, DateTime.Today, plasiyer, 0, false, 1));
@@ -277,6 +278,7 @@ namespace Tests
                 Assert.Equal(40m, Assert.Single(VT.ListSevkiyatForIrsaliye(con, DateTime.Today, plasiyer, 0)).SatisTutari);
                 Assert.Equal(40m, Assert.Single(VT.ListSevkFaturaKes(con, DateTime.Today, DateTime.Today.AddDays(1), plasiyer, true)).Tutar);
                 var faturalik = VT.ListSevkiyatForFatura(con, DateTime.Today, DateTime.Today.AddDays(1), 0, ali, true);
+                Assert.Single(VT.ListSevkiyatForFatura(con, DateTime.Today, DateTime.Today, 0, ali, true)); // the last day whole
                 Assert.Equal(40m, Assert.Single(VT.SevkCfOlanlariTirasla(con, faturalik)).SatisTutari);
                 Assert.Equal(40m, Assert.Single(VT.SevkHareketleri(con, DateTime.Today, DateTime.Today.AddDays(1), ali)).Borc);
                 Assert.True(VT.SevkFaturaKes(con, faturalik, ali, DateTime.Now));
@@ -293,6 +295,15 @@ namespace Tests
                 Assert.Equal(new[] { 40m, 10m, 5.9m }, faturalar.Select(f => f.ToplamTutar));
                 Assert.Equal("TB EF1", faturalar[2].SeriNo + " " + faturalar[2].SiraNo);
                 Assert.Equal(67.9m, Bakiye(con, ali));
+                // with no receipts to invoice the frFis update trigger stays on: a receipt's change reaches the balance
+                int fis23 = Fis(con, 23, ali, 5, DateTime.Now);
+                foreach (var kes in new Func<bool>[] { () => VT.PosFaturaKes(con, new List<frFis>(), ali, DateTime.Now, true), () => VT.PosFaturaKesEF(con, new List<frFis>(), ali, DateTime.Now, "EF2", "") })
+                {
+                    decimal once = Bakiye(con, ali);
+                    Assert.True(kes());
+                    con.Execute("update frFis set SatisFiyat = SatisFiyat + 1 where Id = @fis23", new { fis23 });
+                    Assert.Equal(once + 1, Bakiye(con, ali));
+                }
 
                 Fis(con, 30, sube, 5, DateTime.Now);
                 var transfer = Assert.Single(VT.ListSubeTransfer(con, DateTime.Today, DateTime.Today.AddDays(1), 1, sube));

@@ -27,7 +27,7 @@ namespace Lib
                         // Maliyet keeps the value returned by the procedure.
                         if (sa.SonAlis == 0)
                         {
-                            var receteDetayList = ListReceteDetay(con, Ayar.SubeId, sa.Id, DateTime.Today);
+                            var receteDetayList = ListReceteDetay(con, subeId, sa.Id, DateTime.Today);
                             if (receteDetayList.Count > 0)
                             {
                                 sa.Maliyet = receteDetayList.Sum(u => u.BirimMaliyet);
@@ -449,8 +449,9 @@ namespace Lib
 
                 // When CariTriggerKullanma is false the per-row trigger on frFis is switched off
                 // for the batch of updates. The ALTER TABLE is table-wide, so other sessions
-                // writing frFis also run without it until it is re-enabled.
-                if (!Ayar.CariTriggerKullanma)
+                // writing frFis also run without it until it is re-enabled. With no receipts
+                // there is no last row to switch it back on at, so it is not switched off.
+                if (!Ayar.CariTriggerKullanma && sayi > 0)
                     Exec(con, @"ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
                 foreach (var fs in fisler)
                 {
@@ -458,7 +459,7 @@ namespace Lib
                     // The ENABLE runs just before the last row's update, not after it, so only
                     // that final update fires trg_ListCari_frFis_Update; every earlier row is
                     // updated with the trigger off. With one receipt the trigger is never disabled
-                    // in effect, and with an empty list it is disabled and never re-enabled.
+                    // in effect.
                     if (tur == sayi)
                         if (!Ayar.CariTriggerKullanma)
                             Exec(con, @"ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
@@ -574,14 +575,13 @@ namespace Lib
                 // efNo becomes an empty Sira.
                 string efNoSql = (efNo ?? "").Replace("'", "''");
 
-                if (!Ayar.CariTriggerKullanma)
+                if (!Ayar.CariTriggerKullanma && sayi > 0)
                     Exec(con, @"ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
                 foreach (var fs in fisler)
                 {
                     tur++;
                     // As in PosFaturaKes, only the last receipt's update runs with the trigger on
-                    // again; an empty list leaves the trigger disabled because this branch is
-                    // never reached.
+                    // again; with an empty list it is never switched off.
                     if (tur == sayi)
                         if (!Ayar.CariTriggerKullanma)
                             Exec(con, @"ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
@@ -618,7 +618,7 @@ namespace Lib
                                         and s.FaturaSira = ''
                                         and s.CariId = {0} 
                                         and s.Tarih between '{1}' and '{2}' ",
-                                            cariId, bas.ToString("yyyy-MM-dd"), bit.ToString("yyyy-MM-dd"));
+                                            cariId, bas.ToString("yyyy-MM-dd"), Tarih.GunSonu(bit).ToString("yyyy-MM-dd HH:mm:ss"));
                 if (plasiyerId > 0)
                     sql += string.Format(" and s.PlasiyerId = {0} ", plasiyerId);
                 // By default only shipments that already have a waybill are listed; irsaliyeli

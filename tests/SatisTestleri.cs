@@ -70,15 +70,16 @@ namespace Tests
                 int fisNo2 = VT.YeniFis(con);
                 int id2 = DB.EkleFis(con, new frFis { FisNo = fisNo2, UrunId = kahve, SatisFiyat = 4, Miktar = 1, SubeId = 1, Tarih = DateTime.Now });
                 Assert.Equal(fisNo2, VT.FisIdToFis(con, id2).FisNo);
-                // branch 2's receipt of the same number keeps its line, tray and kitchen row
+                // branch 2's receipt of the same number keeps its line, tray, kitchen and ticket rows
                 int diger = DB.EkleFis(con, new frFis { FisNo = fisNo2, UrunId = kahve, SatisFiyat = 4, Miktar = 1, SubeId = 2, Tarih = DateTime.Now });
                 int tepsi = DB.EkleTepsi(con, new frTepsi { UrunId = kahve, FisId = diger, FisNo = fisNo2, SubeId = 2, Tarih = DateTime.Now, SKT = DateTime.Now });
-                con.Execute("insert into frTabletMutfak (FisId, FisNo) values (@diger, @fisNo2)", new { diger, fisNo2 });
+                con.Execute("insert into frTabletMutfak (FisId, FisNo) values (@diger, @fisNo2) insert into frFisAdisyon (FisNo) values (@fisNo2)", new { diger, fisNo2 });
                 Assert.True(DB.SilFis(con, fisNo2, 1));
                 Assert.Null(VT.FisIdToFis(con, id2));
                 Assert.Equal(fisNo2, VT.FisIdToFis(con, diger).FisNo);
                 Assert.Equal(fisNo2, Bilgi.Tepsi(con, tepsi).FisNo);
                 Assert.Equal(diger, con.Query<int>("select FisId from frTabletMutfak where FisNo = @fisNo2", new { fisNo2 }).Single());
+                Assert.Equal(1, VT.Say(con, "select count(Id) from frFisAdisyon where FisNo = " + fisNo2));
                 Assert.NotNull(VT.FisIdToFis(con, id));
 
                 int temp = Ekle.FisTemps(con, new frFisTemps { FisId = id, FisNo = fisNo, UrunAdi = "Çay", Miktar = 1, Fiyat = 2.5m, SiparisTarihi = DateTime.Now });

@@ -98,7 +98,7 @@ namespace Lib
                 Lib.Ekle.KullaniciLog(con, Islem.Sil, $"frFis FisNo : {fisNo + " SubeId: " + subeId}", fisNo);
                 string sqlSt = $@"delete from frFis where FisNo = {fisNo} and SubeId = {subeId}
                                     update frTepsi set FisId = 0, FisNo = 0 where FisNo = {fisNo} and SubeId = {subeId}
-                                    delete from frFisAdisyon where FisNo = {fisNo} 
+                                    delete from frFisAdisyon where FisNo = {fisNo} and not exists (select Id from frFis where FisNo = {fisNo})
                                     delete from frFisIlave where FisNo = {fisNo} and SubeId = {subeId}
                                     delete from frFisIskonto where FisNo = {fisNo} and SubeId = {subeId}
                                     delete from frPaketFis where FisNo = {fisNo} and SubeId = {subeId}

@@ -246,6 +246,8 @@ namespace Tests
                 int alis = DB.EkleFaturaTS(con, new frFatura { CariId = veli, Tip = 1, Tarih = Gun2, VadeTarihi = Gun2, SeriNo = "A", SiraNo = "2", SubeId = 1, ToplamTutar = 8 },
                     new List<frFaturaDetay> { new frFaturaDetay { UrunId = urun, BirimId = birim, Miktar = 4, Fiyat = 2, Aciklama = "Kutu" } });
                 Assert.Equal(alis, VT.FaturaSorBySeriSira(con).Id);
+                // branch 2 can't delete branch 1's invoice, nor its lines
+                DB.FaturaSil(con, alis, "", "", 2);
                 Assert.Equal("Kutu", Assert.Single(VT.TSFaturaDetaylar(con, alis)).Aciklama);
                 Assert.Equal(3, VT.SonFatNo(con, 1));
                 Assert.Equal("A", VT.SonFatSeri(con, 1));
@@ -404,6 +406,11 @@ namespace Tests
                 Assert.Single(VT.TSFaturaDetaylar(con, f1));
                 Assert.True(DB.SilEntity(con, "frFaturaDetay", VT.TSFaturaDetaylar(con, f2)[0].Id));
                 Assert.Null(VT.FaturaBilgi(con, f2));
+                // branch 2 can't delete branch 1's invoice, nor its lines
+                Ayar.SubeId = 2;
+                Assert.False(DB.SilEntity(con, "frFatura", f1));
+                Ayar.SubeId = 1;
+                Assert.Single(VT.TSFaturaDetaylar(con, f1));
                 Assert.True(DB.SilEntity(con, "frFatura", f3));
                 Assert.Empty(VT.TSFaturaDetaylar(con, f3));
                 Assert.Equal(f1, Assert.Single(VT.TSFaturalar(con, 1)).Id);

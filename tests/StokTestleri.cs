@@ -221,6 +221,13 @@ namespace Tests
                 int k2 = DB.EkleKoli(con, new frKoli { Barkod = "k", DepoId = 2, SubeId = 1, Tarih = Bugun });
                 Assert.Equal(k2, DB.EkleKoli(con, new frKoli { Id = k2, Barkod = "k2", DepoId = 3, SubeId = 1, Tarih = Bugun }));
                 Assert.Equal("k2 3", VT.KoliBilgi(con, k2).Barkod + " " + VT.KoliBilgi(con, k2).DepoId);
+
+                // deleting a crate drops its trays from it; a crate of branch 2 is kept whole
+                int k3 = DB.EkleKoli(con, new frKoli { Barkod = "k3", SubeId = 2, Tarih = Bugun });
+                DB.EkleKoliDetay(con, new frKoliDetay { KoliId = k3, TepsiId = t3 });
+                Assert.False(DB.SilEntity(con, "frKoli", k3));
+                Assert.True(DB.SilEntity(con, "frKoli", koli.Id));
+                Assert.Equal(new[] { k3 }, con.Query<int>("select KoliId from frKoliDetay"));
             }
         }
 

@@ -34,7 +34,7 @@ namespace Lib
                 var fatura = con.Query<frFatura>($"select * from frFatura where Id = {id}").FirstOrDefault();
 
 
-                string sqlSt = $@"delete from frFaturaDetay where FaturaId = {id}
+                string sqlSt = $@"delete from frFaturaDetay where FaturaId = {id} and FaturaId in (select Id from frFatura where Id = {id} and SubeId = {subeId})
                                 delete from frFatura where Id = {id} and SubeId = {subeId}";
                 Lib.Ekle.KullaniciLog(con, Islem.Sil, $"frFatura Seri : {seri + " Sira: " + sira + " SubeId: " + subeId}", id);
 
@@ -144,7 +144,7 @@ namespace Lib
                 }
                 else if (tableName == "frFatura")
                 {
-                    sqlSt = $@"delete from frFaturaDetay where FaturaId = {id}
+                    sqlSt = $@"delete from frFaturaDetay where FaturaId = {id} and FaturaId in (select Id from frFatura where Id = {id} and SubeId = {Ayar.SubeId})
                                 delete from frFatura where Id = {id} and SubeId = {Ayar.SubeId}";
                     string s = $"select * from frFatura where Id = {id} and SubeId = {Ayar.SubeId}";
 
@@ -229,7 +229,7 @@ namespace Lib
                 else if (tableName == "frKoli")
                 {
                     sqlSt = $@"delete from frKoli where Id = {id} and SubeId = {Ayar.SubeId}
-                             delete from frKoliDetay where KoliId = {id}";
+                             delete from frKoliDetay where KoliId = {id} and not exists (select Id from frKoli where Id = {id})";
                     dd = con.Execute(sqlSt);
                     Lib.Ekle.KullaniciLog(con, Islem.Sil, $"{tableName + " SubeId: "}" + Ayar.SubeId, id);
                 }

@@ -140,6 +140,11 @@ namespace Tests
 
                 Assert.Equal(new[] { cay }, VT.TSUrun(con).Select(x => x.Id));
                 Assert.Equal(4, VT.TSTumUrun(con).Count);
+
+                // a product sold, even only in another branch, is made inactive; one never sold is deleted
+                DB.EkleFis(con, new frFis { FisNo = 1, UrunId = kuver, Miktar = 1, SubeId = 2, Tarih = DateTime.Now });
+                Assert.True(DB.SilEntity(con, "frUrun", kuver) && DB.SilEntity(con, "frUrun", hizli));
+                Assert.Equal(new[] { false }, con.Query<bool>("select Aktif from frUrun where Id in @ids", new { ids = new[] { kuver, hizli } }));
                 Temiz(con);
             }
         }

@@ -121,7 +121,7 @@ namespace Lib
                 string sqlSt = "";
                 if(tableName == "frUrun")
                 {
-                    sqlSt = $"select count(Id) from frFis where UrunId = {id} and SubeId = {Ayar.SubeId} ";
+                    sqlSt = $"select count(Id) from frFis where UrunId = {id} ";
                     var c = con.Query<int>(sqlSt).FirstOrDefault();
                     var d = con.Query<int>($"select count(Id) from frFaturaDetay where UrunId = {id}").FirstOrDefault();
                     if(c+d > 0)

@@ -861,7 +861,7 @@ CREATE TABLE [dbo].[frMasrafTipi] (
 )
 GO
 
--- VT.7 inserts rows without a column list: the columns after Id stay in this order.
+-- VT.MenuTamamla inserts rows without a column list: the columns after Id stay in this order.
 CREATE TABLE [dbo].[frMenu] (
     [Id] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [Menu] nvarchar(250),

@@ -1,6 +1,6 @@
 -- Sales: receipts (frFis lines), the bill and the kitchen tickets.
 
--- VT.YeniFis: the next receipt number. frFisTemp is its counter (emptied with frFis by VT.18's
+-- VT.YeniFis: the next receipt number. frFisTemp is its counter (emptied with frFis by VT.Sifirla's
 -- truncate list); a number is never handed out twice, even before its first line is sold.
 CREATE PROCEDURE [dbo].[SP_YeniFis]
 AS

@@ -2,7 +2,7 @@
 
 -- The main branch. The web app takes as its branch the one with MasterSube = 1 among the active
 -- accounts of Tip 7 (VT.ListSube), and the code never sets MasterSube; branch 1 is also written in
--- as the main branch (VT.12 tray queries, VT.yap).
+-- as the main branch (the tray queries of VT.DuzeltEslesmeyenler, VT.yap).
 SET IDENTITY_INSERT [dbo].[frCari] ON
 GO
 INSERT INTO [dbo].[frCari] ([Id], [Tip], [Ad], [Aktif], [MasterSube]) VALUES (1, 7, N'Merkez', 1, 1)

@@ -15,19 +15,20 @@ namespace Lib
             Perakende = 2,
             Bayi = 4,
             Banka = 5,
-            // The parent account whose Tip 4 sub-accounts point at it through UstCari (VT.11 ListCari).
+            // The parent account whose Tip 4 sub-accounts point at it through UstCari (VT.ListCari).
             Cari = 6,
             Sube = 7,
             Personel = 8,
-            // VT.3's names for the same kinds: the store partner is the branch's own account, salary
-            // accounts are staff accounts, and POS payment accounts are Tip 5 accounts (VT.7, VT.11).
+            // VT.CariHareket's names for the same kinds: the store partner is the branch's own
+            // account, salary accounts are staff accounts, and POS payment accounts are Tip 5
+            // accounts (VT.ListCariGunlukEkstre, VT.ListCari).
             Magaza = Sube,
             Maas = Personel,
             PosHesap = Banka
         }
 
         /// <summary>
-        /// frFatura.Tip: VT.5 writes 2 for a sale, and sp_StokHareket rows show Tip 1 as an entry.
+        /// frFatura.Tip: VT.SevkFaturaKes and VT.PosFaturaKes write 2 for a sale, and sp_StokHareket rows show Tip 1 as an entry.
         /// </summary>
         public enum FaturaTip
         {
@@ -36,8 +37,9 @@ namespace Lib
         }
 
         /// <summary>
-        /// frFatura.EvrakTipi. Stock movements show 1 as a receipt and 3 as an invoice (VT.4); VT.5
-        /// writes 4 for the invoice made from shipments and 5 for the retail invoice.
+        /// frFatura.EvrakTipi. Stock movements show 1 as a receipt and 3 as an invoice
+        /// (VT.StokHareketleri); VT.SevkFaturaKes writes 4 for the invoice made from shipments and
+        /// VT.PosFaturaKes 5 for the retail invoice.
         /// </summary>
         public enum FaturaEvrakTipi
         {
@@ -52,15 +54,15 @@ namespace Lib
         /// </summary>
         public enum KasaHareketTipi
         {
-            // Virman rows ("Virman - ...", KasaHareketId 99) are built without a type (VT.3).
+            // Virman rows ("Virman - ...", KasaHareketId 99) are built without a type (VT.CariHareket).
             Transfer = 0,
-            // VT.3 and VT.7 write 2 on cash-box collection and payment rows.
+            // VT.CariHareket and VT.ListCariGunlukEkstre write 2 on cash-box collection and payment rows.
             Tahsilat = 2,
             MasrafGelir = 2,
-            // VT.10 writes 11 on cheque rows, whose Borc and Alacak are kept as built.
+            // VT.ListCekForEkstre writes 11 on cheque rows, whose Borc and Alacak are kept as built.
             CekCekVerilenEkstredeGozukur = 11,
             // The rest are written and read only by name; they differ from 0, 2, 11 and from 17,
-            // which VT.2 writes on discount rows.
+            // which VT.SatisFisIskontolar writes on discount rows.
             MaasTahakkuk = 12,
             MaasBanka = 13,
             BankaMasraf = 14,
@@ -72,7 +74,7 @@ namespace Lib
         }
 
         /// <summary>
-        /// Fixed KasaHareketId values: VT.3 gives virman rows KasaHareketId 99.
+        /// Fixed KasaHareketId values: VT.CariHareket gives virman rows KasaHareketId 99.
         /// </summary>
         public enum SistemKasaId
         {
@@ -100,7 +102,7 @@ namespace Lib
 
     /// <summary>
     /// Where a sale was made: the Tip of the receipt's salon, 0 when the receipt has no table
-    /// ("HIZLI SATIS", as VT_Fis and Z read MasaTip).
+    /// ("HIZLI SATIS", as VT.Fis.cs and Z read MasaTip).
     /// </summary>
     public enum SatisOdemeYeri
     {

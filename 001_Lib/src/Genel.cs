@@ -10,7 +10,7 @@ namespace Lib
     public static class Genel
     {
         /// <summary>
-        /// The lines last prepared for the customer display (VT.13 sets it with the receipt lines).
+        /// The lines last prepared for the customer display (VT.SatisBilgi sets it with the receipt lines).
         /// </summary>
         public static List<frFis> MusteriEkraniList { get; set; }
 

@@ -39,7 +39,7 @@ namespace Lib
         }
 
         /// <summary>
-        /// A trace row without an exception (VT.5 writes its invoice steps this way).
+        /// A trace row without an exception (VT.PosFaturaKes writes its invoice steps this way).
         /// </summary>
         public static void Yzdb(SqlConnection con, string sinif, string metod, string detay)
         {

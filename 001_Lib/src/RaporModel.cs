@@ -127,7 +127,7 @@ namespace Lib
         /// Total of the payments of one kind: cash is OdemeTipiId 0, card any type above 0 other
         /// than 99 (on account). fisOdemeleri keeps only payments that close a receipt (FisNo above
         /// 0); cariHaric leaves out payments recorded for an account (CariId above 0), as the
-        /// receipt lists count Nakit and Pos (VT_Fis, Z).
+        /// receipt lists count Nakit and Pos (VT.Fis.cs, Z).
         /// </summary>
         public static decimal SatisOdemeTipiToplam(SqlConnection con, DateTime bas, DateTime bit, SatisOdemeTuru tur, int subeId, bool fisOdemeleri, bool cariHaric)
         {
@@ -178,7 +178,7 @@ namespace Lib
         /// <summary>
         /// Extras on the sold lines. An extra priced per unit counts Fiyat × the line's Miktar, a
         /// fixed one (Sabit) its Fiyat once; Arti adds to the price and Eksi takes off, with the
-        /// same flag rules as the receipt statements (VT.2).
+        /// same flag rules as the receipt statements (VT.SatisFisler).
         /// </summary>
         public static List<rprIlave> IlaveHesapla(SqlConnection con, DateTime bas, DateTime bit, int subeId)
         {

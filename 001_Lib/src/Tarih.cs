@@ -27,7 +27,7 @@ namespace Lib
 
         /// <summary>
         /// A start before any stored movement, for balances "from the beginning". It is 1 January
-        /// so that its culture-dependent text (VT.6 passes Ezel().ToString()) reads the same
+        /// so that its culture-dependent text (VT.ListSevkiyat passes Ezel().ToString()) reads the same
         /// whether day or month comes first, and it fits smalldatetime as well as datetime.
         /// </summary>
         public static DateTime Ezel()

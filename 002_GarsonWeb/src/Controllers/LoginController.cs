@@ -47,7 +47,7 @@ namespace GarsonWeb.Controllers
                     else
                     {
                         int kuverYuzdeTuru = 0;
-                        bool donusturduMu = int.TryParse(kuverYuzde, out kuverYuzdeTuru);
+                        int.TryParse(kuverYuzde, out kuverYuzdeTuru);
                         Ayar.KuverYuzde = kuverYuzdeTuru;
                     }
                 }
@@ -248,8 +248,8 @@ namespace GarsonWeb.Controllers
             try
             {
 
-                frMasa eskiMasa = VT.DoluMasalar(db.con(), false, yeniSalon).Where(u => u.Id == ym).FirstOrDefault();
-                if (eskiMasa == null)
+                frMasa yeniMasa = VT.DoluMasalar(db.con(), false, yeniSalon).Where(u => u.Id == ym).FirstOrDefault();
+                if (yeniMasa == null)
                     return Json(false);
                 else
                     return Json(true);
@@ -394,7 +394,7 @@ namespace GarsonWeb.Controllers
             try
             {
                 int fis = (int)Session["FisNo"];
-                bool sonuc = VT.Exec(db.con(), string.Format("update frTabletMutfak set Onaylandi = 1 where FisNo = {0}", fis));
+                VT.Exec(db.con(), string.Format("update frTabletMutfak set Onaylandi = 1 where FisNo = {0}", fis));
 
 
 
@@ -444,7 +444,7 @@ namespace GarsonWeb.Controllers
                 {
 
                    
-                    bool yaz = VT.Exec(db.con(), string.Format(@"INSERT INTO [dbo].[frTabletAdisyon]
+                    VT.Exec(db.con(), string.Format(@"INSERT INTO [dbo].[frTabletAdisyon]
                                                    ([FisNo]
                                                    ,[Yazdirildi])
                                              VALUES
@@ -458,11 +458,11 @@ namespace GarsonWeb.Controllers
                         foreach (frSalon salon in salonlar)
                         {
                             List<frMasa> masalar = VT.Masalar(db.con(), Ayar.SubeId, salon.Id);
-                            foreach (frMasa eskiMasa in masalar)
+                            foreach (frMasa masa in masalar)
                             {
-                                if (eskiMasa.FisTutar > 0 && eskiMasa.FisNo == fis)
+                                if (masa.FisTutar > 0 && masa.FisNo == fis)
                                 {
-                                    frMasa masaEnt = Bilgi.Masa(db.con(), eskiMasa.Id);
+                                    frMasa masaEnt = Bilgi.Masa(db.con(), masa.Id);
 
                                     if (masaEnt != null)
                                     {
@@ -509,15 +509,15 @@ namespace GarsonWeb.Controllers
                         {
                             try
                             {
-                                string[] silinenIlaveIds = itemId.Split('_');
-                                int ilaveIdsi = Convert.ToInt32(silinenIlaveIds[0]);
+                                string[] ilaveParcalari = itemId.Split('_');
+                                int ilaveIdsi = Convert.ToInt32(ilaveParcalari[0]);
                                 List<frFisIlave> fiskiIlaveler = VT.FisIlaveBilgi(db.con(), fisId).Where(u => u.IlaveId == ilaveIdsi).ToList();
                                 if (fiskiIlaveler.Count == 0)
                                 {
                                     frIlave ilave = VT.IlaveBilgi(db.con(), ilaveIdsi);
                                     if (ilave != null)
                                     {
-                                        frFisIlave hange = new frFisIlave()
+                                        frFisIlave fisIlave = new frFisIlave()
                                         {
                                             FisId = fisId,
                                             Fiyat = ilave.Fiyat,
@@ -528,7 +528,7 @@ namespace GarsonWeb.Controllers
                                             IlaveUrunId = ilave.IlaveUrunId
                                         };
 
-                                        int setir = DB.EkleFisIlave(db.con(), hange);
+                                        DB.EkleFisIlave(db.con(), fisIlave);
                                     }
                                 }
                             }
@@ -538,7 +538,7 @@ namespace GarsonWeb.Controllers
                                 Log.Yzdb(db.con(), hata, System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType.Name, System.Reflection.MethodInfo.GetCurrentMethod().Name);
                             }
                         }
-                       bool dongu= MutfakFisEkle(fisId, fis.Miktar, false);
+                       MutfakFisEkle(fisId, fis.Miktar, false);
                     }
                 }
                 return Json(true);
@@ -558,8 +558,8 @@ namespace GarsonWeb.Controllers
                 {
                     SubeAyarla();
                 }
-                frMasa masadakiBir = VT.MasaBilgiEnt(db.con(), masaId);
-                List<frMasa> masalar = VT.Masalar(db.con(), Ayar.SubeId, masadakiBir.SalonId);
+                frMasa masaBilgi = VT.MasaBilgiEnt(db.con(), masaId);
+                List<frMasa> masalar = VT.Masalar(db.con(), Ayar.SubeId, masaBilgi.SalonId);
                 frMasa masaEnt = masalar.Where(u => u.Id == masaId).FirstOrDefault();
                 if (masaEnt != null)
                 {
@@ -578,18 +578,18 @@ namespace GarsonWeb.Controllers
                 if (Ayar.SubeId > 0)
                 {
                     decimal fiyat = VT.FiyatOgren(db.con(), urunId);
-                    int dd = VT.Sat(db.con(), urunId, fiyat, fisNo, masaId, garsonId, false, mik, aciklama, 0);
+                    int fisId = VT.Sat(db.con(), urunId, fiyat, fisNo, masaId, garsonId, false, mik, aciklama, 0);
 
-                    if (dd > 0)
+                    if (fisId > 0)
                     {
-                        frFis eklenenSatir = VT.FisIdToFis(db.con(), dd);
+                        frFis eklenenSatir = VT.FisIdToFis(db.con(), fisId);
                         if (eklenenSatir != null)
                         {
-                            frUrun urunler = VT.UrunBilgi(db.con(), eklenenSatir.UrunId);
-                            if (urunler != null)
+                            frUrun urun = VT.UrunBilgi(db.con(), eklenenSatir.UrunId);
+                            if (urun != null)
                             {
-                                eklenenSatir.Kategori = urunler.Kategori;
-                                eklenenSatir.KategoriId = urunler.KategoriId;
+                                eklenenSatir.Kategori = urun.Kategori;
+                                eklenenSatir.KategoriId = urun.KategoriId;
                             }
                         }
 
@@ -598,7 +598,7 @@ namespace GarsonWeb.Controllers
 
                         if (tabletMutfakEkle)
                         {
-                            bool Eklendi = MutfakFisEkle(dd, mik, false);
+                            MutfakFisEkle(fisId, mik, false);
                         }
                         Session["FisNo"] = fisNo;
 
@@ -707,8 +707,7 @@ namespace GarsonWeb.Controllers
             SatisModel satisModel = new SatisModel();
             List<frSalon> salonlar = VT.ListSalon(db.con(), Ayar.SubeId);
             satisModel.Salonlar = salonlar;
-            List<frMasa> masa = VT.ListMasa(db.con(), 0);
-            satisModel.Masalar = masa;
+            satisModel.Masalar = VT.ListMasa(db.con(), 0);
             satisModel.Fisler = new List<frFis>();
             if (_fisNo > 0)
                 satisModel.Fisler = VT.SatisBilgi(db.con(), _fisNo, 0, Ayar.SubeId, false, 0);
@@ -769,18 +768,17 @@ namespace GarsonWeb.Controllers
         {
             Session["FisNo"] = _fisNo;
             UrunModel urunModel = new UrunModel();
-            var date = new { kategId };
-            List<frAltKategori> altkategoriler = VT.AltKategDoldur(db.con(), date);
+            var prm = new { kategId };
+            List<frAltKategori> altkategoriler = VT.AltKategDoldur(db.con(), prm);
 
             urunModel.AltKategoriler = new List<frAltKategori>();
             if (altkategoriler.Count > 0)
                 urunModel.AltKategoriler.AddRange(altkategoriler);
 
-            List<frUrun> altKategUrunler = new List<frUrun>();
-            List<frUrun> urunlerr = VT.KategUrunDoldur(db.con(), kategId, false);
+            List<frUrun> urunler = VT.KategUrunDoldur(db.con(), kategId, false);
             urunModel.Urunler = new List<frUrun>();
-            if (urunlerr.Count > 0)
-                urunModel.Urunler = urunlerr;
+            if (urunler.Count > 0)
+                urunModel.Urunler = urunler;
 
 
             List<frIlave> ilaveler = VT.FisIlaveleriTumu(db.con());
@@ -807,11 +805,10 @@ namespace GarsonWeb.Controllers
 
             urunModel.AltKategoriler = new List<frAltKategori>();
 
-            List<frUrun> altKategUrunler = new List<frUrun>();
-            List<frUrun> urunlerr = VT.AltKategUrunDoldur(db.con(), kategId);
+            List<frUrun> urunler = VT.AltKategUrunDoldur(db.con(), kategId);
             urunModel.Urunler = new List<frUrun>();
-            if (urunlerr.Count > 0)
-                urunModel.Urunler = urunlerr;
+            if (urunler.Count > 0)
+                urunModel.Urunler = urunler;
 
 
             List<frIlave> ilaveler = VT.FisIlaveleriTumu(db.con());

@@ -26,7 +26,7 @@ namespace Lib
                                                   ,[OdemeTipiId] = {7}
                                  WHERE Id = {8}".Frmt(t.FitnessCariId, t.Miktar, Format.Dec(t.Tutar), Format.Trh(t.Tarih), t.IslemTipiId, t.KasiyerId, Format.Trh(t.SKT, false), t.OdemeTipiId, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -76,7 +76,7 @@ namespace Lib
                                                   ,[Barkod] = {2}
                                  WHERE Id = {3}".Frmt(Format.Bit(t.Aktif), Format.Str(t.Ad), Format.Str(t.Barkod), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -120,7 +120,7 @@ namespace Lib
                                                   ,[Aciklama] = {4}
                                  WHERE Id = {5}".Frmt(t.EskiMasaId, t.YeniMasaId, t.EskiFisNo, t.YeniFisNo, Format.Str(t.Aciklama), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -163,7 +163,7 @@ namespace Lib
                                               ,[Ad] = {1}
                                      WHERE Id = {2}".Frmt(Format.Bit(t.Aktif), Format.Str(t.Ad), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -411,7 +411,7 @@ namespace Lib
                                                   ,[OnayTarih] = {7}
                                  WHERE Id = {8}".Frmt(t.MasaId, t.UrunId, Format.Str(t.Aciklama), t.Miktar, Format.Bit(t.Onaylandi), Format.Bit(t.Vazgecildi), Format.Trh(t.Tarih), Format.Trh(t.OnayTarih), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -461,7 +461,7 @@ namespace Lib
                                                   ,[short_id] = {4}
                                  WHERE Id = {5}".Frmt(t.FisNo, t.document_number, Format.Str(t.long_id), t.shift_document_number, Format.Str(t.short_id), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -509,7 +509,7 @@ namespace Lib
                                                   ,[Miktar] = {6}
                                  WHERE Id = {7}".Frmt(t.SubeId, t.KaynakDepoId, t.HedefDepoId, Format.Trh(t.Tarih), t.KullaniciId, t.UrunId, Format.Dec(t.Miktar), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -565,7 +565,7 @@ namespace Lib
                                                   ,[FisNo] = {10}
                                  WHERE Id = {11}".Frmt(Format.Bit(t.Aktif), t.SubeId, Format.Trh(t.KonakTarih), t.Miktar, t.OdaId, t.UrunId, Format.Bit(t.Onaylandi), Format.Trh(t.OnayTarih), t.GarsonId, t.MasaId, t.FisNo, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -626,7 +626,7 @@ namespace Lib
                                                   ,[Verilen] = {7}
                                  WHERE Id = {8}".Frmt(t.FisId, t.FisNo, t.UrunId, Format.Dec(t.Fiyat), t.IlaveId, t.SubeId, Format.Bit(t.Gon), t.Verilen, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -677,7 +677,7 @@ namespace Lib
                                                   ,[BolgeNo] = {3}
                                  WHERE Id = {4}".Frmt(t.SubeId, t.FisNo, t.Kuver, t.BolgeNo, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -731,7 +731,7 @@ namespace Lib
                                                   ,[Pin] = {14}
                                  WHERE Id = {15}".Frmt(t.MasaId, Format.Trh(t.Tarih), Format.Str(t.AdSoyad), Format.Str(t.Telefon), Format.Str(t.Aciklama), t.KullaniciId, Format.Bit(t.Aktif), Format.Str(t.GirisTarihi), Format.Str(t.GirisSaati), Format.Str(t.CikisTarihi), Format.Str(t.CikisSaati), Format.Str(t.Kat), Format.Str(t.Oda), Format.Str(t.Seziya), Format.Str(t.Pin), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -869,7 +869,7 @@ namespace Lib
 			                          ,[GonderenFirma] = @GonderenFirma
                                  WHERE Id = @Id".Frmt(t.Tarih.ToString("yyyy-MM-dd"));
 
-                    var tek = con.Execute(q, t);
+                    con.Execute(q, t);
                     return t.Id;
                 }
                 else
@@ -1076,7 +1076,7 @@ namespace Lib
                                       ,[UrunId] = @UrunId
                                  WHERE Id = @Id".Frmt(t.UretimTarihi.ToString("yyyy-MM-dd"), t.SKT.ToString("yyyy-MM-dd"));
 
-                    var tek = con.Execute(q, t);
+                    con.Execute(q, t);
                     return t.Id;
                 }
                 else
@@ -1145,7 +1145,7 @@ namespace Lib
                                       ,[SubeId] = @SubeId
                                  WHERE Id = @Id";
 
-                    var tek = con.Execute(q, t);
+                    con.Execute(q, t);
                     return t.Id;
                 }
                 else
@@ -1218,7 +1218,7 @@ namespace Lib
                                  WHERE Id = {5}".Frmt(t.UrunId, Format.Fyt(t.TezgahFiyat), Format.Fyt(t.MasaFiyat), Format.Fyt(t.PaketFiyat),
   t.SubeId, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -1261,7 +1261,7 @@ namespace Lib
                                               ,[SubeId] = {2}
                                  WHERE Id = {3}".Frmt(Format.Str(t.GonderimSaat), Format.Bit(t.Aktif), t.SubeId, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -1306,7 +1306,7 @@ namespace Lib
                                  WHERE Id = {8}".Frmt(Format.Bit(t.Yapildi), Format.Trh(t.Tarih), Format.Trh(t.YapilisTarihi), Format.Str(t.Tip), Format.Str(t.Aciklama), Format.Bit(t.Surekli), t.FirmaId,
            Format.Str(t.DataAdi), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -1399,7 +1399,7 @@ namespace Lib
                                                   ,[EpId] = {3}
                                  WHERE Id = {4}".Frmt(t.FirmaId, Format.Str(t.Masa), Format.Str(t.Salon), t.EpId, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -1454,7 +1454,7 @@ namespace Lib
                                                   ,[EpId] = {15}
                                  WHERE Id = {16}".Frmt(Format.StrDil(t.UrunAdi), Format.StrDil(t.Fiyat), t.KategoriId, Format.StrDil(t.PisirmeZamani), Format.StrDil(t.Aciklama), t.FirmaId, Format.StrDil(t.UrunAdiEng), Format.StrDil(t.UrunAdiRus), Format.StrDil(t.AciklamaEng), Format.StrDil(t.AciklamaRus), t.SiraNo, Format.StrDil(t.UrunAdiAz), Format.StrDil(t.UrunAdiAr), Format.StrDil(t.AciklamaAz), Format.StrDil(t.AciklamaAr), t.EpId, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -1533,7 +1533,7 @@ namespace Lib
                                                   ,[EpId] = {7}
                                  WHERE Id = {8}".Frmt(Format.StrDil(t.Kategori), t.FirmaId, Format.StrDil(t.KategoriEng), Format.StrDil(t.KategoriRus), t.SiraNo, Format.StrDil(t.KategoriAz), Format.StrDil(t.KategoriAr), t.EpId, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
@@ -1602,16 +1602,16 @@ namespace Lib
                                                   ,[GecmisGunSayisi] = {14}
                                  WHERE Id = {15}".Frmt(Format.Str(t.FirmaAdi), Format.Str(t.SunucuAdresi), Format.Str(t.SqlParola), Format.Str(t.SqlData), Format.Str(t.FirmaLogo), Format.Bit(t.Aktif), Format.Str(t.Gsm), Format.Str(t.Email), Format.Str(t.Parola), Format.Str(t.ApiYol), Format.Bit(t.GosterStok), Format.Str(t.AcilisSaati), t.SubeId, Format.Bit(t.VeriAl), t.GecmisGunSayisi, t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else
                 {
                     var q = @"select * from frApiFirma where SqlData = {0}".Frmt(Format.Str(t.SqlData));
 
-                    var d = con.Query<frApiFirma>(q).FirstOrDefault();
+                    var mevcutFirma = con.Query<frApiFirma>(q).FirstOrDefault();
 
-                    if (d == null)
+                    if (mevcutFirma == null)
                     {
                         var q1 = @"INSERT INTO [dbo].[frApiFirma]
                                                        ([FirmaAdi]
@@ -2280,7 +2280,7 @@ namespace Lib
                                       ,[Fiyat] = {4}
                                  WHERE Id = {5}".Frmt(t.FisNo, t.Tarih.ToString("yyyy-MM-dd HH:mm:ss"), t.UrunId, t.Miktar, Format.Fyt(t.Fiyat), t.Id);
 
-                    var tek = con.Execute(q);
+                    con.Execute(q);
                     return t.Id;
                 }
                 else

@@ -52,13 +52,13 @@ namespace Lib
                 {
                     string sqlPos = $"update frFis set Seri = '', Sira = '' where Seri = @Seri and Sira = @Sira and SubeId = {subeId}";
                     Lib.Ekle.KullaniciLog(con, Islem.Güncelle, $"frFis Seri : {seri + " Sira: " + sira + " SubeId: " + subeId}", id);
-                    int ddp = con.Execute(sqlPos, new { Seri = seri ?? "", Sira = sira ?? "" });
+                    con.Execute(sqlPos, new { Seri = seri ?? "", Sira = sira ?? "" });
                 }
 
                 if (Modul.Sevkiyat)
                 {
                     string sqlsvk = "update frSevkiyat set FaturaSeri = '', FaturaSira = '' where FaturaSeri = @Seri and FaturaSira = @Sira";
-                    int ddsvk = con.Execute(sqlsvk, new { Seri = seri ?? "", Sira = sira ?? "" });
+                    con.Execute(sqlsvk, new { Seri = seri ?? "", Sira = sira ?? "" });
                     Lib.Ekle.KullaniciLog(con, Islem.Güncelle, $"frSevkiyat Seri : {seri + " Sira: " + sira + " SubeId: " + subeId}", id);
                 }
                 
@@ -105,7 +105,7 @@ namespace Lib
                                     delete from frTabletMutfak where FisNo = {fisNo} and FisId not in (select Id from frFis where FisNo = {fisNo})
                                     delete from frOdeme where FisNo = {fisNo} and SubeId = {subeId}
                                     ";
-                int dd = con.Execute(sqlSt);
+                con.Execute(sqlSt);
                 return true;
             }
             catch(Exception hata) {
@@ -122,9 +122,9 @@ namespace Lib
                 if(tableName == "frUrun")
                 {
                     sqlSt = $"select count(Id) from frFis where UrunId = {id} ";
-                    var c = con.Query<int>(sqlSt).FirstOrDefault();
-                    var d = con.Query<int>($"select count(Id) from frFaturaDetay where UrunId = {id}").FirstOrDefault();
-                    if(c+d > 0)
+                    var fisSayisi = con.Query<int>(sqlSt).FirstOrDefault();
+                    var detaySayisi = con.Query<int>($"select count(Id) from frFaturaDetay where UrunId = {id}").FirstOrDefault();
+                    if(fisSayisi+detaySayisi > 0)
                     {
                         dd = con.Execute($"update frUrun set Aktif = 0 where Id = {id}");
                     }
@@ -155,7 +155,7 @@ namespace Lib
                         if(fatura.SeriNo != "" && fatura.SiraNo != "")
                         {
                             string sqlsvk = "update frSevkiyat set FaturaSeri = '', FaturaSira = '' where FaturaSeri = @Seri and FaturaSira = @Sira";
-                            int ddsvk = con.Execute(sqlsvk, new { Seri = fatura.SeriNo ?? "", Sira = fatura.SiraNo ?? "" });
+                            con.Execute(sqlsvk, new { Seri = fatura.SeriNo ?? "", Sira = fatura.SiraNo ?? "" });
                         }
                     }
                     
@@ -177,8 +177,8 @@ namespace Lib
                 }
                 else if (tableName == "frFis")
                 {
-                    bool d = SilFis(con, id, Ayar.SubeId);
-                    if (d)
+                    bool silindi = SilFis(con, id, Ayar.SubeId);
+                    if (silindi)
                     {
                         dd = 1;
                     }
@@ -192,15 +192,15 @@ namespace Lib
                 else if (tableName == "frBankaHareket")
                 {
                     sqlSt = $"delete from frBankaHareket where Id = {id} and SubeId = {Ayar.SubeId}";
-                    frBankaHareket qw = VT.BankaHareketBilgi(con, id);
-                    if(qw!=null)
+                    frBankaHareket hareket = VT.BankaHareketBilgi(con, id);
+                    if(hareket!=null)
                     {
                         VT.Exec(con, "ALTER TABLE frBankaHareket DISABLE TRIGGER trg_ListCari_frBankaHareket_Delete");
                         try
                         {
                             dd = con.Execute(sqlSt);
-                            if (qw.KaynakId > 0) VT.CariListYenileTek(con, qw.KaynakId);
-                            if (qw.HedefId > 0) VT.CariListYenileTek(con, qw.HedefId);
+                            if (hareket.KaynakId > 0) VT.CariListYenileTek(con, hareket.KaynakId);
+                            if (hareket.HedefId > 0) VT.CariListYenileTek(con, hareket.HedefId);
                         }
                         finally
                         {
@@ -272,7 +272,7 @@ namespace Lib
                                       ,[KullanilanBirimId] = {t.KullanilanBirimId}
                                       ,[KullanilanMiktar] = {Format.Dec(t.KullanilanMiktar)}
                                      WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -322,7 +322,7 @@ namespace Lib
                                   ,[Tarih] = '{t.Tarih.ToString("yyyy-MM-dd HH:mm:ss")}'
                                   ,[Masraf] = {Format.Bit(t.Masraf)}
                              WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -381,7 +381,7 @@ namespace Lib
                                       ,[Okuma] = {Format.Bit(t.Okuma)}
                                       ,[Yazma] = {Format.Bit(t.Yazma)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, new { YetkiAdi = $"{t.YetkiAdi}" });
+                    con.Execute(sqlSt, new { YetkiAdi = $"{t.YetkiAdi}" });
                     return t.Id;
                 }
                 else
@@ -418,7 +418,7 @@ namespace Lib
                            SET [MasrafTipi] = {Format.Str(t.MasrafTipi)}
                               ,[Aktif] = {Format.Bit(t.Aktif)}
                          WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -461,7 +461,7 @@ namespace Lib
                                       ,[AtananGarsonId] = {t.AtananGarsonId}
                                       ,[Kuversiz] = {Format.Bit(t.Kuversiz)}
                                      WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, new { GeciciAd = $"{t.GeciciAd}" });
+                    con.Execute(sqlSt, new { GeciciAd = $"{t.GeciciAd}" });
                     return t.Id;
                 }
                 else
@@ -515,7 +515,7 @@ namespace Lib
                                   ,[Renk] = {Format.Str(t.Renk)}
                                   ,[GarsonGormesin] = {Format.Bit(t.GarsonGormesin)}
                              WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -560,7 +560,7 @@ namespace Lib
                                           ,[SubeId] = {t.SubeId}
                                           ,[Tutar] = {Format.Fyt(t.Tutar)}
                                      WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -709,7 +709,7 @@ namespace Lib
                                       ,[IlaveUrunId] = {t.IlaveUrunId}
                                       ,[Verilen] = {t.Verilen}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -781,7 +781,7 @@ namespace Lib
                     }
                     try
                     {
-                        int dd = con.Execute(sqlSt);
+                        con.Execute(sqlSt);
                     }
                     finally
                     {
@@ -883,7 +883,7 @@ namespace Lib
                                       ,[Gon] = {Format.Bit(t.Gon)}
                                       ,[CariId] = {t.CariId}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -932,7 +932,7 @@ namespace Lib
                                                   ,[Tarih] = '{t.Tarih.ToString("yyyy-MM-dd HH:mm:15")}'
                                                   ,[SubeId] = {t.SubeId}
                                              WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -980,7 +980,7 @@ namespace Lib
                                           ,[SubeId] = {t.SubeId}
                                           ,[Gon] = {Format.Bit(t.Gon)}
                                      WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1020,9 +1020,9 @@ namespace Lib
         {
             try
             {
-                frCariFiyat v = con.Query<frCariFiyat>($"select * from frCariFiyat where CariId = {t.CariId} and UrunId = {t.UrunId}").FirstOrDefault();
+                frCariFiyat mevcut = con.Query<frCariFiyat>($"select * from frCariFiyat where CariId = {t.CariId} and UrunId = {t.UrunId}").FirstOrDefault();
                 string sqlSt;
-                if (v != null)
+                if (mevcut != null)
                 {
                     sqlSt = $@"UPDATE [dbo].[frCariFiyat]
                                    SET [CariId] = {t.CariId}
@@ -1030,7 +1030,7 @@ namespace Lib
                                       ,[Fiyat] = {Format.Dec(t.Fiyat)}
                                       ,[KdvDahil] = {Format.Bit(t.KdvDahil)}
                                      WHERE CariId = {t.CariId} and UrunId = {t.UrunId}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1093,7 +1093,7 @@ namespace Lib
                                               ,[GelAl] = {Format.Bit(t.GelAl)}
                                               ,[Gonderildi] = {Format.Bit(t.Gonderildi)}
                                          WHERE ID = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 
@@ -1316,7 +1316,7 @@ namespace Lib
                     VT.Exec(con, "ALTER TABLE frKasaHareket DISABLE TRIGGER trg_ListCari_frKasaHareket_Update");
                     try
                     {
-                        int dd = con.Execute(sqlSt);
+                        con.Execute(sqlSt);
                     }
                     finally
                     {
@@ -1385,7 +1385,7 @@ namespace Lib
                                       ,[Aktif] = {Format.Bit(t.Aktif)}
                                       ,[Tip] = 1
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1439,7 +1439,7 @@ namespace Lib
                                   ,[AlinanTarih] = {Format.Trh(t.AlinanTarih, false)}
                                   ,[SubeId] = {t.SubeId}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, p);
+                    con.Execute(sqlSt, p);
                     return t.Id;
                 }
                 else
@@ -1500,7 +1500,7 @@ namespace Lib
                                       ,[Tarih] = {Format.Trh(t.Tarih, false)}
                                       ,[Taksit] = 0
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1539,7 +1539,7 @@ namespace Lib
                                       ,[UserId] = {t.UserId}
                                       ,[Durum] = {Format.Bit(t.Durum)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1589,7 +1589,7 @@ namespace Lib
                                       ,[Aktif] = {Format.Bit(t.Aktif)}
                                       ,[Renk] = {Format.Str(t.Renk)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1630,7 +1630,7 @@ namespace Lib
                                    SET [Oran] = {t.Oran}
                                       ,[Aktif] = {Format.Bit(t.Aktif)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1664,7 +1664,7 @@ namespace Lib
                                     SET [RafAdi] = @RafAdi
                                       ,[Aktif] = {Format.Bit(t.Aktif)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, new { RafAdi = $"{t.RafAdi}" });
+                    con.Execute(sqlSt, new { RafAdi = $"{t.RafAdi}" });
                     return t.Id;
                 }
                 else
@@ -1699,7 +1699,7 @@ namespace Lib
                                     SET [Servis] = @Servis
                                       ,[Aktif] = {Format.Bit(t.Aktif)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, new { Servis = $"{t.Servis}" });
+                    con.Execute(sqlSt, new { Servis = $"{t.Servis}" });
                     return t.Id;
                 }
                 else
@@ -1737,8 +1737,8 @@ namespace Lib
                                        ('{t.Tarih.ToString("yyyy-MM-dd HH:mm:ss")}'
                                        ,@Telefon
                                        ,1) SELECT SCOPE_IDENTITY()";
-                    int dsx = con.Query<int>(sqlSt, new { Telefon = $"{t.Telefon}" }).FirstOrDefault();
-                    return dsx;
+                    int id = con.Query<int>(sqlSt, new { Telefon = $"{t.Telefon}" }).FirstOrDefault();
+                    return id;
                 }
                 else
                 {
@@ -1769,7 +1769,7 @@ namespace Lib
                                       ,[SubeId] = {t.SubeId}
                                       ,[Tarih] = '{t.Tarih.ToString("yyyy-MM-dd")}'
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, new { Barkod = $"{t.Barkod}" });
+                    con.Execute(sqlSt, new { Barkod = $"{t.Barkod}" });
                     return t.Id;
                 }
                 else
@@ -1807,7 +1807,7 @@ namespace Lib
                                        SET [KoliId] = {t.KoliId}
                                           ,[TepsiId] = {t.TepsiId}
                                             WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1856,7 +1856,7 @@ namespace Lib
                                       ,[FisNo] = {t.FisNo}
                                       ,[Ihracat] = {Format.Bit(t.Ihracat)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, new { Barkod = $"{t.Barkod}" });
+                    con.Execute(sqlSt, new { Barkod = $"{t.Barkod}" });
                     return t.Id;
                 }
                 else
@@ -1914,7 +1914,7 @@ namespace Lib
                                       ,[GarsonGormesin] = {Format.Bit(t.GarsonGormesin)}
                                       ,[Otel] = {Format.Bit(t.Otel)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -1958,7 +1958,7 @@ namespace Lib
                                    SET [Birim] = {Format.Str(t.Birim)}
                                       ,[Aktif] = {Format.Bit(t.Aktif)}
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
                 else
@@ -2041,7 +2041,7 @@ namespace Lib
                                   ,[BankaId] = {t.BankaId}
                                   ,[BankaOdeme] = '{Format.Fyt(t.BankaOdeme)}'
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt);
+                    con.Execute(sqlSt);
                     return t.Id;
                 }
 
@@ -2109,7 +2109,7 @@ namespace Lib
                               ,[KaynakVN] = @KaynakVN
                               ,[HedefVN] = @HedefVN
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, p);
+                    con.Execute(sqlSt, p);
                     return t.Id;
                 }
 
@@ -2142,7 +2142,7 @@ namespace Lib
                     else
                     {
                         string sqlSt1 = $"update frBarkod set Barkod = @Barkod, UrunId = {t.UrunId} where Id = {mevcut.Id}";
-                        int dd = con.Execute(sqlSt1, new { Barkod = t.Barkod ?? "" });
+                        con.Execute(sqlSt1, new { Barkod = t.Barkod ?? "" });
                         return mevcut.Id;
                     }
                    
@@ -2153,7 +2153,7 @@ namespace Lib
                                    SET [UrunId] = {t.UrunId}
                                       ,[Barkod] = @Barkod
                                  WHERE Id = {t.Id}";
-                    int dd = con.Execute(sqlSt, new { Barkod = t.Barkod ?? "" });
+                    con.Execute(sqlSt, new { Barkod = t.Barkod ?? "" });
                     return t.Id;
                 }
             }
@@ -2366,15 +2366,15 @@ namespace Lib
             {
                 int dd = 0;
 
-                List<frPlasiyerSira> lstn = con.Query<frPlasiyerSira>($"select * from frPlasiyerSira where CariId = {cariId} and plasiyerId = {plasiyerId}").ToList();
+                List<frPlasiyerSira> mevcutSiralar = con.Query<frPlasiyerSira>($"select * from frPlasiyerSira where CariId = {cariId} and plasiyerId = {plasiyerId}").ToList();
 
                 if (!edit)
                 {
-                    if (lstn.Count == 0)
+                    if (mevcutSiralar.Count == 0)
                     {
                         if (plasiyerId > 0)
                         {
-                            string qpy = $@"INSERT INTO [dbo].[frPlasiyerSira]
+                            string sqlSt = $@"INSERT INTO [dbo].[frPlasiyerSira]
                                                ([PlasiyerId]
                                                ,[CariId]
                                                ,[SiraNo])
@@ -2382,7 +2382,7 @@ namespace Lib
                                                ({plasiyerId}
                                                ,{cariId}
                                                ,0)";
-                            dd = con.Execute(qpy);
+                            dd = con.Execute(sqlSt);
                         }
 
 
@@ -2398,9 +2398,9 @@ namespace Lib
                     }
                     else
                     {
-                        if (lstn.Count == 0)
+                        if (mevcutSiralar.Count == 0)
                         {
-                            string qpy = $@"INSERT INTO [dbo].[frPlasiyerSira]
+                            string sqlSt = $@"INSERT INTO [dbo].[frPlasiyerSira]
                                                ([PlasiyerId]
                                                ,[CariId]
                                                ,[SiraNo])
@@ -2408,7 +2408,7 @@ namespace Lib
                                                ({plasiyerId}
                                                ,{cariId}
                                                ,{siraNo})";
-                            dd = con.Execute(qpy);
+                            dd = con.Execute(sqlSt);
                         }
                         else
                         {
@@ -2718,7 +2718,7 @@ namespace Lib
                         fd.KdvOran = item.KdvOran;
                         fd.Aciklama = item.Aciklama;
 
-                        int xx = EkleFaturaDetay(con, fd);
+                        EkleFaturaDetay(con, fd);
                     }
                 }
                
@@ -2734,14 +2734,14 @@ namespace Lib
             try
             {
                 int dd = 0;
-                if (t.Tip == 1)
+                if (t.Tip == (int)Enums.FaturaTip.Alis)
                 {
                     foreach (var x in satirlar)
                     {
                         var k = x.KdvliTutar / x.Miktar;
-                        string skk = $"update frUrun set OzelFiyat1 = {Format.Dec(x.Fiyat)} where Id = {x.UrunId}\r\n" +
+                        string sqlFiyat = $"update frUrun set OzelFiyat1 = {Format.Dec(x.Fiyat)} where Id = {x.UrunId}\r\n" +
                             $"update frUrun set OzelFiyat3 = {Format.Dec(k)} where Id = {x.UrunId}";
-                        con.Execute(skk);
+                        con.Execute(sqlFiyat);
                     }
                 }
 
@@ -2763,11 +2763,11 @@ namespace Lib
                 {
                     try
                     {
-                        frFatura fakt = VT.FaturaBilgi(con, t.Id);
-                        if(fakt != null)
+                        frFatura eskiFatura = VT.FaturaBilgi(con, t.Id);
+                        if(eskiFatura != null)
                         {
-                            string skPosx = $"update frFis set Seri = @SeriNo, Sira = @SiraNo where Seri = @EskiSeri and Sira = @EskiSira and SubeId = {t.SubeId}";
-                            int ddPosx = con.Execute(skPosx, new { SeriNo = t.SeriNo ?? "", SiraNo = t.SiraNo ?? "", EskiSeri = fakt.SeriNo ?? "", EskiSira = fakt.SiraNo ?? "" });
+                            string sqlPos = $"update frFis set Seri = @SeriNo, Sira = @SiraNo where Seri = @EskiSeri and Sira = @EskiSira and SubeId = {t.SubeId}";
+                            con.Execute(sqlPos, new { SeriNo = t.SeriNo ?? "", SiraNo = t.SiraNo ?? "", EskiSeri = eskiFatura.SeriNo ?? "", EskiSira = eskiFatura.SiraNo ?? "" });
                         }
                         string sqlSt = $@"UPDATE [dbo].[frFatura]
                                        SET [CariId] = {t.CariId}
@@ -2798,13 +2798,13 @@ namespace Lib
                         foreach (var x in satirlar)
                         {
                             x.FaturaId = t.Id;
-                            int y = EkleFaturaDetay(con, x);
+                            EkleFaturaDetay(con, x);
                         }
 
 
 
-                        string ssqlSt = $"update frFatura set CariId = {t.CariId} where Id = {t.Id}";
-                        int dexd = con.Execute(ssqlSt);
+                        string sqlCari = $"update frFatura set CariId = {t.CariId} where Id = {t.Id}";
+                        con.Execute(sqlCari);
                     }
                     finally
                     {
@@ -2891,12 +2891,12 @@ namespace Lib
                                 fd.KdvOran = item.KdvOran;
                                 fd.Aciklama = item.Aciklama;
 
-                                int xx = EkleFaturaDetay(con, fd);
+                                EkleFaturaDetay(con, fd);
                             }
                         }
 
-                        string ssqlSt = $"update frFatura set CariId = {t.CariId} where Id = {dd}";
-                        int dexd = con.Execute(ssqlSt);
+                        string sqlCari = $"update frFatura set CariId = {t.CariId} where Id = {dd}";
+                        con.Execute(sqlCari);
                     }
                     finally
                     {

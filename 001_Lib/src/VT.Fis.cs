@@ -293,7 +293,7 @@ and f.CariId = {3} and f.Seri = '' and f.Sira = '' and f.Iptal = 0 and f.Ikram =
                 {
                     foreach(var item in ret)
                     {
-                        if(item.MasaTip == 2)
+                        if(item.MasaTip == (int)SalonTipi.Paket)
                         {
                             // This is one extra query per delivery receipt, so the cost grows with
                             // the number of such receipts.
@@ -327,11 +327,11 @@ and f.CariId = {3} and f.Seri = '' and f.Sira = '' and f.Iptal = 0 and f.Ikram =
             try
             {
                 List<frFis> resp = new List<frFis>();
-                string c = $"select * from frPaketFis where CariId = {cariId} and FisNo > 0 and SubeId = {Ayar.SubeId}";
-                var lstPaketFis = con.Query<frPaketFis>(c).AsList();
+                string paketSql = $"select * from frPaketFis where CariId = {cariId} and FisNo > 0 and SubeId = {Ayar.SubeId}";
+                var lstPaketFis = con.Query<frPaketFis>(paketSql).AsList();
                 foreach(var pf in lstPaketFis)
                 {
-                    string cp = $@"select
+                    string satisSql = $@"select
                                         E.YuzdeIsk,
                                         E.TutarIsk,
                                         E.FisNo,
@@ -380,12 +380,12 @@ and f.CariId = {3} and f.Seri = '' and f.Sira = '' and f.Iptal = 0 and f.Ikram =
                                         group by T.FisNo, T.Masa, T.MasaTip, T.Cari, T.Seri, T.Sira, T.YuzdeIsk, T.TutarIsk, T.Nakit, T.Pos
                                         ) as E
                                         group by E.FisNo, E.Masa, E.MasaTip, E.Cari, E.Seri, E.Sira, E.Tutar, E.YuzdeIsk, E.TutarIsk, E.Nakit, E.Pos";
-                    var lstSatis = con.Query<frFis>(cp).AsList();
+                    var lstSatis = con.Query<frFis>(satisSql).AsList();
 
                     foreach (var item in lstSatis)
                     {
                         // This lookup runs whatever Modul.Paket is set to, unlike in ListeleFis.
-                        if (item.MasaTip == 2)
+                        if (item.MasaTip == (int)SalonTipi.Paket)
                         {
                             var paketCari = PaketCariBilgi(con, item.FisNo);
                             if (paketCari != null)
@@ -432,7 +432,7 @@ and f.CariId = {3} and f.Seri = '' and f.Sira = '' and f.Iptal = 0 and f.Ikram =
                 {
                     foreach (var item in ret)
                     {
-                        if (item.MasaTip == 2)
+                        if (item.MasaTip == (int)SalonTipi.Paket)
                         {
                             var paketCari = PaketCariBilgi(con, item.FisNo);
                             if (paketCari != null)

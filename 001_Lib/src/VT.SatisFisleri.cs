@@ -135,13 +135,13 @@ namespace Lib
                     Bas = bas.ToString("yyyy-MM-dd HH:mm:ss"),
                     Bit = bit.ToString("yyyy-MM-dd HH:mm:ss")
                 }).ToList();
-                foreach (var satis in liste)
+                foreach (var iskonto in liste)
                 {
                     // A discount reduces what the customer owes, so it is booked as credit
                     // (Alacak) with movement type 17.
-                    satis.Alacak = satis.Tutar;
-                    satis.Aciklama = satis.FisNo + " nolu fiş İndirimi";
-                    satis.KasaHareketTipi = 17;
+                    iskonto.Alacak = iskonto.Tutar;
+                    iskonto.Aciklama = iskonto.FisNo + " nolu fiş İndirimi";
+                    iskonto.KasaHareketTipi = 17;
                 }
                 return liste;
             }

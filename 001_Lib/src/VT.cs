@@ -19,8 +19,8 @@ namespace Lib
                 // Like most queries in this class, the id is formatted straight into the SQL text.
                 // A missing row returns null, the same as an error.
                 string q = string.Format("select * from frPlasiyerServis where Id = {0}", id);
-                var resim = con.Query<frPlasiyerServis>(q).FirstOrDefault();
-                return resim;
+                var servis = con.Query<frPlasiyerServis>(q).FirstOrDefault();
+                return servis;
             }
             catch (Exception ex)
             {
@@ -75,8 +75,8 @@ namespace Lib
                                 inner join frSalon s on s.Id = m.SalonId
                                 where s.Tip = 1 and m.Aktif = 1 and m.SubeId = {0} and s.SubeId = {1}", Ayar.SubeId, Ayar.SubeId);
 
-                var fisDetay = con.Query<frMasa>(q).ToList();
-                return fisDetay;
+                var masalar = con.Query<frMasa>(q).ToList();
+                return masalar;
             }
             catch (Exception ex)
             {
@@ -97,7 +97,7 @@ namespace Lib
                     d1 = Tarih.GunBasi(bas),
                     d2 = Tarih.GunSonu(bit),
                     id = Ayar.SubeId,
-                    cins = satis ? 2 : 1
+                    cins = satis ? (int)Enums.FaturaTip.Satis : (int)Enums.FaturaTip.Alis
                 };
                 // An infinite command timeout is used because report procedures over long date
                 // ranges can run for a long time. The same applies to the other stored procedure
@@ -138,11 +138,11 @@ namespace Lib
                 // date range.
                 foreach (var item in liste.Where(u => u.CariId == subeId).ToList())
                 {
-                    decimal xn = RaporModel.SatisOdemeTipiToplam(con, bas, bit, SatisOdemeTuru.Nakit, subeId, true, true);
-                    decimal xk = RaporModel.SatisOdemeTipiToplam(con, bas, bit, SatisOdemeTuru.KrediKarti, subeId, true, true);
-                    item.PosNakit = xn;
+                    decimal nakit = RaporModel.SatisOdemeTipiToplam(con, bas, bit, SatisOdemeTuru.Nakit, subeId, true, true);
+                    decimal kart = RaporModel.SatisOdemeTipiToplam(con, bas, bit, SatisOdemeTuru.KrediKarti, subeId, true, true);
+                    item.PosNakit = nakit;
                     // PosNakit holds the combined cash and card total, not cash alone.
-                    item.PosNakit += xk;
+                    item.PosNakit += kart;
                 }
 
                 var kayitlar = KasaHareketleri(con, bas, bit, 0, subeId);
@@ -157,7 +157,7 @@ namespace Lib
 
                 if (hareketGorenler)
                 {
-                    List<CariSatisRaporuModel> liste2 = new List<CariSatisRaporuModel>();
+                    List<CariSatisRaporuModel> secilenler = new List<CariSatisRaporuModel>();
                     foreach (var item in liste)
                     {
                         // A row is kept only when this sum is positive. Negative amounts can
@@ -165,10 +165,10 @@ namespace Lib
                         decimal toplam = item.AlisTutari + item.SatisTutari + item.Gider + item.Gelir + item.Masraf + item.PosNakit;
                         if (toplam > 0)
                         {
-                            liste2.Add(item);
+                            secilenler.Add(item);
                         }
                     }
-                    return liste2;
+                    return secilenler;
                 }
                 else
                 {
@@ -299,7 +299,7 @@ namespace Lib
             {
                 // Success is reported whenever the procedure does not throw; its returned value is
                 // ignored.
-                var bosalt = con.Query<int>("sp_DevirDataBosalt", commandTimeout: int.MaxValue, commandType: CommandType.StoredProcedure).FirstOrDefault();
+                con.Query<int>("sp_DevirDataBosalt", commandTimeout: int.MaxValue, commandType: CommandType.StoredProcedure).FirstOrDefault();
                 return true;
             }
             catch (Exception ex)
@@ -340,7 +340,7 @@ namespace Lib
             {
                 var qparams = new
                 {
-                    tip = 1,
+                    tip = (int)SalonTipi.Masa,
                     subeId = Ayar.SubeId
                 };
                 var liste = con.Query<frSalon>("SP_GetSalonlar", qparams, commandTimeout: int.MaxValue, commandType: CommandType.StoredProcedure).ToList();
@@ -506,7 +506,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
-                Log.YazTxt("VT VatanSmsAyarCek - " + ex.Message.ToString());
+                Log.YazTxt("VT VatanSmsAyarCek - " + ex.Message);
                 return null;
             }
         }

@@ -257,8 +257,8 @@ namespace Lib
                     {
                         // POS operations are listed for the day the report starts. Current-account
                         // transfers and "İkram" rows are dropped.
-                        var dt = VT.ListelePosIslem(con, bas);
-                        m.PosIslemDetaylari = dt.Where(u => u.Islem != "Cari Transfer" && u.Islem != "İkram").ToList();
+                        var posIslemler = VT.ListelePosIslem(con, bas);
+                        m.PosIslemDetaylari = posIslemler.Where(u => u.Islem != "Cari Transfer" && u.Islem != "İkram").ToList();
                     }
 
                     // Header amounts are scaled by the report percentage, and counts, open
@@ -324,7 +324,7 @@ namespace Lib
             }
             catch (Exception exc)
             {
-                Log.YazTxt("ZModel ZCek exc : " + exc.Message.ToString());
+                Log.YazTxt("ZModel ZCek exc : " + exc.Message);
                 Log.Yzdb(con, exc, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name);
                 return null;
             }
@@ -498,10 +498,10 @@ namespace Lib
                 // Only outgoing cash movements inside the range are kept, excluding FisTipiId 99.
                 // Movements whose target is "Masraf" were already removed because expenses come
                 // from ZMasraflar.
-                List<KasaModel> hr = hareketler.Where(u => u.IsGiris == false && u.Tarih >= bas && u.Tarih <= bit && u.FisTipiId != 99).ToList();
+                List<KasaModel> cikislar = hareketler.Where(u => u.IsGiris == false && u.Tarih >= bas && u.Tarih <= bit && u.FisTipiId != 99).ToList();
                 List<ZCariGiderler> lst = new List<ZCariGiderler>();
 
-                foreach (var item in hr)
+                foreach (var item in cikislar)
                 {
                     string cariAdi = item.Hedef;
 
@@ -691,7 +691,7 @@ namespace Lib
                     frZPaketciRaporuMobil p = lst.Where(u => u.Paketci == pBilgi.Paketci).FirstOrDefault();
                     if (p == null)
                     {
-                        frZPaketciRaporuMobil w = new frZPaketciRaporuMobil()
+                        frZPaketciRaporuMobil yeniPaketci = new frZPaketciRaporuMobil()
                         {
                             Kart = pBilgi.Kart,
                             Sayi = pBilgi.Sayi,
@@ -699,7 +699,7 @@ namespace Lib
                             Paketci = pBilgi.Paketci,
                             Tutar = pBilgi.Tutar
                         };
-                        lst.Add(w);
+                        lst.Add(yeniPaketci);
                     }
                     else
                     {
@@ -853,11 +853,11 @@ namespace Lib
                                         string strS = "";
                                         if (hours > 0)
                                         {
-                                            // saat holds the minutes left over after whole hours,
+                                            // kalanDakika holds the minutes left over after whole hours,
                                             // not hours. For 90 minutes it is 30, giving "(1 saat
                                             // 30 daq)".
-                                            int saat = min - (60 * hours);
-                                            strS = "(" + hours + " saat " + saat + " daq)";
+                                            int kalanDakika = min - (60 * hours);
+                                            strS = "(" + hours + " saat " + kalanDakika + " daq)";
                                         }
                                         else
                                         {
@@ -946,10 +946,10 @@ namespace Lib
                                         string strS = "";
                                         if (hours > 0)
                                         {
-                                            // saat holds the leftover minutes, as in the Excel
+                                            // kalanDakika holds the leftover minutes, as in the Excel
                                             // version.
-                                            int saat = min - (60 * hours);
-                                            strS = "(" + hours + " saat " + saat + " daq)";
+                                            int kalanDakika = min - (60 * hours);
+                                            strS = "(" + hours + " saat " + kalanDakika + " daq)";
                                         }
                                         else
                                         {
@@ -1048,8 +1048,8 @@ namespace Lib
         {
             try
             {
-                List<ZGarsonKuver> rs = new List<ZGarsonKuver>();
-                List<ZGarsonKuver> tp = new List<ZGarsonKuver>();
+                List<ZGarsonKuver> paylar = new List<ZGarsonKuver>();
+                List<ZGarsonKuver> garsonPaylari = new List<ZGarsonKuver>();
 
                 // The ticket list leaves out KUVER lines, but the detail query below does not, so
                 // the cover lines of each ticket are included in fisTutar.
@@ -1064,12 +1064,12 @@ namespace Lib
 
 
 
-                List<int> toplanmamis = con.Query<int>(sorgu).ToList();
+                List<int> fisNolar = con.Query<int>(sorgu).ToList();
 
 
-                foreach (int fisNo in toplanmamis)
+                foreach (int fisNo in fisNolar)
                 {
-                    string sr = string.Format(@"select f.*, g.Ad as Garson from frFis f
+                    string detaySorgu = string.Format(@"select f.*, g.Ad as Garson from frFis f
                     inner join frKullanici g on g.Id = f.GarsonId
                     where f.FisNo = {0}
                     and f.Tarih between '{1}' and '{2}'
@@ -1077,7 +1077,7 @@ namespace Lib
                     and f.GarsonId > 0 and f.Iptal = 0 and f.Ikram = 0 and f.SatisFiyat > 0 and f.Miktar > 0",
                     fisNo, bas.ToString("yyyy-MM-dd HH:mm:ss"), bit.ToString("yyyy-MM-dd HH:mm:ss"), subeId);
 
-                    List<frFis> detay = con.Query<frFis>(sr).ToList();
+                    List<frFis> detay = con.Query<frFis>(detaySorgu).ToList();
 
                     foreach (var t in detay)
                     {
@@ -1105,31 +1105,31 @@ namespace Lib
                             // method returns an empty list.
                             decimal kuver = toplam - t.Tutar;
 
-                            ZGarsonKuver u = new ZGarsonKuver()
+                            ZGarsonKuver pay = new ZGarsonKuver()
                             {
                                 Garson = t.Garson,
                                 Tutar = kuver
                             };
-                            rs.Add(u);
+                            paylar.Add(pay);
                         }
                     }
                 }
 
-                foreach (var item in rs)
+                foreach (var item in paylar)
                 {
                     // Waiter shares are merged by name and sorted by amount, highest first.
-                    ZGarsonKuver p = tp.Where(u => u.Garson == item.Garson).FirstOrDefault();
+                    ZGarsonKuver p = garsonPaylari.Where(u => u.Garson == item.Garson).FirstOrDefault();
                     if (p != null)
                     {
                         p.Tutar = p.Tutar + item.Tutar;
                     }
                     else
                     {
-                        tp.Add(item);
+                        garsonPaylari.Add(item);
                     }
                 }
 
-                return tp.OrderByDescending(u => u.Tutar).ToList();
+                return garsonPaylari.OrderByDescending(u => u.Tutar).ToList();
             }
             catch (Exception exc)
             {
@@ -1390,9 +1390,9 @@ namespace Lib
 
                 // Open-account sales are grouped by account name, one entry per name, in the order
                 // they first appear.
-                var ac = acs.GroupBy(u => u.CariAdi).ToList();
+                var cariGruplari = acs.GroupBy(u => u.CariAdi).ToList();
 
-                foreach (var item in ac)
+                foreach (var item in cariGruplari)
                 {
                     ZAcikHesapSatislarCariBazli p = new ZAcikHesapSatislarCariBazli()
                     {

@@ -76,9 +76,9 @@ namespace Lib
                 // trigger the rebuild and skips the rest.
                 foreach (var item in fdList)
                 {
-                    CariHareket scm = faturaDetayGiden.Where(u => u.FaturaId == item.FaturaId)
+                    CariHareket eklenmis = faturaDetayGiden.Where(u => u.FaturaId == item.FaturaId)
                         .FirstOrDefault();
-                    if (scm == null)
+                    if (eklenmis == null)
                     {
                         FaturaDetayDuzen fdd = FaturaDuzenle(con, item.FaturaId);
                         foreach (frFaturaDetay fd in fdd.FaturaDetayList)
@@ -156,9 +156,9 @@ namespace Lib
                         }).ToList();
                         foreach (var item in fdListIade)
                         {
-                            CariHareket scm = faturaDetayGiden.Where(u => u.FaturaId == item.FaturaId)
+                            CariHareket eklenmis = faturaDetayGiden.Where(u => u.FaturaId == item.FaturaId)
                                 .FirstOrDefault();
-                            if (scm == null)
+                            if (eklenmis == null)
                             {
                                 FaturaDetayDuzen fdd = FaturaDuzenle(con, item.FaturaId);
                                 foreach (frFaturaDetay fd in fdd.FaturaDetayList)
@@ -249,25 +249,25 @@ namespace Lib
                     returnList.Add(acilisModel);
                 }
 
-                List<CariHareket> fdList2 = new List<CariHareket>();
+                List<CariHareket> veresiyesizFisler = new List<CariHareket>();
 
                 // A sales receipt is kept only when none of its payments has OdemeTipiId 99. This
                 // costs one OdemeBilgi call per receipt.
                 var fisler = SatisFisler(con, cariId, bas, bit, subeId, false);
                 foreach (CariHareket item in fisler)
                 {
-                    List<frOdeme> odList = OdemeBilgi(con, item.FisNo, subeId, 0)
+                    List<frOdeme> veresiyeOdemeler = OdemeBilgi(con, item.FisNo, subeId, 0)
                                     .Where(u => u.OdemeTipiId == 99)
                                     .ToList();
 
 
-                    if (odList.Count == 0)
+                    if (veresiyeOdemeler.Count == 0)
                     {
-                        fdList2.Add(item);
+                        veresiyesizFisler.Add(item);
                     }
                 }
 
-                faturaDetayGiden.AddRange(fdList2);
+                faturaDetayGiden.AddRange(veresiyesizFisler);
 
 
 
@@ -288,7 +288,7 @@ namespace Lib
                     {
                         Tarih = kasaModel.Tarih,
                         Tutar = kasaModel.Tutar,
-                        KasaHareketTipi = 2,
+                        KasaHareketTipi = (int)KasaHareketTipi.Tahsilat,
                         Miktar = kasaModel.Tutar,
                         IsGiris = kasaModel.IsGiris,
                         Borc = kasaModel.IsGiris ? 0 : kasaModel.Tutar,
@@ -309,7 +309,7 @@ namespace Lib
                         // the empty thirteenth month in .NET, and anything outside that range
                         // throws and ends in the empty result. Names follow the current UI
                         // culture.
-                        string monthName = System.Threading.Thread.CurrentThread.CurrentUICulture.DateTimeFormat.MonthNames[phak.AyId - 1];
+                        string ayAdi = System.Threading.Thread.CurrentThread.CurrentUICulture.DateTimeFormat.MonthNames[phak.AyId - 1];
                         // An accrual goes to Alacak. A bank salary payment goes to Borc, but only
                         // when the bank partner can be loaded.
                         if (phak.Tahakkuk > 0)
@@ -317,7 +317,7 @@ namespace Lib
                             CariHareket ch = new CariHareket()
                             {
                                 Tarih = phak.Tarih,
-                                Aciklama = phak.Tarih.ToString("yyyy") + "-" + monthName + " MAAŞ",
+                                Aciklama = phak.Tarih.ToString("yyyy") + "-" + ayAdi + " MAAŞ",
                                 Tutar = phak.Tahakkuk,
                                 Alacak = phak.Tahakkuk,
                                 KasaHareketTipi = (int)KasaHareketTipi.MaasTahakkuk,
@@ -333,7 +333,7 @@ namespace Lib
                                 CariHareket ch = new CariHareket()
                                 {
                                     Tarih = phak.Tarih,
-                                    Aciklama = phak.Tarih.ToString("yyyy") + "-" + monthName + " MAAŞ ÖDEMESİ " + banka.Ad,
+                                    Aciklama = phak.Tarih.ToString("yyyy") + "-" + ayAdi + " MAAŞ ÖDEMESİ " + banka.Ad,
                                     Tutar = phak.BankaOdeme,
                                     Borc = phak.BankaOdeme,
                                     KasaHareketTipi = (int)KasaHareketTipi.MaasBanka,
@@ -441,12 +441,12 @@ namespace Lib
                     {
                         if (vr.HedefId > 0)
                         {
-                            frCari caril = CariBilgi(con, vr.HedefId);
-                            if (caril != null)
+                            frCari hedefCari = CariBilgi(con, vr.HedefId);
+                            if (hedefCari != null)
                             {
-                                if (caril.Tip == 5)
+                                if (hedefCari.Tip == (int)CariTipi.Banka)
                                 {
-                                    vr.Aciklama = caril.Ad + " / " + vr.Aciklama;
+                                    vr.Aciklama = hedefCari.Ad + " / " + vr.Aciklama;
                                 }
                             }
                         }
@@ -461,7 +461,7 @@ namespace Lib
                         Aciklama = "Virman - " + vr.Aciklama,
                         Borc = vr.HedefId == cari.Id ? vr.Tutar : 0,
                         Alacak = vr.KaynakId == cari.Id ? vr.Tutar : 0,
-                        KasaHareketId = 99
+                        KasaHareketId = (int)SistemKasaId.Virman
                     };
 
                     // If the partner is both source and target, the target check runs last and
@@ -490,7 +490,7 @@ namespace Lib
                                 Aciklama = "Virman - " + svir.Aciklama,
                                 Alacak = svir.HedefId == subeId ? svir.Tutar : 0,
                                 Borc = svir.KaynakId == subeId ? svir.Tutar : 0,
-                                KasaHareketId = 99
+                                KasaHareketId = (int)SistemKasaId.Virman
                             };
                             if (svir.KaynakId == subeId)
                                 ch.IsGiris = false;
@@ -505,8 +505,8 @@ namespace Lib
                 if (cari.Tip == (int)CariTipi.Banka)
                 {
                     // Bank fees always go to Alacak.
-                    List<frBankaHareket> bnKms = BankaMasrafHareketler(con, bas, bit, cari.Id, subeId);
-                    foreach (var b in bnKms)
+                    List<frBankaHareket> bankaMasraflari = BankaMasrafHareketler(con, bas, bit, cari.Id, subeId);
+                    foreach (var b in bankaMasraflari)
                     {
                         CariHareket ch = new CariHareket()
                         {
@@ -561,7 +561,7 @@ namespace Lib
                             Tutar = vrg.Tutar,
                             Aciklama = "Virman - " + vrg.Aciklama,
                             Borc = vrg.Tutar,
-                            KasaHareketId = 99
+                            KasaHareketId = (int)SistemKasaId.Virman
                         };
                         faturaDetayGiden.Add(chg);
                     }
@@ -648,7 +648,7 @@ namespace Lib
                     }
                     else
                     {
-                        var altCariList = ListCari(con, 4, 1, false).Where(u => u.UstCari == cari.Id).ToList();
+                        var altCariList = ListCari(con, (int)CariTipi.Bayi, 1, false).Where(u => u.UstCari == cari.Id).ToList();
                         foreach (var ac in altCariList)
                         {
                             var scmList = SevkHareketleri(con, bas, bit, ac.Id);
@@ -755,7 +755,7 @@ namespace Lib
                             // recomputed from the amounts, and any values they came in with are
                             // overwritten. Rows with KasaHareketId 99 or of type Tahsilat go to
                             // the plain branch below instead.
-                            if (item.KasaHareketTipi != (int)KasaHareketTipi.Tahsilat && item.KasaHareketId != 99)
+                            if (item.KasaHareketTipi != (int)KasaHareketTipi.Tahsilat && item.KasaHareketId != (int)SistemKasaId.Virman)
                             {
                                 if (item.Iade == false)
                                 {
@@ -842,7 +842,7 @@ namespace Lib
                                     // Alacak and anything else on Borc.
                                     if (item.CariId != cariId)
                                     {
-                                        item.Tip = item.Tip == 1 ? 2 : 1;
+                                        item.Tip = item.Tip == (int)FaturaTipi.Alis ? (int)FaturaTipi.Satis : (int)FaturaTipi.Alis;
                                     }
                                     if (item.Tip == (int)FaturaTipi.Alis)
                                     {

@@ -117,11 +117,11 @@ namespace Lib
                                 var lst2 = con.Query<frReceteDetay>("sp_ListReceteDetay", q2, commandTimeout: int.MaxValue, commandType: System.Data.CommandType.StoredProcedure).ToList();
                                 foreach (var item2 in lst2)
                                 {
-                                    var fiyat = con.Query<decimal>(string.Format("select dbo.getMaliyet({0}, {1}, {2}, '{3}')", item2.OrjUrunId, subeId, item2.KullanilanUrunId, trh.ToString("yyyy-MM-dd HH:mm:ss"))).FirstOrDefault();
+                                    var maliyet = con.Query<decimal>(string.Format("select dbo.getMaliyet({0}, {1}, {2}, '{3}')", item2.OrjUrunId, subeId, item2.KullanilanUrunId, trh.ToString("yyyy-MM-dd HH:mm:ss"))).FirstOrDefault();
                                     // A third-level cost is scaled by the second-level line's used
                                     // and base quantities before it is added to that line.
-                                    fiyat = (fiyat * item1.KullanilanMiktar) / item1.OrjMiktar;
-                                    item1.BirimMaliyet += fiyat;
+                                    maliyet = (maliyet * item1.KullanilanMiktar) / item1.OrjMiktar;
+                                    item1.BirimMaliyet += maliyet;
                                 }
                             }
                         }
@@ -248,8 +248,8 @@ namespace Lib
             {
                 string sql = string.Format("select * from frFatura where Id = {0}", id);
 
-                var lst = con.Query<frFatura>(sql).FirstOrDefault();
-                return lst;
+                var fatura = con.Query<frFatura>(sql).FirstOrDefault();
+                return fatura;
             }
             catch (Exception hata)
             {

@@ -51,11 +51,8 @@ namespace Lib
                     // divisions below would throw.
                     decimal kdvHesap = 1 + (kdv / 100);
                     decimal iades = sevk.Iade * sevk.Fiyat;
-                    decimal bruts = iades / kdvHesap;
-                    bruts = Math.Round(bruts, 5);
                     if (sevk.KdvDurumu == false)
                     {
-                        bruts = bruts + iades - bruts;
                         iades = iades * kdvHesap;
                     }
                     // Returns are computed on the same VAT basis as sales and rounded to 2 places.
@@ -170,12 +167,12 @@ namespace Lib
                     SubeId = subeId
                 };
                 // int.MaxValue seconds effectively removes the command timeout.
-                var kontroller = con.Query<frSevkiyat>("sp_ListSevkiyat", prmsSevkiyat, commandTimeout: int.MaxValue, commandType: CommandType.StoredProcedure).ToList();
+                var kayitliSevkler = con.Query<frSevkiyat>("sp_ListSevkiyat", prmsSevkiyat, commandTimeout: int.MaxValue, commandType: CommandType.StoredProcedure).ToList();
 
                 // These filters are applied in memory after the day's rows are fetched. A zero
                 // means no filter.
-                if (plasiyerId > 0) kontroller = kontroller.Where(u => u.PlasiyerId == plasiyerId).ToList();
-                if (servisId > 0) kontroller = kontroller.Where(u => u.ServisId == servisId).ToList();
+                if (plasiyerId > 0) kayitliSevkler = kayitliSevkler.Where(u => u.PlasiyerId == plasiyerId).ToList();
+                if (servisId > 0) kayitliSevkler = kayitliSevkler.Where(u => u.ServisId == servisId).ToList();
 
                 // Without sevk, the stored rows come back unmerged, with the derived VAT fields
                 // not computed.
@@ -225,14 +222,14 @@ namespace Lib
                     {
                         // A stored record matches a price-list row only when customer, product,
                         // price, rep and VAT flag all agree. If several match, the first one wins.
-                        frSevkiyat veri = kontroller.Where(u => u.CariId == item.CariId && u.UrunId == item.UrunId && u.Fiyat == item.Fiyat && u.PlasiyerId == item.PlasiyerId && u.KdvDurumu == item.KdvDurumu).FirstOrDefault();
+                        frSevkiyat veri = kayitliSevkler.Where(u => u.CariId == item.CariId && u.UrunId == item.UrunId && u.Fiyat == item.Fiyat && u.PlasiyerId == item.PlasiyerId && u.KdvDurumu == item.KdvDurumu).FirstOrDefault();
                         if (veri == null)
                         {
                             // Fallback for a changed price or VAT flag: the day's record for the
                             // same customer, product and rep is reused with the price list's price,
                             // VAT flag, names and balance; it keeps its own shipment data and its Id,
                             // so it is updated rather than inserted again.
-                            var eskiVeri = kontroller.Where(u => u.CariId == item.CariId && u.UrunId == item.UrunId && u.PlasiyerId == item.PlasiyerId).FirstOrDefault();
+                            var eskiVeri = kayitliSevkler.Where(u => u.CariId == item.CariId && u.UrunId == item.UrunId && u.PlasiyerId == item.PlasiyerId).FirstOrDefault();
                             if (eskiVeri != null)
                             {
                                 eskiVeri.Fiyat = item.Fiyat;
@@ -285,20 +282,20 @@ namespace Lib
                     // Rows still at Id 0 are new and get inserted here. This has to happen before
                     // the totals are computed and returned, so every returned row carries a
                     // database Id.
-                    var sevks = sevkList.Where(u => u.Id == 0).ToList();
-                    foreach (var item in sevks)
+                    var yeniSevkler = sevkList.Where(u => u.Id == 0).ToList();
+                    foreach (var item in yeniSevkler)
                     {
                         int id = DB.EkleSevkiyat(con, item);
                         item.Id = id;
                     }
-                    List<frSevkiyat> sevkLists = SevkDetayHesapla(con, sevkList);
+                    List<frSevkiyat> hesaplananList = SevkDetayHesapla(con, sevkList);
 
                     // Order: the rep's visiting order first, then customer, then product order.
-                    return sevkLists.OrderBy(c => c.SiraNo).ThenBy(c => c.CariId).ThenBy(u => u.UrunSiraNo).ToList();
+                    return hesaplananList.OrderBy(c => c.SiraNo).ThenBy(c => c.CariId).ThenBy(u => u.UrunSiraNo).ToList();
                 }
                 else
                 {
-                    return kontroller.ToList();
+                    return kayitliSevkler.ToList();
                 }
             }
             catch (Exception ex)
@@ -401,14 +398,14 @@ namespace Lib
                     // The total is rebuilt from the lines each time, so repeated calls do not
                     // double it.
                     fatura.ToplamTutar = 0;
-                    string kayit = @"select fd.*, u.UrunAdi, b.Birim, fd.KdvOran as Kdv,
+                    string sql = @"select fd.*, u.UrunAdi, b.Birim, fd.KdvOran as Kdv,
                                 ISNULL((select (fd.Miktar * fd.Fiyat)),0) as Toplam,
                                 ISNULL((select (fd.Miktar * fd.Fiyat)),0) as Tutar
                                 from frFaturaDetay fd 
                                 inner join frUrun u on u.Id = fd.UrunId
                                 inner join frBirim b on b.Id = fd.BirimId
                                 where fd.FaturaId = @FaturaId";
-                    var liste = con.Query<frFaturaDetay>(kayit, new { FaturaId = fatura.Id }).ToList();
+                    var liste = con.Query<frFaturaDetay>(sql, new { FaturaId = fatura.Id }).ToList();
                     foreach (var item in liste)
                     {
                         Genel.IskHesapla(item);
@@ -630,9 +627,9 @@ namespace Lib
                 // OrderBy is a stable sort. Entries with the same Tarih keep the order in which
                 // they were added: own invoices, then branch invoices, cheques, and finally
                 // account movements.
-                var orders = lst.OrderBy(u => u.Tarih).ToList();
+                var sirali = lst.OrderBy(u => u.Tarih).ToList();
 
-                return orders;
+                return sirali;
             }
             catch (Exception ex)
             {

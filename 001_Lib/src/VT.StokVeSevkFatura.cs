@@ -91,13 +91,13 @@ namespace Lib
 
                 //Önceki gün hesap için
                 var p2 = new { trh = trh.AddDays(-1), subeId = subeId };
-                var ret2 = con.Query<UretimModel>("sp_ListUretim", p2, commandTimeout: int.MaxValue, commandType: CommandType.StoredProcedure).ToList();
+                var dunkuList = con.Query<UretimModel>("sp_ListUretim", p2, commandTimeout: int.MaxValue, commandType: CommandType.StoredProcedure).ToList();
                 // The previous day's remaining stock is carried in as Dunden; a product absent
                 // yesterday starts from 0.
                 foreach (var item in ret.ToList())
                 {
-                    var ur = ret2.Where(u => u.UrunId == item.UrunId).FirstOrDefault();
-                    item.Dunden = (ur != null) ? ur.Kalan : 0;
+                    var dunku = dunkuList.Where(u => u.UrunId == item.UrunId).FirstOrDefault();
+                    item.Dunden = (dunku != null) ? dunku.Kalan : 0;
                     // Counter stock is the inflow (carry-over, production, purchases and returns)
                     // minus all outflows including today's remaining. Example: 10 carried, 50
                     // produced, 40 sold by pos, 5 waste, 8 left gives 7 on the counter.
@@ -140,7 +140,7 @@ namespace Lib
         {
             try
             {
-                string str = string.Format(@"select
+                string sql = string.Format(@"select
                                 f.Tarih,
                                 fd.Miktar,
                                 fd.Fiyat,
@@ -152,7 +152,7 @@ namespace Lib
                                 order by f.Tarih desc",
                                         subeId, urunId);
 
-                var ret = con.Query<SonAlisModel>(str).ToList();
+                var ret = con.Query<SonAlisModel>(sql).ToList();
                 return ret;
             }
             catch (Exception hata)
@@ -184,38 +184,38 @@ namespace Lib
                 }
                 else
                 {
-                    foreach (var lst in gList)
+                    foreach (var stok in gList)
                     {
                         // Whole quantities drop the ",000" tail, which assumes the current culture
                         // uses a comma decimal separator.
-                        lst.strStok = lst.EskiMiktar.ToString("n3").Replace(",000", "");
+                        stok.strStok = stok.EskiMiktar.ToString("n3").Replace(",000", "");
                         // The three branches all come down to SayimMiktari - EskiMiktar: a
                         // shortage is negative and a surplus positive. Example: 10 on record and 7
                         // counted gives -3.
-                        decimal fark = (lst.EskiMiktar - lst.SayimMiktari);
+                        decimal fark = (stok.EskiMiktar - stok.SayimMiktari);
                         if (fark > 0)
                             fark = fark * -1;
                         else if (fark < 0)
-                            fark = (lst.SayimMiktari - lst.EskiMiktar);
+                            fark = (stok.SayimMiktari - stok.EskiMiktar);
                         else if (fark == 0)
                             fark = 0;
 
-                        decimal farkTutari = fark * lst.OzelFiyat1;
-                        decimal stokDegeri = lst.EskiMiktar * lst.OzelFiyat1;
-                        decimal stokDegeriTezgah = lst.EskiMiktar * lst.TezgahFiyat;
+                        decimal farkTutari = fark * stok.OzelFiyat1;
+                        decimal stokDegeri = stok.EskiMiktar * stok.OzelFiyat1;
+                        decimal stokDegeriTezgah = stok.EskiMiktar * stok.TezgahFiyat;
 
-                        lst.Fark = fark;
-                        lst.FarkTutari = farkTutari;
+                        stok.Fark = fark;
+                        stok.FarkTutari = farkTutari;
                         // Stock value uses the counter sales price when StokDegeriSatisFiyatindan
                         // is set, otherwise OzelFiyat1; the difference amount always uses
                         // OzelFiyat1.
                         if (Ayar.StokDegeriSatisFiyatindan)
                         {
-                            lst.StokDegeri = stokDegeriTezgah; //satış fiyat
+                            stok.StokDegeri = stokDegeriTezgah; //satış fiyat
                         }
                         else
                         {
-                            lst.StokDegeri = stokDegeri; //alış fiyat
+                            stok.StokDegeri = stokDegeri; //alış fiyat
                         }
                     }
                     return gList;
@@ -346,8 +346,8 @@ namespace Lib
                     KdvDahil = true,
                     OlusturanId = Login.KullaniciId,
                     Tarih = fatTarih,
-                    Tip = 2, //SATIŞ
-                    EvrakTipi = 4, //SATIŞ FATURA
+                    Tip = (int)Enums.FaturaTip.Satis, //SATIŞ
+                    EvrakTipi = (int)Enums.FaturaEvrakTipi.Sevkiyat, //SATIŞ FATURA
                     Iade = false,
                     Id = 0,
                     SubeId = Ayar.SubeId,
@@ -362,9 +362,9 @@ namespace Lib
                 // Each shipment is marked with the configured series and sequence after the
                 // invoice is inserted; these marks are what ListSevkiyatForFatura filters on to
                 // skip invoiced rows. The result of each update is not checked.
-                foreach (var ss in sevkiyatKontrol)
+                foreach (var sevk in sevkiyatKontrol)
                 {
-                    bool results = Exec(con, string.Format("update frSevkiyat set FaturaSeri = '{0}', FaturaSira = '{1}' where Id = {2}", Ayar.FaturaSeri, Ayar.FaturaSira, ss.Id));
+                    Exec(con, string.Format("update frSevkiyat set FaturaSeri = '{0}', FaturaSira = '{1}' where Id = {2}", Ayar.FaturaSeri, Ayar.FaturaSira, sevk.Id));
                 }
 
                 return true;
@@ -434,8 +434,8 @@ namespace Lib
                     KdvDahil = kdvDahil,
                     OlusturanId = Login.KullaniciId,
                     Tarih = fatTarih,
-                    Tip = 2, //SATIŞ
-                    EvrakTipi = 5, //SATIŞ PERAKENDE FİŞ
+                    Tip = (int)Enums.FaturaTip.Satis, //SATIŞ
+                    EvrakTipi = (int)Enums.FaturaEvrakTipi.Perakende, //SATIŞ PERAKENDE FİŞ
                     Iade = false,
                     Id = 0,
                     SubeId = Ayar.SubeId,
@@ -464,7 +464,7 @@ namespace Lib
                         if (!Ayar.CariTriggerKullanma)
                             Exec(con, @"ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
 
-                    bool resultsPn = Exec(con, string.Format("update frFis set Seri = '{0}', Sira = '{1}', KdvDahil = {2} where Id = {3} and SubeId = {4}", Ayar.FaturaSeri, Ayar.FaturaSiraIlk, Format.Bit(kdvDahil), fs.Id, Ayar.SubeId));
+                    Exec(con, string.Format("update frFis set Seri = '{0}', Sira = '{1}', KdvDahil = {2} where Id = {3} and SubeId = {4}", Ayar.FaturaSeri, Ayar.FaturaSiraIlk, Format.Bit(kdvDahil), fs.Id, Ayar.SubeId));
                 }
 
                 return true;
@@ -556,8 +556,8 @@ namespace Lib
                     KdvDahil = false,
                     OlusturanId = Login.KullaniciId,
                     Tarih = fatTarih,
-                    Tip = 2, //SATIŞ
-                    EvrakTipi = 5, //SATIŞ PERAKENDE FİŞ
+                    Tip = (int)Enums.FaturaTip.Satis, //SATIŞ
+                    EvrakTipi = (int)Enums.FaturaEvrakTipi.Perakende, //SATIŞ PERAKENDE FİŞ
                     Iade = false,
                     Id = 0,
                     SubeId = Ayar.SubeId,
@@ -586,7 +586,7 @@ namespace Lib
                         if (!Ayar.CariTriggerKullanma)
                             Exec(con, @"ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
 
-                    bool resultsPn = Exec(con, string.Format("update frFis set Seri = 'TB', Sira = '{0}', KdvDahil = 0 where Id = {1} and SubeId = {2}", efNoSql, fs.Id, Ayar.SubeId));
+                    Exec(con, string.Format("update frFis set Seri = 'TB', Sira = '{0}', KdvDahil = 0 where Id = {1} and SubeId = {2}", efNoSql, fs.Id, Ayar.SubeId));
                 }
 
                 return true;
@@ -624,13 +624,13 @@ namespace Lib
                 // By default only shipments that already have a waybill are listed; irsaliyeli
                 // flips this to those without one. The text replaces #kosul# inside the WHERE
                 // clause.
-                string sklBilg = @"and s.IrsaliyeSeri != ''
+                string kosul = @"and s.IrsaliyeSeri != ''
                                     and s.IrsaliyeSira != ''";
                 if (irsaliyeli)
-                    sklBilg = @"and s.IrsaliyeSeri = ''
+                    kosul = @"and s.IrsaliyeSeri = ''
                                     and s.IrsaliyeSira = ''";
 
-                sql = sql.Replace("#kosul#", sklBilg);
+                sql = sql.Replace("#kosul#", kosul);
 
                 var ret = con.Query<frSevkiyat>(sql).ToList();
                 foreach (var sft in ret)

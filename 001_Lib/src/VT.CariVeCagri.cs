@@ -65,13 +65,13 @@ namespace Lib
                 var satisHareketleri = ListCariFaturaliEkstre(con, bas, bit, cariId, subeId, true);
                 // SatisFisler with false feeds SatisTutari below, and with true feeds AlisTutari.
                 // Swapping the flag swaps the two columns on the statement.
-                var alisHareketleri = SatisFisler(con, cariId, bas, bit, subeId, false);
+                var satisFisleri = SatisFisler(con, cariId, bas, bit, subeId, false);
                 var cari = CariBilgi(con, cariId);
                 // Payments are added only for a type-5 account whose branch code matches this
                 // branch's code. An account with an empty branch code never gets payment rows.
                 if (cari.SubeKodu != "")
                 {
-                    if (cari.Tip == 5 && cari.SubeKodu == Ayar.Subem.Kod)
+                    if (cari.Tip == (int)Enums.CariTip.Banka && cari.SubeKodu == Ayar.Subem.Kod)
                     {
                         var odemeHareketleri = ListOdeme(con, bas, bit, subeId, cariId);
                         foreach (var u in odemeHareketleri)
@@ -85,7 +85,7 @@ namespace Lib
                         }
                     }
                 }
-                if (cari.Tip == 7)
+                if (cari.Tip == (int)Enums.CariTip.Sube)
                 {
                     // Uses the configured branch id, not the subeId argument, to find cash sent
                     // from the branch for a type-7 account.
@@ -104,7 +104,7 @@ namespace Lib
 
                 // For type-5 accounts, bank costs count as Tahsilat and cheques given count as
                 // Odeme.
-                if (cari.Tip == 5)
+                if (cari.Tip == (int)Enums.CariTip.Banka)
                 {
                     var bankaMasrafHareketler = BankaMasrafHareketler(con, bas, bit, cari.Id, subeId);
                     foreach (var bankaHareket in bankaMasrafHareketler)
@@ -128,7 +128,7 @@ namespace Lib
                         satisHareketleri.Add(model);
                     }
                 }
-                foreach (var u in alisHareketleri)
+                foreach (var u in satisFisleri)
                 {
                     CariFaturaliEkstreModel model = new CariFaturaliEkstreModel()
                     {
@@ -138,8 +138,8 @@ namespace Lib
                     satisHareketleri.Add(model);
                 }
 
-                var satisHareketleri1 = SatisFisler(con, cariId, bas, bit, subeId, true);
-                foreach (var u in satisHareketleri1)
+                var gelenFisler = SatisFisler(con, cariId, bas, bit, subeId, true);
+                foreach (var u in gelenFisler)
                 {
                     CariFaturaliEkstreModel model = new CariFaturaliEkstreModel()
                     {
@@ -287,7 +287,6 @@ namespace Lib
         {
             try
             {
-                List<frCariFiyat> liste = new List<frCariFiyat>();
                 // Only active products and active accounts are listed. The optional filters below
                 // are appended to this WHERE clause.
                 string sorgu = @"select   cf.*,
@@ -354,12 +353,12 @@ namespace Lib
                                 inner join frKullanici k on ps.PlasiyerId = k.Id
                                 and k.Aktif = 1 and k.YetkiTipi = 6 and ps.CariId = {0}", cariId);
 
-                var plslar = con.Query<frPlasiyerSira>(sorgu).ToList();
+                var kayitliSiralar = con.Query<frPlasiyerSira>(sorgu).ToList();
                 foreach (var k in plasiyerler)
                 {
                     // If the same salesperson has several rows for this account, only the first
                     // one found is used.
-                    var davct = plslar.Where(u => u.PlasiyerId == k.Id).FirstOrDefault();
+                    var kayitliSira = kayitliSiralar.Where(u => u.PlasiyerId == k.Id).FirstOrDefault();
                     frPlasiyerSira sira = new frPlasiyerSira()
                     {
                         CariId = cariId,
@@ -367,7 +366,7 @@ namespace Lib
                         PlasiyerId = k.Id,
                         SiraNo = 0,
                     };
-                    if (davct == null)
+                    if (kayitliSira == null)
                     {
                         sira.Secili = false;
                         liste.Add(sira);
@@ -375,7 +374,7 @@ namespace Lib
                     else
                     {
                         sira.Secili = true;
-                        sira.SiraNo = davct.SiraNo;
+                        sira.SiraNo = kayitliSira.SiraNo;
                         liste.Add(sira);
                     }
                 }
@@ -423,9 +422,9 @@ namespace Lib
                 List<CallerIdListModel> liste = new List<CallerIdListModel>();
                 // Covers the whole calendar day of trh, active call records only.
                 string sorgu = string.Format(@"select * from frCallerLog where Tarih between '{0}' and '{1}' and Aktif = 1", Tarih.GunBasi(trh).ToString("yyyy-MM-dd HH:mm:ss"), Tarih.GunSonu(trh).ToString("yyyy-MM-dd HH:mm:ss"));
-                var liste1 = con.Query<frCallerLog>(sorgu).ToList();
+                var cagrilar = con.Query<frCallerLog>(sorgu).ToList();
 
-                foreach (var k in liste1)
+                foreach (var k in cagrilar)
                 {
                     // Runs one lookup query per call record.
                     var cari = TelefondanCari(con, k.Telefon);
@@ -480,9 +479,9 @@ namespace Lib
             {
                 List<CallerIdListModel> liste = new List<CallerIdListModel>();
                 string sorgu = string.Format(@"select * from frCallerLog where Tarih between '{0}' and '{1}' and Aktif = 1", Tarih.GunBasi(bas).ToString("yyyy-MM-dd HH:mm:ss"), Tarih.GunSonu(bit).ToString("yyyy-MM-dd HH:mm:ss"));
-                var liste1 = con.Query<frCallerLog>(sorgu).ToList();
+                var cagrilar = con.Query<frCallerLog>(sorgu).ToList();
 
-                foreach (var k in liste1)
+                foreach (var k in cagrilar)
                 {
                     var cari = TelefondanCari(con, k.Telefon);
                     if (cari != null)

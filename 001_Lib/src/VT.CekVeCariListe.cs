@@ -25,16 +25,16 @@ namespace Lib
 
                 // Sorted by due date ascending. The loop only filters, so the result stays
                 // earliest-first.
-                var r = con.Query<VadesiYaklasanFatura>(q).ToList().OrderBy(u => u.Vade).ToList();
-                foreach (var item in r)
+                var faturalar = con.Query<VadesiYaklasanFatura>(q).ToList().OrderBy(u => u.Vade).ToList();
+                foreach (var item in faturalar)
                 {
                     var gun = (item.Vade - DateTime.Today.Date);
-                    int olds = 0;
-                    // When parsing fails, olds stays 0, and a zero KalanGun keeps the invoice out
+                    int kalanGun = 0;
+                    // When parsing fails, kalanGun stays 0, and a zero KalanGun keeps the invoice out
                     // of the list.
-                    bool outp = int.TryParse(gun.TotalDays.ToString(), out olds);
+                    int.TryParse(gun.TotalDays.ToString(), out kalanGun);
 
-                    item.KalanGun = olds;
+                    item.KalanGun = kalanGun;
                     // A due date more than a century back counts as 0 days, the same as any past
                     // date.
                     if (item.Vade < DateTime.Today.AddYears(-100))
@@ -94,8 +94,8 @@ namespace Lib
 
                 // Received cheques from this account with status 1 or 4 count as Alacak, dated by
                 // AlinanTarih.
-                var list = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanPortfoy, subeId);
-                foreach (var item in list)
+                var alinanPortfoy = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanPortfoy, subeId);
+                foreach (var item in alinanPortfoy)
                 {
                     CariHareket ch = new CariHareket()
                     {
@@ -104,15 +104,15 @@ namespace Lib
                         Aciklama = item.Numara + " numaralı alınan çek",
                         Borc = 0,
                         Alacak = item.Tutar,
-                        KasaHareketTipi = 11
+                        KasaHareketTipi = (int)Enums.KasaHareketTipi.CekCekVerilenEkstredeGozukur
                     };
                     ekstre.Add(ch);
                 }
 
                 // TipId 1 cheques endorsed to this account through CiroCariId count as Borc, dated
                 // by CiroTarih.
-                var list2 = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanCiroEdilen, subeId);
-                foreach (var item in list2)
+                var alinanCiroEdilen = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanCiroEdilen, subeId);
+                foreach (var item in alinanCiroEdilen)
                 {
                     CariHareket ch = new CariHareket()
                     {
@@ -121,15 +121,15 @@ namespace Lib
                         Aciklama = item.Numara + " numaralı verilen çek",
                         Borc = item.Tutar,
                         Alacak = 0,
-                        KasaHareketTipi = 11
+                        KasaHareketTipi = (int)Enums.KasaHareketTipi.CekCekVerilenEkstredeGozukur
                     };
                     ekstre.Add(ch);
                 }
 
                 // Cheques received from this account that were then endorsed count as Alacak,
                 // dated by CiroTarih rather than AlinanTarih.
-                var list3 = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanCiroEdilenForAlinan, subeId);
-                foreach (var item in list3)
+                var alinanCiroEdilenForAlinan = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanCiroEdilenForAlinan, subeId);
+                foreach (var item in alinanCiroEdilenForAlinan)
                 {
                     CariHareket ch = new CariHareket()
                     {
@@ -138,15 +138,15 @@ namespace Lib
                         Aciklama = item.Numara + " numaralı alınan çek",
                         Borc = 0,
                         Alacak = item.Tutar,
-                        KasaHareketTipi = 11
+                        KasaHareketTipi = (int)Enums.KasaHareketTipi.CekCekVerilenEkstredeGozukur
                     };
                     ekstre.Add(ch);
                 }
 
                 // TipId 2 cheques endorsed to this account with status 2 or 4 count as Borc, dated
                 // by CiroTarih.
-                var list4 = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.VerilenCiroEdilen, subeId);
-                foreach (var item in list4)
+                var verilenCiroEdilen = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.VerilenCiroEdilen, subeId);
+                foreach (var item in verilenCiroEdilen)
                 {
                     CariHareket ch = new CariHareket()
                     {
@@ -155,14 +155,14 @@ namespace Lib
                         Aciklama = item.Numara + " numaralı verilen çek",
                         Borc = item.Tutar,
                         Alacak = 0,
-                        KasaHareketTipi = 11
+                        KasaHareketTipi = (int)Enums.KasaHareketTipi.CekCekVerilenEkstredeGozukur
                     };
                     ekstre.Add(ch);
                 }
 
                 // Received status 2 cheques with CiroCariId 0 are dated by AlinanTarih.
-                var list5 = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanCiro, subeId);
-                foreach (var item in list5)
+                var alinanCiro = VT.ListCekForTip(con, cariId, bas, bit, CekEkstreTip.AlinanCiro, subeId);
+                foreach (var item in alinanCiro)
                 {
                     CariHareket ch = new CariHareket()
                     {
@@ -171,18 +171,18 @@ namespace Lib
                         Aciklama = item.Numara + " numaralı alınan çek",
                         Borc = 0,
                         Alacak = item.Tutar,
-                        KasaHareketTipi = 11
+                        KasaHareketTipi = (int)Enums.KasaHareketTipi.CekCekVerilenEkstredeGozukur
                     };
                     ekstre.Add(ch);
                 }
 
-                var list7 = VT.ListCekForOdeme(con, cariId, bas, bit, subeId);
-                foreach (var item in list7)
+                var cekOdemeleri = VT.ListCekForOdeme(con, cariId, bas, bit, subeId);
+                foreach (var item in cekOdemeleri)
                 {
                     // Tip 5 is the type ListCariForTip selects for banka. Cheque payments reach
                     // the statement only for such an account.
                     var cari = VT.CariBilgi(con, cariId);
-                    if (cari.Tip == 5)
+                    if (cari.Tip == (int)Enums.CariTip.Banka)
                     {
                         CariHareket ch = new CariHareket()
                         {
@@ -191,7 +191,7 @@ namespace Lib
                             Aciklama = item.Numara + " numaralı çek ödemesi",
                             Borc = 0,
                             Alacak = item.Tutar,
-                            KasaHareketTipi = 11
+                            KasaHareketTipi = (int)Enums.KasaHareketTipi.CekCekVerilenEkstredeGozukur
                         };
                         ekstre.Add(ch);
                     }
@@ -519,22 +519,22 @@ namespace Lib
                 List<frCari> list = new List<frCari>();
 
                 if (tedarikci)
-                    list.AddRange(ListCari(con, 1, aktif ? 1 : 0, bakiyeli));
+                    list.AddRange(ListCari(con, (int)Enums.CariTip.Tedarikci, aktif ? 1 : 0, bakiyeli));
 
                 if (perakende)
-                    list.AddRange(ListCari(con, 2, aktif ? 1 : 0, bakiyeli));
+                    list.AddRange(ListCari(con, (int)Enums.CariTip.Perakende, aktif ? 1 : 0, bakiyeli));
 
                 if (bayi)
-                    list.AddRange(ListCari(con, 4, aktif ? 1 : 0, bakiyeli));
+                    list.AddRange(ListCari(con, (int)Enums.CariTip.Bayi, aktif ? 1 : 0, bakiyeli));
 
                 if (banka)
-                    list.AddRange(ListCari(con, 5, aktif ? 1 : 0, bakiyeli));
+                    list.AddRange(ListCari(con, (int)Enums.CariTip.Banka, aktif ? 1 : 0, bakiyeli));
 
                 if (sube)
-                    list.AddRange(ListCari(con, 7, aktif ? 1 : 0, bakiyeli));
+                    list.AddRange(ListCari(con, (int)Enums.CariTip.Sube, aktif ? 1 : 0, bakiyeli));
 
                 if (personel)
-                    list.AddRange(ListCari(con, 8, aktif ? 1 : 0, bakiyeli));
+                    list.AddRange(ListCari(con, (int)Enums.CariTip.Personel, aktif ? 1 : 0, bakiyeli));
 
 
                 return list;

@@ -38,8 +38,8 @@ namespace Lib
                                     and f.KasiyerId > 0
                                     and f.Tarih between @bas and @bit
                                     ) as T group by T.Kategori";
-                    var kate1 = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
-                    data.AddRange(kate1);
+                    var fisKategorileri = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
+                    data.AddRange(fisKategorileri);
 
                     sorgu = @"select 
                                         T.Kategori,
@@ -58,13 +58,13 @@ namespace Lib
                                         and fd.Fiyat > 0 and fd.Miktar > 0
                                         and f.Tarih between @bas and @bit
                                         ) as T group by T.Kategori";
-                    var kate2 = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
-                    data.AddRange(kate2);
+                    var faturaKategorileri = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
+                    data.AddRange(faturaKategorileri);
 
                     if (Ayar.MaliyetHesapla)
                     {
                         var getirilen = new List<KategorizeOranlar>();
-                        var ftrlr = @"select 
+                        var uretimSorgu = @"select 
                                             ur.UrunId,
                                             ur.Miktar,
                                             u.OzelFiyat1,
@@ -75,8 +75,8 @@ namespace Lib
                                             inner join frKategori ktg on ktg.Id = u.KategoriId
                                             where ur.SubeId = @subeId and ur.Miktar > 0
                                             and ur.Tarih between @bas and @bit";
-                        var uru = con.Query<KategorizeOranlar>(ftrlr, prm).ToList();
-                        getirilen.AddRange(uru);
+                        var uretilenler = con.Query<KategorizeOranlar>(uretimSorgu, prm).ToList();
+                        getirilen.AddRange(uretilenler);
 
                         if (Ayar.Subem.MasterSube)
                         {
@@ -99,8 +99,8 @@ namespace Lib
                                             group by t.Miktar, t.UrunId, u.OzelFiyat1, ktg.Kategori
 											)as E group by E.OzelFiyat1, E.Kategori, E.UrunId
 											order by E.UrunId";
-                            var yrm1 = con.Query<KategorizeOranlar>(tpsi, prm).ToList();
-                            getirilen.AddRange(yrm1);
+                            var tepsiler = con.Query<KategorizeOranlar>(tpsi, prm).ToList();
+                            getirilen.AddRange(tepsiler);
                         }
 
                         foreach (var item in getirilen)
@@ -109,10 +109,10 @@ namespace Lib
                             // on the report dates, and this is one ListReceteDetay call per row.
                             // For example, recipe rows with BirimMaliyet 2.5 and 1.5 give Maliyet
                             // 4, and a Miktar of 10 gives a Tutar of 40.
-                            var book = ListReceteDetay(con, subeId, item.UrunId, DateTime.Today);
-                            if (book.Count > 0)
+                            var receteDetay = ListReceteDetay(con, subeId, item.UrunId, DateTime.Today);
+                            if (receteDetay.Count > 0)
                             {
-                                item.Maliyet = book.Sum(u => u.BirimMaliyet);
+                                item.Maliyet = receteDetay.Sum(u => u.BirimMaliyet);
                             }
                             else
                             {
@@ -146,8 +146,8 @@ namespace Lib
                                     and f.Seri = '' and f.Sira = '' and f.KasiyerId > 0
                                     and f.Tarih between @bas and @bit
                                     ) as T group by T.Kategori";
-                    var kate1 = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
-                    data.AddRange(kate1);
+                    var fisKategorileri = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
+                    data.AddRange(fisKategorileri);
 
                     sorgu = @"select 
                                         T.Kategori,
@@ -166,8 +166,8 @@ namespace Lib
                                         and fd.Fiyat > 0 and fd.Miktar > 0
                                         and f.Tarih between @bas and @bit
                                         ) as T group by T.Kategori";
-                    var kate2 = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
-                    data.AddRange(kate2);
+                    var faturaKategorileri = con.Query<KategorizeOranlar>(sorgu, prm).ToList();
+                    data.AddRange(faturaKategorileri);
 
                     if (Ayar.MaliyetHesapla)
                     {
@@ -179,7 +179,7 @@ namespace Lib
                         // measured in 'Kg' and was produced or put on trays in the period are
                         // included, and rows with Uretilen 0 are dropped. A KullanilanMiktar of 0
                         // makes the query fail, and the method then returns an empty list.
-                        var ftrlr = @"select sum(B.Miktar) as Miktar, B.OzelFiyat1, B.Kategori, 0 as Tutar, B.UrunId from (
+                        var receteSorgu = @"select sum(B.Miktar) as Miktar, B.OzelFiyat1, B.Kategori, 0 as Tutar, B.UrunId from (
                                                 select
                                                 Y.KullanilanUrunId as UrunId,
                                                 (Y.OrjMiktar * Y.Uretilen) / Y.KullanilanMiktar as Miktar,
@@ -227,14 +227,14 @@ namespace Lib
 		                                                )as Y
 		                                                ) as B
 		                                                group by B.OzelFiyat1, B.Kategori, B.UrunId ";
-                        getirilen = con.Query<KategorizeOranlar>(ftrlr, prm).ToList();
+                        getirilen = con.Query<KategorizeOranlar>(receteSorgu, prm).ToList();
 
                         foreach (var item in getirilen)
                         {
-                            var book = ListReceteDetay(con, subeId, item.UrunId, DateTime.Today);
-                            if (book.Count > 0)
+                            var receteDetay = ListReceteDetay(con, subeId, item.UrunId, DateTime.Today);
+                            if (receteDetay.Count > 0)
                             {
-                                item.Maliyet = book.Sum(u => u.BirimMaliyet);
+                                item.Maliyet = receteDetay.Sum(u => u.BirimMaliyet);
                             }
                             else
                             {
@@ -299,9 +299,9 @@ namespace Lib
                     var bulunan = sonList.Where(u => u.Kategori == item.Kategori).FirstOrDefault();
                     if (bulunan == null)
                     {
-                        var tg = new KategorizeOranlar();
-                        tg.Kategori = item.Kategori;
-                        sonList.Add(tg);
+                        var bosKategori = new KategorizeOranlar();
+                        bosKategori.Kategori = item.Kategori;
+                        sonList.Add(bosKategori);
                     }
                 }
 
@@ -422,7 +422,7 @@ namespace Lib
                         km.SafDeger = item.Tutar;
                         km.Tip = "Çek";
                         km.Id = item.Id;
-                        km.KaynakCariTip = 5;
+                        km.KaynakCariTip = (int)Enums.CariTip.Banka;
                         km.HedefCariTip = 90;
                         km.IslemTuru = "Çıktı";
                         list.Add(km);
@@ -481,12 +481,12 @@ namespace Lib
                 var list = con.Query<frCek>(sorgu, new { subeId = subeId, durumId = durumId, tipId = tipId, cariId = cariId, bankaId = bankaId }).OrderBy(u => u.Numara).ToList();
                 foreach (var item in list)
                 {
-                    var r2 = item.VadeTarih - DateTime.Today;
-                    int f = 0;
+                    var kalanSure = item.VadeTarih - DateTime.Today;
+                    int gun = 0;
                     // KalanGun is the whole days left, a part day cut off: ten days ahead at
                     // midnight gives 10, and so does ten and a half.
-                    f = (int)r2.TotalDays;
-                    item.KalanGun = f;
+                    gun = (int)kalanSure.TotalDays;
+                    item.KalanGun = gun;
                     // Unset maturity dates far in the past, such as DateTime.MinValue, give 0 days
                     // left.
                     if (item.VadeTarih < DateTime.Today.AddYears(-100))

@@ -41,25 +41,24 @@ namespace Lib
                 {
                     var lst = new List<frCari>();
                     //Şubelere ait bilgisayarlar, cariler hiçbir zaman bir şubede herkes tarafından değil sadece kendi şubesinde görünsün
-                    lst.AddRange(cLst.Where(u => u.Tip == 7).ToList()); //şube listesi gönder
-                    lst.AddRange(cLst.Where(u => u.Tip == 5).ToList()); //ödeme tipleri gönder
+                    lst.AddRange(cLst.Where(u => u.Tip == (int)Enums.CariTip.Sube).ToList()); //şube listesi gönder
+                    lst.AddRange(cLst.Where(u => u.Tip == (int)Enums.CariTip.Banka).ToList()); //ödeme tipleri gönder
 
-                    cLst = cLst.Where(u => u.Tip != 7 && u.Tip != 5).ToList();
+                    cLst = cLst.Where(u => u.Tip != (int)Enums.CariTip.Sube && u.Tip != (int)Enums.CariTip.Banka).ToList();
 
                     lst.AddRange(cLst.Where(u => u.SubeId == Ayar.SubeId).ToList());
 
-                    cLst = new List<frCari>();
                     cLst = lst;
                 }
 
                 // For Tip 6 accounts, the balances of Tip 4 accounts whose UstCari points to the
                 // parent are added to it. The nested call uses Tip 4, so it never enters this
                 // block again. It reloads the full list once for each parent.
-                if (cTip == 6)
+                if (cTip == (int)Enums.CariTip.Cari)
                 {
                     foreach (var item in cLst)
                     {
-                        var alt = ListCari(con, 4, 1, true).Where(u => u.UstCari == item.Id).ToList();
+                        var alt = ListCari(con, (int)Enums.CariTip.Bayi, 1, true).Where(u => u.UstCari == item.Id).ToList();
                         foreach (var i in alt)
                         {
                             item.Bakiye += i.Bakiye;
@@ -167,34 +166,34 @@ namespace Lib
                             var saat = (int)diff.TotalHours;
                             var dkk = (int)diff.TotalMinutes;
 
-                            string yzlk = "";
+                            string sureYazisi = "";
 
                             if (saat > 0)
                             {
                                 // Leftover minutes after the whole hours. For example, 135 minutes
                                 // gives saat 2 and faz 15, shown as "(2 saat 15 daq)".
                                 var faz = dkk - (60 * saat);
-                                yzlk = "(" + saat + " saat " + faz + " daq)";
+                                sureYazisi = "(" + saat + " saat " + faz + " daq)";
                             }
                             else
                             {
-                                yzlk = "(" + dkk + " daq)";
+                                sureYazisi = "(" + dkk + " daq)";
                             }
 
                             // The elapsed-time label is added after any extras' names, so it
                             // always comes last in UrunAdi.
-                            item.UrunAdi += " " + yzlk;
+                            item.UrunAdi += " " + sureYazisi;
 
                             // Quantity becomes elapsed time in hours, whatever the price, 0
                             // included. For example, 90 minutes gives 1.5.
-                            var m = (decimal)dk / 60;
-                            var a = yzlk;
+                            var saatMiktari = (decimal)dk / 60;
+                            var aciklama = sureYazisi;
 
                             // The trigger is switched off only around this one update, so that
                             // writing the timed quantity does not fire trg_ListCari_frFis_Update.
                             // It is switched back on straight after.
                             Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
-                            Exec(con, string.Format("update frFis set Miktar = {0}, Aciklama = {1} where Id = {2}", Format.Dec(m), Format.Str(a), item.FisId));
+                            Exec(con, string.Format("update frFis set Miktar = {0}, Aciklama = {1} where Id = {2}", Format.Dec(saatMiktari), Format.Str(aciklama), item.FisId));
                             Exec(con, "ALTER TABLE frFis ENABLE TRIGGER trg_ListCari_frFis_Update");
                         }
                     }
@@ -214,8 +213,8 @@ namespace Lib
             try
             {
                 var s = string.Format("select * from frFis where Id = {0}", fisId);
-                var lst = con.Query<frFis>(s).FirstOrDefault();
-                return lst;
+                var fis = con.Query<frFis>(s).FirstOrDefault();
+                return fis;
             }
             catch (Exception hata)
             {
@@ -292,21 +291,21 @@ namespace Lib
             try
             {
                 var s = string.Format("select * from frFis where Id = {0}", fisId);
-                var lst = con.Query<frFis>(s).FirstOrDefault();
-                if (lst != null)
+                var fis = con.Query<frFis>(s).FirstOrDefault();
+                if (fis != null)
                 {
                     // A note starting with "66" is treated as a tray barcode and replaced by its
                     // Koli value. If no tray is found, the note stays as it was.
-                    if (lst.Aciklama != null && lst.Aciklama.StartsWith("66"))
+                    if (fis.Aciklama != null && fis.Aciklama.StartsWith("66"))
                     {
-                        var t = BarkodCekTepsi(con, lst.Aciklama);
+                        var t = BarkodCekTepsi(con, fis.Aciklama);
                         if (t != null)
                         {
-                            lst.Aciklama = t.Koli;
+                            fis.Aciklama = t.Koli;
                         }
                     }
                 }
-                return lst;
+                return fis;
             }
             catch (Exception hata)
             {
@@ -487,13 +486,13 @@ namespace Lib
             {
                 var s = string.Format("select * from frFis where Id = {0}", fisId);
 
-                var lst = con.Query<frFis>(s).FirstOrDefault();
-                if (lst != null)
+                var fis = con.Query<frFis>(s).FirstOrDefault();
+                if (fis != null)
                 {
                     // The limit is in minutes. For example, with IptalSuresi 10, a line that is
                     // 9.5 minutes old can be cancelled and one that is 10 minutes old cannot. A
                     // line id that does not exist gives false.
-                    if ((DateTime.Now - lst.Tarih).TotalMinutes < kul.IptalSuresi)
+                    if ((DateTime.Now - fis.Tarih).TotalMinutes < kul.IptalSuresi)
                     {
                         return true;
                     }
@@ -532,14 +531,14 @@ namespace Lib
                     // The card number is the text after the first 'ş' and before the next '-'. For
                     // example, "xşABC-9" looks up "ABC". Input with no 'ş', or with nothing after
                     // it, gives null without querying.
-                    var p1 = _kartNo.Split('ş');
-                    if (p1.Length > 1)
+                    var parcalar = _kartNo.Split('ş');
+                    if (parcalar.Length > 1)
                     {
-                        var p2 = p1[1];
+                        var sonrasi = parcalar[1];
 
-                        var p3 = p2.Split('-');
+                        var noParcalari = sonrasi.Split('-');
 
-                        var no = p3[0];
+                        var no = noParcalari[0];
                         if (no != "")
                         {
                             var lst = con.Query<frKullanici>("select * from frKullanici where KartNo = @KartNo and Aktif = 1", new { KartNo = no }).FirstOrDefault();

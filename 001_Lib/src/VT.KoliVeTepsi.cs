@@ -27,14 +27,14 @@ namespace Lib
                 var m = new frKullaniciYetki { Id = 0, KullaniciId = kullaniciId, Okuma = false, Yazma = false };
                 // Matching is an exact, case-sensitive string comparison in memory; a row whose
                 // name differs only in case or spacing is not found, and a second row is inserted.
-                var c = l.Where(u => u.YetkiAdi == "Masa Tasima").FirstOrDefault();
-                if (c == null)
+                var mt = l.Where(u => u.YetkiAdi == "Masa Tasima").FirstOrDefault();
+                if (mt == null)
                 {
                     m.YetkiAdi = "Masa Tasima";
                     DB.EkleYetki(con, m);
                 }
-                var c1 = l.Where(u => u.YetkiAdi == "Yazdirilan Urunu Silme").FirstOrDefault();
-                if (c1 == null)
+                var yus = l.Where(u => u.YetkiAdi == "Yazdirilan Urunu Silme").FirstOrDefault();
+                if (yus == null)
                 {
                     m.YetkiAdi = "Yazdirilan Urunu Silme";
                     DB.EkleYetki(con, m);

@@ -67,23 +67,23 @@ namespace Lib
                 kd.gunGelirHareketler.AddRange(normalGelir);
                 kd.gunGelirHareketler.AddRange(bankatanKasa);
                 kd.gunGiderHareketler = new List<KasaModel>();
-                var gg = kd.KasaHareketleri.Where(u => !u.IsGiris && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.FisTipiId != 99).ToList();
-                kd.gunGiderHareketler.AddRange(gg);
+                var giderler = kd.KasaHareketleri.Where(u => !u.IsGiris && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.FisTipiId != 99).ToList();
+                kd.gunGiderHareketler.AddRange(giderler);
                 kd.bankaGirisHareketler = new List<KasaModel>();
                 var kasadanbanka = kd.KasaHareketleri.Where(u => !u.IsGiris && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.FisTipiId == 8).ToList();
                 var posBankaGirisHareketleri = kd.KasaHareketleri.Where(u => u.Cari == "POS KASASI" && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.GelirGider == "Gelir" && u.Tip == "Banka" && u.IsGiris).ToList();
                 // Like the bank totals, these movement lists keep only this branch's banks.
-                var supereciden = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.HedefCariTip == (int)CariTip.Banka && u.HedefBankaSubeId == subeId).ToList();
+                var subedenGelen = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.HedefCariTip == (int)CariTip.Banka && u.HedefBankaSubeId == subeId).ToList();
                 kd.bankaGirisHareketler.AddRange(kasadanbanka);
                 kd.bankaGirisHareketler.AddRange(posBankaGirisHareketleri);
-                kd.bankaGirisHareketler.AddRange(supereciden);
+                kd.bankaGirisHareketler.AddRange(subedenGelen);
                 kd.bankaCikisHareketler = new List<KasaModel>();
-                var superegiden = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.KaynakCariTip == (int)CariTip.Banka && u.KaynakBankaSubeId == subeId).ToList();
-                var bankadanKasa = kd.KasaHareketleri.Where(u => u.FisTipiId == 98 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih)).ToList();
-                var bankadanKasa2 = kd.KasaHareketleri.Where(u => u.IsGiris && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.FisTipiId == 8).ToList();
-                kd.bankaCikisHareketler.AddRange(superegiden);
-                kd.bankaCikisHareketler.AddRange(bankadanKasa);
-                kd.bankaCikisHareketler.AddRange(bankadanKasa2);
+                var subeyeGiden = kd.KasaHareketleri.Where(u => u.FisTipiId == 99 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.KaynakCariTip == (int)CariTip.Banka && u.KaynakBankaSubeId == subeId).ToList();
+                var bankaMasraflari = kd.KasaHareketleri.Where(u => u.FisTipiId == 98 && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih)).ToList();
+                var bankadanKasaya = kd.KasaHareketleri.Where(u => u.IsGiris && u.Tarih >= Tarih.GunBasi(kd.Tarih) && u.Tarih <= Tarih.GunSonu(kd.Tarih) && u.FisTipiId == 8).ToList();
+                kd.bankaCikisHareketler.AddRange(subeyeGiden);
+                kd.bankaCikisHareketler.AddRange(bankaMasraflari);
+                kd.bankaCikisHareketler.AddRange(bankadanKasaya);
 
                 frKasaDevir d = new frKasaDevir();
                 d.BankaGelir = kd.bankaGiris;
@@ -95,7 +95,7 @@ namespace Lib
                 // The day's totals are saved as the carry-over record before the history is read
                 // back, so the sums over ListKasaDevir below may include this same day's record;
                 // changing this order changes the opening balance.
-                int IdD = EU.KasaDevir(con, d, kd.Tarih);
+                EU.KasaDevir(con, d, kd.Tarih);
                 List<frKasaDevir> flistdbKasadevir = ListKasaDevir(con, kd.Tarih, kd.SubeId);
                 decimal nKGb = flistdbKasadevir.Sum(u => u.NakitGelir);
                 decimal nKGd = flistdbKasadevir.Sum(u => u.NakitGider);
@@ -138,7 +138,7 @@ namespace Lib
                 kd.posNakit = RaporModel.SatisOdemeTipiToplam(con, Tarih.GunBasi(kd.Tarih), Tarih.GunSonu(kd.Tarih), SatisOdemeTuru.Nakit, kd.SubeId, true, true);
                 if (kd.posNakit > 0)
                 {
-                    var tr = new KasaModel
+                    var hareket = new KasaModel
                     {
                         Tutar = kd.posNakit,
                         Aciklama = "Pos Satış Nakit Geliri",
@@ -152,7 +152,7 @@ namespace Lib
                         GelirGider = "Gelir",
                         Tip = "Nakit"
                     };
-                    kd.KasaHareketleri.Add(tr);
+                    kd.KasaHareketleri.Add(hareket);
                 }
                 return kd;
             }
@@ -178,7 +178,7 @@ namespace Lib
                 {
                     foreach (var item in kd.kkCirolar)
                     {
-                        var tr = new KasaModel
+                        var hareket = new KasaModel
                         {
                             Tutar = item.Tutar,
                             Aciklama = item.OdemeTipi + " Pos Satış Geliri",
@@ -192,7 +192,7 @@ namespace Lib
                             GelirGider = "Gelir",
                             Tip = "Banka"
                         };
-                        kd.KasaHareketleri.Add(tr);
+                        kd.KasaHareketleri.Add(hareket);
                     }
 
                 }

@@ -37,8 +37,8 @@ namespace Lib
                 var selec = con.Query<MutfakFisModel>(sqlProc, param, null, true, int.MaxValue, CommandType.StoredProcedure).FirstOrDefault();
                 if (selec != null)
                 {
-                    List<frFisIlave> lstFis = FisIlaveBilgi(con, secilenId);
-                    foreach (var item in lstFis)
+                    List<frFisIlave> fisIlaveleri = FisIlaveBilgi(con, secilenId);
+                    foreach (var item in fisIlaveleri)
                     {
                         frIlave ilv = IlaveBilgi(con, item.IlaveId);
                         if (ilv != null)
@@ -122,11 +122,11 @@ namespace Lib
                     // The region is passed as 0 here, unlike in OdemeAl.
                     List<frFis> fisBilgi = SatisBilgi(con, fisNo, cariId, subeId, false, 0);
                     if(lstOdeme != null)
-                        odenen = Convert.ToDecimal(lstOdeme.Sum(u => (decimal)u.Tutar));
+                        odenen = lstOdeme.Sum(u => u.Tutar);
                     if(fisBilgi != null)
                     {
-                        decimal top = fisBilgi.Sum(u => (decimal)u.Tutar);
-                        if(mik <= (fisBilgi.Sum(u => (decimal)u.Tutar) - odenen))
+                        decimal top = fisBilgi.Sum(u => u.Tutar);
+                        if(mik <= (fisBilgi.Sum(u => u.Tutar) - odenen))
                         {
                             return true;
                         }
@@ -223,8 +223,8 @@ namespace Lib
             try
             {
                 var param = new { fisid, tip, gelenMiktar, subeId = Ayar.SubeId };
-                var fis = ExecProc(con, "SP_FisMiktar", param);
-                return fis;
+                var sonuc = ExecProc(con, "SP_FisMiktar", param);
+                return sonuc;
             }
             catch (Exception ex)
             {
@@ -269,7 +269,7 @@ namespace Lib
                         }
                         // A non-empty selection marks only those line Ids as taken. A null or
                         // empty selection instead ties the payment and cashier to every line of
-                        // the bill without setting Alindi. The two blocks at 256 and 262 do the
+                        // the bill without setting Alindi. The null and empty blocks below do the
                         // same thing for those two cases.
                         if(secilenIdler != null)
                         {
@@ -333,8 +333,8 @@ namespace Lib
                     if (fisBilgi != null)
                     {
                         var param = new { tutar = mik, fisNo, odemeYeri = odemeYon, kasiyerId = Login.KullaniciId, dovizTipi = doviztipi, kuver, subeId = Ayar.SubeId, trh, cariId };
-                        var odeme = ExecProc(con, "SP_OdemeAlWithTarih", param);                            
-                        return odeme;
+                        var sonuc = ExecProc(con, "SP_OdemeAlWithTarih", param);                            
+                        return sonuc;
                     }
                 }
                 return false;
@@ -414,7 +414,7 @@ namespace Lib
         {
             try
             {
-                var response = con.Query(sorgu, param, null, true, int.MaxValue, System.Data.CommandType.StoredProcedure).FirstOrDefault();
+                con.Query(sorgu, param, null, true, int.MaxValue, System.Data.CommandType.StoredProcedure).FirstOrDefault();
                 return true;
             }
             catch (Exception ex)
@@ -490,7 +490,7 @@ namespace Lib
                                            SET [Teslimat] = '{Format.Dec(teslimat)}'
                                               ,[Acik] = '{Format.Dec(acik)}'
                                          WHERE Id = {res.Id}";
-                    int num = con.Execute(update);
+                    con.Execute(update);
                 }
                 return res;
             }
@@ -510,9 +510,9 @@ namespace Lib
         {
             try
             {
-                var ekle = $@"select isnull((sum(Acik)),0) from frHesapBagla where Tarih < '{trh.ToString("yyyy-MM-dd")}'";
-                decimal exe = con.ExecuteScalar<decimal>(ekle);
-                return exe;
+                var sql = $@"select isnull((sum(Acik)),0) from frHesapBagla where Tarih < '{trh.ToString("yyyy-MM-dd")}'";
+                decimal yekun = con.ExecuteScalar<decimal>(sql);
+                return yekun;
             }
             catch (Exception ex)
             {
@@ -626,8 +626,8 @@ namespace Lib
                 // HedefId, so the result holds movements where the account is the source and then
                 // those where it is the target. The subselects keep describing each side.
                 sql = sql.Replace("where b.KaynakId", "where b.HedefId");
-                var res1 = con.Query<frBankaHareket>(sql).ToList();
-                res.AddRange(res1);
+                var hedefHareketler = con.Query<frBankaHareket>(sql).ToList();
+                res.AddRange(hedefHareketler);
 
                 List<frBankaHareket> lst = new List<frBankaHareket>();
                 // CariBilgi can return null, and cari.Tip would then throw; the catch returns an
@@ -641,29 +641,29 @@ namespace Lib
                     // Tip 7 record that is not Ayar.Subem. The inner loop over st never reads st,
                     // so its body gives the same result on every pass and only repeats the
                     // lookups.
-                    if(cari.Tip == 5)
+                    if(cari.Tip == (int)Enums.CariTip.Banka)
                     {
                         if(h.Masraf == false)
                         {
                             foreach(var st in res)
                             {
-                                if(h.KaynakCariTip == 5 && h.HedefCariTip == 5)
+                                if(h.KaynakCariTip == (int)Enums.CariTip.Banka && h.HedefCariTip == (int)Enums.CariTip.Banka)
                                 {
                                     if(h.KaynakBankaKodu != "" && h.HedefBankaKodu != "")
                                     {
-                                        var banka1 = CariBilgiForKod(con, h.KaynakBankaKodu);
-                                        if(banka1 != null)
+                                        var kaynakSube = CariBilgiForKod(con, h.KaynakBankaKodu);
+                                        if(kaynakSube != null)
                                         {
-                                            if(banka1.Tip == 7)
+                                            if(kaynakSube.Tip == (int)Enums.CariTip.Sube)
                                             {
-                                                var banka2 = CariBilgiForKod(con, h.HedefBankaKodu);
-                                                if (banka2 != null)
+                                                var hedefSube = CariBilgiForKod(con, h.HedefBankaKodu);
+                                                if (hedefSube != null)
                                                 {
-                                                    if (banka2.Tip == 7)
+                                                    if (hedefSube.Tip == (int)Enums.CariTip.Sube)
                                                     {
-                                                        if(banka1.Id == banka2.Id)
+                                                        if(kaynakSube.Id == hedefSube.Id)
                                                         {
-                                                            if (banka1.Id != Ayar.Subem.Id)
+                                                            if (kaynakSube.Id != Ayar.Subem.Id)
                                                             {
                                                                 sil = true;
                                                             }
@@ -688,7 +688,7 @@ namespace Lib
                 // this bank in the range are added as synthetic movements from the bank to the
                 // staff account. They have no Id and are not stored. Their Tutar is BankaOdeme, so
                 // an earning of 1500 with BankaOdeme 1200 appears as a 1200 movement.
-                if(cari.Tip == 5 && cari.MaasHesabi == true)
+                if(cari.Tip == (int)Enums.CariTip.Banka && cari.MaasHesabi == true)
                 {
                     var personelHakedisler = ListPersonelHakedis(con, bas, bit, 0);
                     foreach(var h in personelHakedisler)

@@ -38,8 +38,8 @@ namespace Lib
                             // The cost of a waste line comes from the price report. The fallback
                             // order is Maliyet, then SonAlis, then AlisFiyati, and only the last
                             // report row is used. With no rows, the cost is 0.
-                            var list1 = ListFiyatRaporu(con, 1, 1, Ayar.SubeId, pisl.UrunId).ToList();
-                            foreach (var s in list1)
+                            var fiyatRaporu = ListFiyatRaporu(con, 1, 1, Ayar.SubeId, pisl.UrunId).ToList();
+                            foreach (var s in fiyatRaporu)
                             {
                                 var fyt = s.Maliyet;
                                 if (fyt == 0)
@@ -168,7 +168,7 @@ namespace Lib
                                             //kuversiz salondamı
                                             if (masa.Salon != null)
                                             {
-                                                if (masa.Salon.Tip == 2 || masa.Salon.Tip == 3)
+                                                if (masa.Salon.Tip == (int)SalonTipi.Paket || masa.Salon.Tip == (int)SalonTipi.Beklet)
                                                 {
                                                     // 2 ve 3 dışarda olacak kuveri yok
                                                     return false;
@@ -180,9 +180,9 @@ namespace Lib
                                         // is not itself a cover line and not flagged Kuversiz.
                                         // Aciklama must be non-null on every line, or StartsWith
                                         // throws and the method returns false.
-                                        decimal kuverTutar = fisBilgi.Where(u => !u.Aciklama.StartsWith("KUVER") && !u.Kuversiz).Sum(u => u.Tutar);
+                                        decimal kuverMatrahi = fisBilgi.Where(u => !u.Aciklama.StartsWith("KUVER") && !u.Kuversiz).Sum(u => u.Tutar);
 
-                                        if (kuverTutar > 0)
+                                        if (kuverMatrahi > 0)
                                         {
                                             if (Ayar.KuverYuzde > 0)
                                             {
@@ -191,7 +191,7 @@ namespace Lib
                                                 // 4.00. The branch setting takes precedence, and the
                                                 // user's KuverFaiz applies only when the branch
                                                 // percentage is zero.
-                                                decimal kt = (kuverTutar * Ayar.KuverYuzde) / 100;
+                                                decimal kt = (kuverMatrahi * Ayar.KuverYuzde) / 100;
                                                 if (kt > 0)
                                                 {
                                                     Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
@@ -214,7 +214,7 @@ namespace Lib
                                                                                     SatisFiyat = {Format.Dec(kt)}
                                                                                     where Id = {kuver_varmi.Id} SELECT 1";
 
-                                                            var bk = ExecInt(con, strSql);
+                                                            ExecInt(con, strSql);
                                                         }
 
                                                         // The new or updated cover line is read back and
@@ -233,7 +233,7 @@ namespace Lib
                                             {
                                                 if (Login.Kullanicim.KuverFaiz > 0)
                                                 {
-                                                    decimal kt = (kuverTutar * Login.Kullanicim.KuverFaiz) / 100;
+                                                    decimal kt = (kuverMatrahi * Login.Kullanicim.KuverFaiz) / 100;
                                                     if (kt > 0)
                                                     {
                                                         Exec(con, "ALTER TABLE frFis DISABLE TRIGGER trg_ListCari_frFis_Update");
@@ -253,7 +253,7 @@ namespace Lib
                                                                                     SatisFiyat = {Format.Dec(kt)}
                                                                                     where Id = {kuver_varmi.Id} SELECT 1";
 
-                                                                var bk = ExecInt(con, strSql);
+                                                                ExecInt(con, strSql);
                                                             }
 
                                                             fisBilgi.Remove(kuver_varmi);
@@ -428,30 +428,30 @@ namespace Lib
 
                 if (grupla)
                 {
-                    var gstr = new List<frFis>();
-                    foreach (var fsb in fisBilgi)
+                    var gruplu = new List<frFis>();
+                    foreach (var satir in fisBilgi)
                     {
                         // Grouping merges lines with the same displayed name, unit price and
                         // Alindi state. Because names already carry duration and extras text,
                         // lines with different extras stay separate. The first line of each group
                         // is mutated in place, and its Miktar and Tutar become totals.
-                        var item = gstr.Where(u => u.UrunAdi == fsb.UrunAdi && u.SatisFiyat == fsb.SatisFiyat && u.Alindi == fsb.Alindi).FirstOrDefault();
+                        var item = gruplu.Where(u => u.UrunAdi == satir.UrunAdi && u.SatisFiyat == satir.SatisFiyat && u.Alindi == satir.Alindi).FirstOrDefault();
                         if (item == null)
                         {
-                            gstr.Add(fsb);
+                            gruplu.Add(satir);
                         }
                         else
                         {
-                            item.Miktar += fsb.Miktar;
-                            item.Tutar += fsb.Tutar;
+                            item.Miktar += satir.Miktar;
+                            item.Tutar += satir.Tutar;
                             item.MiktarStr = item.Miktar.ToString("n3").Replace(",000", "");
                         }
                     }
 
                     // The customer display list is the same list that is returned, so later
                     // changes to one are seen in the other.
-                    Genel.MusteriEkraniList = gstr;
-                    return gstr;
+                    Genel.MusteriEkraniList = gruplu;
+                    return gruplu;
                 }
                 else
                 {
@@ -506,7 +506,7 @@ namespace Lib
         {
             try
             {
-                var cfl = new List<frCariFiyat>();
+                var cariFiyatlar = new List<frCariFiyat>();
 				
                 // Customers of types 2 and 4 are combined, so each one gets a price row for this
                 // product.
@@ -533,15 +533,15 @@ namespace Lib
                         cu.KdvDahil = true;
                         var cuId = DB.EkleCariFiyat(con, cu);
                         cu.Id = cuId;
-                        cfl.Add(cu);
+                        cariFiyatlar.Add(cu);
                     }
                     else
                     {
-                        cfl.Add(cariUrunFiyat);
+                        cariFiyatlar.Add(cariUrunFiyat);
                     }
                 }
 
-                return cfl;
+                return cariFiyatlar;
             }
             catch (Exception ex)
             {
@@ -677,17 +677,17 @@ namespace Lib
             {
                 // The discount lookup tries the false flag first and falls back to true. It
                 // returns 0 when neither is found or when either lookup throws.
-                var s1 = FisIskontoBilgi(con, fisNo, false, subeId);
-                if (s1 != null)
+                var tutarIskonto = FisIskontoBilgi(con, fisNo, false, subeId);
+                if (tutarIskonto != null)
                 {
-                    return s1.Tutar;
+                    return tutarIskonto.Tutar;
                 }
                 else
                 {
-                    var s2 = FisIskontoBilgi(con, fisNo, true, subeId);
-                    if (s2 != null)
+                    var yuzdeIskonto = FisIskontoBilgi(con, fisNo, true, subeId);
+                    if (yuzdeIskonto != null)
                     {
-                        return s2.Tutar;
+                        return yuzdeIskonto.Tutar;
                     }
                     else
                     {

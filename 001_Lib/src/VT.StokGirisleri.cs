@@ -270,7 +270,7 @@ namespace Lib
                     model.Id = eskiModel.Id;
                     if (!sil)
                     {
-                        int key = DB.EkleUretim(con, model);
+                        DB.EkleUretim(con, model);
                     }
                     else
                     {
@@ -318,7 +318,7 @@ namespace Lib
                         // 12 stored and mik 5, the row is saved with 17. Deleting still removes
                         // the whole production row.
                         model.Miktar = model.Miktar + eskiModel.Miktar;
-                        int key = DB.EkleUretim(con, model);
+                        DB.EkleUretim(con, model);
                     }
                     else
                     {
@@ -366,7 +366,7 @@ namespace Lib
                     model.Id = eskiModel.Id;
                     if (!sil)
                     {
-                        int key = DB.EkleUretim(con, model);
+                        DB.EkleUretim(con, model);
                     }
                     else
                     {
@@ -503,7 +503,7 @@ namespace Lib
             {
                 string sorgu = "select * from frDoviz where Aktif = 1 order by SiraNo";
                 List<frDoviz> modeller = con.Query<frDoviz>(sorgu).ToList();
-                List<frDoviz> modl = new List<frDoviz>();
+                List<frDoviz> kurlar = new List<frDoviz>();
                 foreach (frDoviz model in modeller)
                 {
                     model.Indirim = indirim;
@@ -513,9 +513,9 @@ namespace Lib
                     // 10 - 2 = 8. A Kur of 0 throws, and the method returns an empty list.
                     model.Tutar = (model.Kur == 1 ? model.Kur * tutar : tutar / model.Kur);
                     model.Toplam = (model.Kur == 1 ? model.Kur * tutar : tutar / model.Kur) - indirim;
-                    modl.Add(model);
+                    kurlar.Add(model);
                 }
-                return modl;
+                return kurlar;
             }
             catch (Exception hata)
             {
@@ -535,7 +535,7 @@ namespace Lib
                     iskonto = IskontoSor(con, fisNo, subeId);
                     // A null line list counts as a total of 0 before the discount is taken off.
                     if (satirlar != null) t = satirlar.Sum(u => u.Tutar);
-                    var odeme = OdenenBilgi(con, fisNo, subeId, bolge);
+                    OdenenBilgi(con, fisNo, subeId, bolge);
                     decimal fisTutar = t - iskonto;
                     // A customer account (cariId > 0) passes with any amount at or above the
                     // receipt total, so it can be overpaid. Without an account, only the exact
@@ -672,7 +672,7 @@ namespace Lib
                 // the re-read finds nothing, or if an error is logged.
                 if (model == null)
                 {
-                    frPersonelHakedis hkm = new frPersonelHakedis()
+                    frPersonelHakedis yeniHakedis = new frPersonelHakedis()
                     {
                         AyId = trh.Month,
                         CariId = cariId,
@@ -680,7 +680,7 @@ namespace Lib
                         Tahakkuk = 0,
                         Tarih = trh
                     };
-                    DB.EklePersonelHakedis(con, hkm);
+                    DB.EklePersonelHakedis(con, yeniHakedis);
                     model = con.Query<frPersonelHakedis>(sorgu).FirstOrDefault();
                     return model;
                 }

@@ -129,7 +129,7 @@ namespace Lib
                 // Only bas is normalised here. bit is used as passed, so its time of day is the
                 // upper bound.
                 bas = Tarih.GunBasi(bas);
-                List<KasaModel> tas = new List<KasaModel>();
+                List<KasaModel> masraflar = new List<KasaModel>();
                 string sqlQuery = string.Format(
                     @"select b.*,
                                         isnull(((select Ad from frCari where Id = b.KaynakId)),'') as Kaynak,
@@ -164,10 +164,10 @@ namespace Lib
                         KaynakCariTip = i.KaynakCariTip,
                         HedefCariTip = i.HedefCariTip,
                     };
-                    tas.Add(ks);
+                    masraflar.Add(ks);
                 }
 
-                return tas;
+                return masraflar;
             }
             catch (Exception ex)
             {
@@ -187,7 +187,7 @@ namespace Lib
             {
                 // bit is not normalised, unlike in the Gelen and GG queries.
                 bas = Tarih.GunBasi(bas);
-                List<KasaModel> tas = new List<KasaModel>();
+                List<KasaModel> hareketler = new List<KasaModel>();
                 string sqlQuery = string.Format(
                     @"select b.*,
                                         isnull(((select Ad from frCari where Id = b.KaynakId)),'') as Kaynak,
@@ -207,7 +207,7 @@ namespace Lib
                     // A branch id is set only through the chain: endpoint is tip 5, that account
                     // has a non-empty SubeKodu, and the code resolves to a tip 7 record. Any
                     // missing link leaves the id at 0.
-                    if (i.HedefCariTip == 5)
+                    if (i.HedefCariTip == (int)Enums.CariTip.Banka)
                     {
                         // Each tip 5 endpoint costs up to two extra queries per row, so large
                         // ranges make many round trips.
@@ -219,7 +219,7 @@ namespace Lib
                                 var hedefSube = CariBilgiForKod(con, hedefBanka.SubeKodu);
                                 if (hedefSube != null)
                                 {
-                                    if (hedefSube.Tip == 7)
+                                    if (hedefSube.Tip == (int)Enums.CariTip.Sube)
                                     {
                                         hedefsubeId = hedefSube.Id;
                                     }
@@ -227,7 +227,7 @@ namespace Lib
                             }
                         }
                     }
-                    if (i.KaynakCariTip == 5)
+                    if (i.KaynakCariTip == (int)Enums.CariTip.Banka)
                     {
                         frCari kaynakBanka = CariBilgi(con, i.KaynakId);
                         if (kaynakBanka != null)
@@ -237,7 +237,7 @@ namespace Lib
                                 var kaynakSube = CariBilgiForKod(con, kaynakBanka.SubeKodu);
                                 if (kaynakSube != null)
                                 {
-                                    if (kaynakSube.Tip == 7)
+                                    if (kaynakSube.Tip == (int)Enums.CariTip.Sube)
                                     {
                                         kaynaksubeId = kaynakSube.Id;
                                     }
@@ -269,11 +269,11 @@ namespace Lib
                         HedefBankaSubeId = hedefsubeId,
                         KaynakBankaSubeId = kaynaksubeId
                     };
-                    if (i.HedefCariTip == 5) ks.IslemTuru = "Girdi";
+                    if (i.HedefCariTip == (int)Enums.CariTip.Banka) ks.IslemTuru = "Girdi";
                     // This runs after the Girdi check, so a transfer between two tip 5 accounts
                     // ends up as "Çıktı". Swapping the two lines would make it "Girdi".
-                    if (i.KaynakCariTip == 5) ks.IslemTuru = "Çıktı";
-                    tas.Add(ks);
+                    if (i.KaynakCariTip == (int)Enums.CariTip.Banka) ks.IslemTuru = "Çıktı";
+                    hareketler.Add(ks);
                 }
 
 
@@ -306,7 +306,7 @@ namespace Lib
                     {
                         int hedefsubeId = 0;
                         int kaynaksubeId = 0;
-                        if (i.HedefCariTip == 5)
+                        if (i.HedefCariTip == (int)Enums.CariTip.Banka)
                         {
                             frCari hedefBanka = CariBilgi(con, i.HedefId);
                             if (hedefBanka != null)
@@ -316,7 +316,7 @@ namespace Lib
                                     var hedefSube = CariBilgiForKod(con, hedefBanka.SubeKodu);
                                     if (hedefSube != null)
                                     {
-                                        if (hedefSube.Tip == 7)
+                                        if (hedefSube.Tip == (int)Enums.CariTip.Sube)
                                         {
                                             hedefsubeId = hedefSube.Id;
                                         }
@@ -324,7 +324,7 @@ namespace Lib
                                 }
                             }
                         }
-                        if (i.KaynakCariTip == 5)
+                        if (i.KaynakCariTip == (int)Enums.CariTip.Banka)
                         {
                             frCari kaynakBanka = CariBilgi(con, i.KaynakId);
                             if (kaynakBanka != null)
@@ -334,7 +334,7 @@ namespace Lib
                                     var kaynakSube = CariBilgiForKod(con, kaynakBanka.SubeKodu);
                                     if (kaynakSube != null)
                                     {
-                                        if (kaynakSube.Tip == 7)
+                                        if (kaynakSube.Tip == (int)Enums.CariTip.Sube)
                                         {
                                             kaynaksubeId = kaynakSube.Id;
                                         }
@@ -366,9 +366,9 @@ namespace Lib
                             HedefBankaSubeId = hedefsubeId,
                             KaynakBankaSubeId = kaynaksubeId
                         };
-                        if (i.HedefCariTip == 5) ks.IslemTuru = "Girdi";
-                        if (i.KaynakCariTip == 5) ks.IslemTuru = "Çıktı";
-                        tas.Add(ks);
+                        if (i.HedefCariTip == (int)Enums.CariTip.Banka) ks.IslemTuru = "Girdi";
+                        if (i.KaynakCariTip == (int)Enums.CariTip.Banka) ks.IslemTuru = "Çıktı";
+                        hareketler.Add(ks);
                     }
                 }
 
@@ -378,8 +378,8 @@ namespace Lib
                 if (MaasHesap != null)
                 {
                     // The salary list is read for the same bas and bit as the transfers.
-                    var listPH = ListPersonelHakedis(con, bas, bit, 0);
-                    foreach(var i in listPH)
+                    var hakedisler = ListPersonelHakedis(con, bas, bit, 0);
+                    foreach(var i in hakedisler)
                     {
                         // Only payments with a positive bank amount and a set bank are listed.
                         // Rows whose staff or bank account cannot be loaded are skipped without a
@@ -410,18 +410,18 @@ namespace Lib
                                         SafDeger = i.BankaOdeme,
                                         Tip = "Gider",
                                         Id = i.Id,
-                                        KaynakCariTip = 5,
-                                        HedefCariTip = 8,
+                                        KaynakCariTip = (int)Enums.CariTip.Banka,
+                                        HedefCariTip = (int)Enums.CariTip.Personel,
                                         IslemTuru = "Çıktı",
                                         
                                     };
-                                    tas.Add(ks);
+                                    hareketler.Add(ks);
                                 }
                             }
                         }
                     }
                 }
-                return tas;
+                return hareketler;
             }
             catch (Exception ex)
             {

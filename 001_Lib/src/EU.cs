@@ -71,7 +71,7 @@ namespace Lib
                                           t.SubeId,
                                           d.Id
                                       );
-                    int cnt = con.Execute(qry);
+                    con.Execute(qry);
                     // The existing id is returned whatever the number of rows affected.
                     return d.Id;
                 }
@@ -158,7 +158,7 @@ namespace Lib
                     VT.Exec(con, "ALTER TABLE frAcilisBakiye DISABLE TRIGGER trg_ListCari_frAcilisBakiye_Update");
                     try
                     {
-                        int cnt = con.Execute(qry);
+                        con.Execute(qry);
                     }
                     finally
                     {
@@ -183,15 +183,14 @@ namespace Lib
             try
             {
                 string qry;
-                int res;
                 // Text fields go as Dapper parameters while numbers and dates are formatted into
                 // the SQL. A null Mesaj throws here and ends in the catch.
                 var prm = new
                 {
-                    Telefon = Convert.ToString(t.Telefon) ?? "",
+                    Telefon = t.Telefon ?? "",
                     Mesaj = t.Mesaj.Replace("'", ""),
-                    SmsKimlik = Convert.ToString(t.SmsKimlik) ?? "",
-                    Tipi = Convert.ToString(t.Tipi) ?? ""
+                    SmsKimlik = t.SmsKimlik ?? "",
+                    Tipi = t.Tipi ?? ""
                 };
                 // A positive Id counts as existing; no lookup checks that the row is there.
                 if (t.Id > 0)
@@ -212,7 +211,7 @@ namespace Lib
                       t.KullaniciId,
                       t.Id
                   );
-                    res = con.Execute(qry, prm);
+                    con.Execute(qry, prm);
                     return t.Id;
                 }
                 else

@@ -107,19 +107,19 @@ namespace Lib
                 if (Id > 0)
                 {
                     string barkod = "77";
-                    string h = "";
+                    string idMetni = "";
 
-                    // Only Ids of 1 to 5 digits are padded. A 6-digit Id leaves h empty, the
+                    // Only Ids of 1 to 5 digits are padded. A 6-digit Id leaves idMetni empty, the
                     // barcode comes out short, and the method returns null after the record has
                     // already been inserted.
                     int k = Id.ToString().Length;
-                    if (k == 1) h = "0000" + Id.ToString();
-                    if (k == 2) h = "000" + Id.ToString();
-                    if (k == 3) h = "00" + Id.ToString();
-                    if (k == 4) h = "0" + Id.ToString();
-                    if (k == 5) h = Id.ToString();
+                    if (k == 1) idMetni = "0000" + Id.ToString();
+                    if (k == 2) idMetni = "000" + Id.ToString();
+                    if (k == 3) idMetni = "00" + Id.ToString();
+                    if (k == 4) idMetni = "0" + Id.ToString();
+                    if (k == 5) idMetni = Id.ToString();
 
-                    barkod = barkod + h;
+                    barkod = barkod + idMetni;
 
                     string miktar = "";
 
@@ -165,7 +165,7 @@ namespace Lib
                         // barcode. Its return value is not checked.
                         koli.Id = Id;
                         koli.Barkod = barkod;
-                        var ret = DB.EkleKoli(con, koli);
+                        DB.EkleKoli(con, koli);
                         return koli;
                     }
                 }
@@ -206,17 +206,17 @@ namespace Lib
                 if (Id > 0)
                 {
                     string barkod = "66";
-                    string t = "";
+                    string idMetni = "";
 
                     int i = Id.ToString().Length;
-                    if (i == 1) t = "00000" + Id.ToString();
-                    if (i == 2) t = "0000" + Id.ToString();
-                    if (i == 3) t = "000" + Id.ToString();
-                    if (i == 4) t = "00" + Id.ToString();
-                    if (i == 5) t = "0" + Id.ToString();
-                    if (i == 6) t = Id.ToString();
+                    if (i == 1) idMetni = "00000" + Id.ToString();
+                    if (i == 2) idMetni = "0000" + Id.ToString();
+                    if (i == 3) idMetni = "000" + Id.ToString();
+                    if (i == 4) idMetni = "00" + Id.ToString();
+                    if (i == 5) idMetni = "0" + Id.ToString();
+                    if (i == 6) idMetni = Id.ToString();
 
-                    barkod = barkod + t;
+                    barkod = barkod + idMetni;
 
                     string miktar = "";
 
@@ -240,7 +240,7 @@ namespace Lib
                     {
                         tepsi.Id = Id;
                         tepsi.Barkod = barkod;
-                        var ret = DB.EkleTepsi(con, tepsi);
+                        DB.EkleTepsi(con, tepsi);
                         return tepsi;
                     }
                 }
@@ -288,15 +288,15 @@ namespace Lib
             try
             {
                 var k = "select * from frBktsGelenBildirimDetay where UrunKarekod = @qr";
-                var b = con.Query<frBktsGelenBildirimDetay>(k, new { qr }).FirstOrDefault();
-                if (b != null)
+                var detay = con.Query<frBktsGelenBildirimDetay>(k, new { qr }).FirstOrDefault();
+                if (detay != null)
                 {
-                    var m = string.Format("select * from frBktsGelenBildirim where Id = {0}", b.GelenBildirimId);
+                    var m = string.Format("select * from frBktsGelenBildirim where Id = {0}", detay.GelenBildirimId);
                     var l = con.Query<frBktsGelenBildirim>(m).FirstOrDefault();
                     if (l != null)
                     {
-                        b.Ana = l;
-                        return b;
+                        detay.Ana = l;
+                        return detay;
                     }
                 }
                 return null;
@@ -352,67 +352,67 @@ namespace Lib
                             // are the PLU number, and characters 7-11 are the quantity with 3
                             // implied decimals. For example, "270012301250" gives PLU 123 and
                             // quantity text "1,250".
-                            string a2 = barkodNo.Substring(2, 5);
-                            string a3 = barkodNo.Substring(7, 5);
+                            string pluMetni = barkodNo.Substring(2, 5);
+                            string miktarHaneleri = barkodNo.Substring(7, 5);
 
                             // Leading zeros are stripped so that an all-zero PLU becomes empty and
                             // is skipped. Non-digit characters make Convert.ToInt32 throw; the
                             // catch below turns that into null.
-                            while (a2.StartsWith("0"))
+                            while (pluMetni.StartsWith("0"))
                             {
-                                a2 = a2.Substring(1, a2.Length - 1);
+                                pluMetni = pluMetni.Substring(1, pluMetni.Length - 1);
                             }
-                            if (a2 != "")
+                            if (pluMetni != "")
                             {
-                                int a4 = Convert.ToInt32(a2);
-                                if (a4 > 0)
+                                int pluNo = Convert.ToInt32(pluMetni);
+                                if (pluNo > 0)
                                 {
-                                    while (a3.StartsWith("0"))
+                                    while (miktarHaneleri.StartsWith("0"))
                                     {
-                                        a3 = a3.Substring(1, a3.Length - 1);
+                                        miktarHaneleri = miktarHaneleri.Substring(1, miktarHaneleri.Length - 1);
                                     }
-                                    if (a3.Length > 0)
+                                    if (miktarHaneleri.Length > 0)
                                     {
-                                        string a6 = "";
+                                        string miktarMetni = "";
                                         // The quantity is rebuilt with a comma before the last 3
                                         // digits. For example, "5" becomes "0,005" and "12345"
                                         // becomes "12,345".
-                                        if (a3.Length == 5)
+                                        if (miktarHaneleri.Length == 5)
                                         {
-                                            a6 = a6 + a3.Substring(0, 2) + ",";
-                                            a6 = a6 + a3.Substring(2, 3);
+                                            miktarMetni = miktarMetni + miktarHaneleri.Substring(0, 2) + ",";
+                                            miktarMetni = miktarMetni + miktarHaneleri.Substring(2, 3);
                                         }
-                                        if (a3.Length == 4)
+                                        if (miktarHaneleri.Length == 4)
                                         {
-                                            a6 = a6 + a3.Substring(0, 1) + ",";
-                                            a6 = a6 + a3.Substring(1, 3);
+                                            miktarMetni = miktarMetni + miktarHaneleri.Substring(0, 1) + ",";
+                                            miktarMetni = miktarMetni + miktarHaneleri.Substring(1, 3);
                                         }
-                                        if (a3.Length == 3)
+                                        if (miktarHaneleri.Length == 3)
                                         {
-                                            a6 = a6 + "0," + a3;
+                                            miktarMetni = miktarMetni + "0," + miktarHaneleri;
                                         }
-                                        if (a3.Length == 2)
+                                        if (miktarHaneleri.Length == 2)
                                         {
-                                            a6 = a6 + "0,0" + a3;
+                                            miktarMetni = miktarMetni + "0,0" + miktarHaneleri;
                                         }
-                                        if (a3.Length == 1)
+                                        if (miktarHaneleri.Length == 1)
                                         {
-                                            a6 = a6 + "0,00" + a3;
+                                            miktarMetni = miktarMetni + "0,00" + miktarHaneleri;
                                         }
 
-                                        if (a6.Length > 0)
+                                        if (miktarMetni.Length > 0)
                                         {
                                             // Convert.ToDecimal uses the current culture. The
                                             // comma is read as the decimal separator only under a
                                             // culture that uses one, such as Turkish.
-                                            decimal mik = Convert.ToDecimal(a6);
+                                            decimal mik = Convert.ToDecimal(miktarMetni);
 
                                             if (mik > 0)
                                             {
                                                 // The match is by PluNo on active products, not
                                                 // through frBarkod. On this path the Birim column is
                                                 // not selected.
-                                                u = con.Query<frUrun>(string.Format("select * from frUrun where PluNo = {0} and Aktif = 1", a4)).FirstOrDefault();
+                                                u = con.Query<frUrun>(string.Format("select * from frUrun where PluNo = {0} and Aktif = 1", pluNo)).FirstOrDefault();
                                                 if (u != null)
                                                 {
                                                     // trzMiktar carries the weight read from the
@@ -455,9 +455,9 @@ namespace Lib
 
                     // commandTimeout of int.MaxValue lets the stored procedure run without a
                     // practical time limit.
-                    var dt = con.Query<frTepsi>("sp_BarkodCekTepsi", p, commandType: System.Data.CommandType.StoredProcedure, commandTimeout: int.MaxValue).FirstOrDefault();
+                    var tepsi = con.Query<frTepsi>("sp_BarkodCekTepsi", p, commandType: System.Data.CommandType.StoredProcedure, commandTimeout: int.MaxValue).FirstOrDefault();
 
-                    return dt;
+                    return tepsi;
 
                 }
                 catch (Exception hata)
@@ -533,7 +533,7 @@ namespace Lib
             try
             {
                 var vw = "Update frAyar set Cevap = @Cevap where AyarAdi = @AyarAdi";
-                var r = con.Execute(vw, new { Cevap, AyarAdi });
+                con.Execute(vw, new { Cevap, AyarAdi });
                 return true;
             }
             catch (Exception hata)

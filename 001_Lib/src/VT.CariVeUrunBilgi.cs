@@ -204,29 +204,29 @@ namespace Lib
                         Aciklama = "Açılış Bakiyesi",
                         Tarih = bas.AddDays(-1),
                     };
-                    List<CariFaturaliEkstreModel> k1 = new List<CariFaturaliEkstreModel>();
+                    List<CariFaturaliEkstreModel> oncekiHareketler = new List<CariFaturaliEkstreModel>();
                     //cariye ait icmal ve fatura listesi ni çekiyor
-                    List<CariFaturaliEkstreModel> ls1 = ListCariFaturaliEkstre(con, Tarih.Ezel(), bas.AddMinutes(-1), cariId, Ayar.SubeId, false);
-                    k1.AddRange(ls1);
+                    List<CariFaturaliEkstreModel> oncekiFaturalar = ListCariFaturaliEkstre(con, Tarih.Ezel(), bas.AddMinutes(-1), cariId, Ayar.SubeId, false);
+                    oncekiHareketler.AddRange(oncekiFaturalar);
 
                     //cariye ait fis listesini yani TTF leri ALIYOR
-                    List<CariFaturaliEkstreModel> ls2 = SatisFislerTTF(con, cariId, Tarih.Ezel(), bas.AddMinutes(-1), Ayar.SubeId);
-                    k1.AddRange(ls2);
+                    List<CariFaturaliEkstreModel> oncekiFisler = SatisFislerTTF(con, cariId, Tarih.Ezel(), bas.AddMinutes(-1), Ayar.SubeId);
+                    oncekiHareketler.AddRange(oncekiFisler);
 
-                    acilisBakiyeModel.SatisTutari = k1.Sum(u => u.SatisTutari);
-                    acilisBakiyeModel.AlisTutari = k1.Sum(u => u.AlisTutari);
-                    acilisBakiyeModel.Tahsilat = k1.Sum(u => u.Tahsilat);
-                    acilisBakiyeModel.Odeme = k1.Sum(u => u.Odeme);
+                    acilisBakiyeModel.SatisTutari = oncekiHareketler.Sum(u => u.SatisTutari);
+                    acilisBakiyeModel.AlisTutari = oncekiHareketler.Sum(u => u.AlisTutari);
+                    acilisBakiyeModel.Tahsilat = oncekiHareketler.Sum(u => u.Tahsilat);
+                    acilisBakiyeModel.Odeme = oncekiHareketler.Sum(u => u.Odeme);
 
                     //cariye ait icmal ve fatura listesi ni çekiyor
-                    List<CariFaturaliEkstreModel> ls3 = ListCariFaturaliEkstre(con, bas, bit, cariId, Ayar.SubeId, false);
+                    List<CariFaturaliEkstreModel> ekstre = ListCariFaturaliEkstre(con, bas, bit, cariId, Ayar.SubeId, false);
 
                     //cariye ait fis listesini yani TTF leri ALIYOR
-                    List<CariFaturaliEkstreModel> ls4 = SatisFislerTTF(con, cariId, bas, bit, Ayar.SubeId);
+                    List<CariFaturaliEkstreModel> fisler = SatisFislerTTF(con, cariId, bas, bit, Ayar.SubeId);
                     // Receipts with a purchase amount are labelled as incoming receipts, all
                     // others as sales receipts; the label is only text and does not change the
                     // balance.
-                    foreach (var item in ls4)
+                    foreach (var item in fisler)
                     {
                         if (item.AlisTutari > 0)
                         {
@@ -237,26 +237,26 @@ namespace Lib
                             item.Aciklama = item.FisNo + " No lu Satış Fişi";
                         }
                     }
-                    ls3.AddRange(ls4);
+                    ekstre.AddRange(fisler);
 
                     // The opening-balance row is added only when some total before the start date
                     // is positive; a period with no prior movement gets no opening row.
                     if (acilisBakiyeModel.SatisTutari > 0 || acilisBakiyeModel.AlisTutari > 0 || acilisBakiyeModel.Odeme > 0 || acilisBakiyeModel.Tahsilat > 0)
                     {
-                        ls3.Add(acilisBakiyeModel);
+                        ekstre.Add(acilisBakiyeModel);
                     }
                     // Devir carries AB as a payment and AA as a collection, so its net effect on
                     // the balance is AB minus AA.
                     if (cariBilgi.AA > 0 || cariBilgi.AB > 0)
                     {
-                        CariFaturaliEkstreModel dpss = new CariFaturaliEkstreModel()
+                        CariFaturaliEkstreModel devir = new CariFaturaliEkstreModel()
                         {
                             Tarih = new DateTime(2000, 1, 1),
                             Odeme = cariBilgi.AB,
                             Tahsilat = cariBilgi.AA,
                             Aciklama = "Devir"
                         };
-                        ls3.Add(dpss);
+                        ekstre.Add(devir);
                     }
 
                     decimal bakiye = 0;
@@ -265,7 +265,7 @@ namespace Lib
                     // always come first. Sales and payments made raise the balance, purchases and
                     // collections lower it; for example Devir Odeme 100, then a sale of 50 and a
                     // collection of 30, gives 100, 150, 120.
-                    foreach (var item in ls3.OrderBy(u => u.Tarih).ToList())
+                    foreach (var item in ekstre.OrderBy(u => u.Tarih).ToList())
                     {
                         bakiye += item.SatisTutari;
                         bakiye += item.Odeme;
@@ -277,7 +277,7 @@ namespace Lib
                     // The list is sorted again for the caller because the loop above only sorted a
                     // copy; Bakiye was set on the same objects, so it matches this order as long
                     // as no two rows share a date whose relative order differs between sorts.
-                    var value = ls3.OrderBy(u => u.Tarih).ToList();
+                    var value = ekstre.OrderBy(u => u.Tarih).ToList();
                     return value;
                 }
                 else
@@ -320,20 +320,20 @@ namespace Lib
         {
             try
             {
-                var k1 = new List<CariFaturaliEkstreModel>();
+                var ekstre = new List<CariFaturaliEkstreModel>();
                 frCari cariBilgi = VT.CariBilgiBakiyeli(con, cariId, Tarih.Ezel(), bit);
                 // cariBilgi is not null-checked; a missing account throws here and the catch
                 // returns an empty list.
                 if (cariBilgi.AA > 0 || cariBilgi.AB > 0)
                 {
-                    CariFaturaliEkstreModel dpss = new CariFaturaliEkstreModel()
+                    CariFaturaliEkstreModel devir = new CariFaturaliEkstreModel()
                     {
                         Tarih = new DateTime(2000, 1, 1),
                         Odeme = cariBilgi.AB,
                         Tahsilat = cariBilgi.AA,
                         Aciklama = "Devir"
                     };
-                    k1.Add(dpss);
+                    ekstre.Add(devir);
                 }
 
                 // Only the first row of the opening query is used and only if it carries a
@@ -346,7 +346,7 @@ namespace Lib
                     {
                         if (modelAc.SatisTutari > 0 || modelAc.AlisTutari > 0 || modelAc.Tahsilat > 0 || modelAc.Odeme > 0)
                         {
-                            k1.Add(modelAc);
+                            ekstre.Add(modelAc);
                         }
                     }
                 }
@@ -358,23 +358,23 @@ namespace Lib
                     // negative-only entries never appear on the daily statement.
                     if (item.SatisTutari > 0 || item.AlisTutari > 0 || item.Tahsilat > 0 || item.Odeme > 0)
                     {
-                        k1.Add(item);
+                        ekstre.Add(item);
                     }
                 }
 
-                var modelAb = k1.Where(u => u.Aciklama == "Açılış Bakiyesi").FirstOrDefault();
+                var modelAb = ekstre.Where(u => u.Aciklama == "Açılış Bakiyesi").FirstOrDefault();
                 if (modelAb != null)
                 {
                     // The opening row is dated one day before the earliest ordinary row so it
                     // sorts ahead of them; with no movement in the range, one day before bas.
-                    modelAb.Tarih = (k1.Where(u => u.Aciklama != "Açılış Bakiyesi" && u.Aciklama != "Devir").OrderBy(u => u.Tarih).FirstOrDefault()?.Tarih ?? Tarih.GunBasi(bas)).AddDays(-1);
+                    modelAb.Tarih = (ekstre.Where(u => u.Aciklama != "Açılış Bakiyesi" && u.Aciklama != "Devir").OrderBy(u => u.Tarih).FirstOrDefault()?.Tarih ?? Tarih.GunBasi(bas)).AddDays(-1);
                 }
 
                 decimal bakiye = 0;
                 // Unlike the invoiced statement, no sort is done here, so the running balance
                 // follows insertion order: Devir first, then the opening row, then the day rows in
                 // the order the query returned them.
-                foreach (var item in k1)
+                foreach (var item in ekstre)
                 {
                     // Collections lower the balance and payments, sales raise it, the same sign
                     // rule as the invoiced statement; with Devir Odeme 200 and a day with a 50
@@ -386,7 +386,7 @@ namespace Lib
                     item.Bakiye = bakiye;
                 }
 
-                return k1;
+                return ekstre;
             }
             catch (Exception ex)
             {

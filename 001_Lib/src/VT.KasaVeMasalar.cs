@@ -53,10 +53,10 @@ namespace Lib
                 bool sorguYap = false;
                 if (cariId > 0)
                 {
-                    var cariTip = CariBilgi(con, cariId);
-                    if (cariTip != null)
+                    var secilenCari = CariBilgi(con, cariId);
+                    if (secilenCari != null)
                     {
-                        if (cariTip.Tip == 7) //plasıyer
+                        if (secilenCari.Tip == (int)Enums.CariTip.Sube) //plasıyer
                         {
                             sorguYap = true;
                         }
@@ -123,26 +123,26 @@ namespace Lib
                 // payments whose cari resolves are included.
                 var personelHakedis = ListPersonelHakedis(con, bas, bit, cariId);
 
-                foreach (var add in personelHakedis)
+                foreach (var hakedis in personelHakedis)
                 {
-                    if (add.Odeme > 0)
+                    if (hakedis.Odeme > 0)
                     {
-                        var plasiyer = CariBilgi(con, add.CariId);
+                        var plasiyer = CariBilgi(con, hakedis.CariId);
                         if (plasiyer != null)
                         {
-                            KasaModel liste = new KasaModel()
+                            KasaModel odemeSatiri = new KasaModel()
                             {
                                 Aciklama = plasiyer.Ad + " Personel Ödemesi",
                                 FisTipiId = 3,
                                 IsGiris = false,
                                 OdemeTipiId = 0,
                                 KasaHareketId = 0,
-                                Tutar = add.Odeme,
-                                KaynakId = add.CariId,
-                                Tarih = add.Tarih,
+                                Tutar = hakedis.Odeme,
+                                KaynakId = hakedis.CariId,
+                                Tarih = hakedis.Tarih,
                                 IslemTuru = "Çıktı"
                             };
-                            list.Add(liste);
+                            list.Add(odemeSatiri);
                         }
                     }
                 }
@@ -172,7 +172,7 @@ namespace Lib
                 // A zero or negative carry-over adds no line.
                 if (devir > 0)
                 {
-                    KasaModel liste = new KasaModel()
+                    KasaModel devirSatiri = new KasaModel()
                     {
                         Aciklama = "Dünden Tezgah Devir",
                         FisTipiId = 4,
@@ -184,7 +184,7 @@ namespace Lib
                         Tarih = gunluk,
                         IslemTuru = "Girdi"
                     };
-                    list.Add(liste);
+                    list.Add(devirSatiri);
                 }
 
                 // All lines are labelled here, including the synthetic ones added above. Labelling
@@ -384,18 +384,18 @@ namespace Lib
 
                 // By default only shipments that already have a waybill series and number are
                 // listed. With irsaliyeli true, only shipments without them are listed.
-                string bilgi = @"and s.IrsaliyeSeri != ''
+                string irsaliyeKosulu = @"and s.IrsaliyeSeri != ''
                                     and s.IrsaliyeSira != ''";
 
                 if (irsaliyeli)
-                    bilgi = @"and s.IrsaliyeSeri = ''
+                    irsaliyeKosulu = @"and s.IrsaliyeSeri = ''
                                     and s.IrsaliyeSira = ''";
 
 
 
                 // The same placeholder is present in both query variants, so the waybill filter
                 // applies whichever one was chosen.
-                sorgu = sorgu.Replace("#kosul#", bilgi);
+                sorgu = sorgu.Replace("#kosul#", irsaliyeKosulu);
 
                 var liste = con.Query<ListSevkFaturaModel>(sorgu).ToList();
 
@@ -438,9 +438,9 @@ namespace Lib
                 // row yields a line whose Alacak is the collected amount.
                 sorgu += " and (s.Miktar > 0 or s.Iade > 0 or s.Tahsilat > 0) ";
 
-                var groups = con.Query<frSevkiyat>(sorgu).ToList();
+                var sevkiyatlar = con.Query<frSevkiyat>(sorgu).ToList();
 
-                foreach (var item in groups)
+                foreach (var item in sevkiyatlar)
                 {
                     // Prices count as VAT-inclusive unless a customer-specific price row says
                     // otherwise. That lookup runs one query per shipment row, and only the first
@@ -453,7 +453,7 @@ namespace Lib
                 }
 
 
-                var detay = SevkDetayHesapla(con, groups);
+                var detay = SevkDetayHesapla(con, sevkiyatlar);
 
                 foreach (var item in detay)
                 {
@@ -557,7 +557,7 @@ namespace Lib
         {
             try
             {
-                List<frMasa> p = new List<frMasa>();
+                List<frMasa> doluMasalar = new List<frMasa>();
                 var dynamicParameters = new { Tip = 1, SubeId = Ayar.SubeId };
                 var salonlar = Salonlar(con, dynamicParameters);
 
@@ -585,10 +585,10 @@ namespace Lib
                             item2.FisTutar -= item2.Odenen;
                         }
                     }
-                    p.AddRange(list);
+                    doluMasalar.AddRange(list);
                 }
 
-                return p.ToList();
+                return doluMasalar.ToList();
             }
             catch (Exception ex)
             {
@@ -644,16 +644,16 @@ namespace Lib
                 var salon = Bilgi.Salon(con, salonId);
                 if (salon != null)
                 {
-                    if (salon.Tip == 1)
+                    if (salon.Tip == (int)SalonTipi.Masa)
                     {
                         //Mükerrer Fiş Kontrol ve Sil
                         List<MukerrerMasaKontrol> liste = new List<MukerrerMasaKontrol>();
-                        var groups = con.Query<MukerrerMasaKontrol>("sp_GetMukerrerMasaKontrol", param, commandType: CommandType.StoredProcedure, commandTimeout: Int32.MaxValue).ToList();
+                        var mukerrerKayitlar = con.Query<MukerrerMasaKontrol>("sp_GetMukerrerMasaKontrol", param, commandType: CommandType.StoredProcedure, commandTimeout: Int32.MaxValue).ToList();
 
                         // The first row for each MasaId is kept. Every later row for the same
                         // table is logged and its receipt is deleted, so the procedure's row order
                         // decides which receipt survives.
-                        foreach (var item in groups)
+                        foreach (var item in mukerrerKayitlar)
                         {
                             var tespitEdildi = liste.Where(u => u.MasaId == item.MasaId).FirstOrDefault();
                             if (tespitEdildi == null)
@@ -678,7 +678,7 @@ namespace Lib
                     foreach (var item in masalar)
                     {
                         // Tip 2 halls are returned as they are, with no check on table names.
-                        if (salon.Tip == 2)
+                        if (salon.Tip == (int)SalonTipi.Paket)
                         {
                             list.Add(item);
                         }
@@ -686,14 +686,14 @@ namespace Lib
                         {
                             if (item.SureliSayisi > 0)
                             {
-                                var fs = SatisBilgi(con, item.FisNo, 0, Ayar.SubeId, false, 0);
+                                SatisBilgi(con, item.FisNo, 0, Ayar.SubeId, false, 0);
                             }
                             // A second entry with the same table name is logged and deleted. If
                             // several tables share that name in the hall, the last one is removed,
                             // with the receipt of the dropped entry; the entry already in the list
                             // keeps its receipt.
-                            var findMasa = list.Where(u => u.Masa == item.Masa).FirstOrDefault();
-                            if (findMasa != null)
+                            var ayniAdliMasa = list.Where(u => u.Masa == item.Masa).FirstOrDefault();
+                            if (ayniAdliMasa != null)
                             {
                                 Lib.Log.YazDB(con, new frLog()
                                 {
@@ -701,14 +701,14 @@ namespace Lib
                                     Islem = "Masalar",
                                     SubeId = Ayar.SubeId,
                                     Tarih = DateTime.Now,
-                                    Detay = findMasa.Masa + " masasında " + item.FisNo + " numaralı fiş mükerrer!"
+                                    Detay = ayniAdliMasa.Masa + " masasında " + item.FisNo + " numaralı fiş mükerrer!"
                                 });
 
-                                var masalar2 = Liste.MasaByName(con, item.SalonId, item.Masa);
+                                var ayniAdliMasalar = Liste.MasaByName(con, item.SalonId, item.Masa);
 
-                                if (masalar2.Count > 1)
+                                if (ayniAdliMasalar.Count > 1)
                                 {
-                                    Sil.Masa(con, masalar2.LastOrDefault().Id);
+                                    Sil.Masa(con, ayniAdliMasalar.LastOrDefault().Id);
                                 }
                                 Exec(con, string.Format("delete from frFis where FisNo = {0} and SubeId = {1}", item.FisNo, Ayar.SubeId));
                             }

@@ -32,8 +32,8 @@ namespace Lib
                     return "";
                 }
 
-                string db = Yedekle(yolu, con);
-                if (db != "Yedek Alındı")
+                string sonuc = Yedekle(yolu, con);
+                if (sonuc != "Yedek Alındı")
                 {
                     Log.YazTxt("Yedek Alınamadığı İçin Geri Dönüldü");
                     return "";
@@ -97,11 +97,11 @@ namespace Lib
             try
             {
                 KlasorKontrol();
-                string k = DateTime.Now.ToString("yyyyMMddHHmmss");
-                Directory.CreateDirectory(@"C:\AZPOSBackup\" + k);
+                string klasorAdi = DateTime.Now.ToString("yyyyMMddHHmmss");
+                Directory.CreateDirectory(@"C:\AZPOSBackup\" + klasorAdi);
 
-                Log.YazTxt("Klasör Oluşturuldu. Klasör Adı : " + k);
-                return @"C:\AZPOSBackup\" + k;
+                Log.YazTxt("Klasör Oluşturuldu. Klasör Adı : " + klasorAdi);
+                return @"C:\AZPOSBackup\" + klasorAdi;
             }
             catch (Exception ex)
             {
@@ -162,12 +162,12 @@ namespace Lib
             {
 
 
-                string dbArama = "BACKUP DATABASE @dbAdi TO DISK = @dosya";
+                string yedekSql = "BACKUP DATABASE @dbAdi TO DISK = @dosya";
                 string dosya = string.Format(@"{0}\\{1}_{2}.bak", yol, con.Database, DateTime.Now.ToString("yyyyMMddHHmmss"));
 
                 // Both the database name and the file path go in as parameters; BACKUP DATABASE
                 // accepts variables for each.
-                var result = con.Execute(dbArama, new { dbAdi = con.Database, dosya = dosya });
+                con.Execute(yedekSql, new { dbAdi = con.Database, dosya = dosya });
 
                 Log.YazTxt("Dosyaya Yedek Alındı : " + con.Database);
 
@@ -180,15 +180,15 @@ namespace Lib
             {
                 if (ex.Message.Contains("Cannot open backup device"))
                 {
-                    Log.YazTxt("Hata : " + ex.Message.ToString());
+                    Log.YazTxt("Hata : " + ex.Message);
                     return "Lütfen farklı bir lokasyon seçip tekrar deneyiniz!";
 
                 }
                 else
                 {
-                    Log.YazTxt("Hata : " + ex.Message.ToString());
+                    Log.YazTxt("Hata : " + ex.Message);
 
-                    return "Bir hata oluştu : " + ex.Message.ToString();
+                    return "Bir hata oluştu : " + ex.Message;
                 }
             }
         }

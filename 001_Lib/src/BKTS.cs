@@ -250,14 +250,14 @@ namespace Lib
                     var name = src["UserName"].ToString();
                     var unvan = src["Comment"].ToString();
 
-                    var token = name + " // " + unvan;
+                    var firmaAdi = name + " // " + unvan;
 
                     // The " // " separator is always present, so this test is never false and the
                     // else branch never runs.
-                    if (token != "")
+                    if (firmaAdi != "")
                     {
-                        Ayar.BktsFirmaAdi = token;
-                        return token;
+                        Ayar.BktsFirmaAdi = firmaAdi;
+                        return firmaAdi;
                     }
                     else
                     {
@@ -319,20 +319,20 @@ namespace Lib
             try
             {
                 var liste = Liste.BktsGelenBildirim(con, bildirimId);
-                var frBktsGelenBildirim = liste.FirstOrDefault();
-                if (frBktsGelenBildirim != null)
+                var bildirim = liste.FirstOrDefault();
+                if (bildirim != null)
                 {
                     DocumentHeader dh = new DocumentHeader();
                     // The local business is the sender of this confirmation, and the party that
                     // shipped the goods becomes the receiver.
                     dh.sender = Ayar.BktsGln;
-                    dh.receiver = frBktsGelenBildirim.IslemiYapanGln;
+                    dh.receiver = bildirim.IslemiYapanGln;
                     dh.key = Ayar.BktsKey;
                     dh.actionType = "P";
-                    dh.documentNumber = frBktsGelenBildirim.DokumanNo;
+                    dh.documentNumber = bildirim.DokumanNo;
                     // The service expects ISO dates here, for example 2024-03-07. The list query
                     // further down uses dd.MM.yyyy instead.
-                    dh.documentDate = frBktsGelenBildirim.Tarih.ToString("yyyy-MM-dd");
+                    dh.documentDate = bildirim.Tarih.ToString("yyyy-MM-dd");
                     dh.note = "Alış Bildirimi";
 
                     dh.deactivationNote = "";
@@ -354,7 +354,7 @@ namespace Lib
                         // Detaylar is only filled by GelenBildirimList when the detail call
                         // succeeded. A notice whose details failed to load would make this loop
                         // throw, which is caught and returns an empty string.
-                        foreach (var d in frBktsGelenBildirim.Detaylar)
+                        foreach (var d in bildirim.Detaylar)
                         {
                             DocumentDetail dt = new DocumentDetail();
                             dt.serialNumber = d.SeriNo;
@@ -492,11 +492,11 @@ namespace Lib
         {
             try
             {
-                var lf = new List<frBktsGelenBildirim>();
+                var bildirimler = new List<frBktsGelenBildirim>();
 
-                var tar1 = DateTime.Today.AddDays(-100);
-                var tar2 = DateTime.Today.AddDays(5);
-                var js = getReceivedTransactionList(con, Ayar.BktsGln, Ayar.BktsKey, "", tar1, tar2, "");
+                var baslangic = DateTime.Today.AddDays(-100);
+                var bitis = DateTime.Today.AddDays(5);
+                var js = getReceivedTransactionList(con, Ayar.BktsGln, Ayar.BktsKey, "", baslangic, bitis, "");
                 if (js.Result)
                 {
                     var res = JsonConvert.DeserializeObject<List<BktsGelenBildirimJson>>(js.Data.ToString());
@@ -514,22 +514,22 @@ namespace Lib
                             Tarih = Convert.ToDateTime(item.WAYBILLDATE)
                         };
 
-                        lf.Add(f);
+                        bildirimler.Add(f);
                     }
 
-                    foreach (var item in lf)
+                    foreach (var item in bildirimler)
                     {
                         // A failed lookup leaves GonderenFirma as an empty string. It does not
                         // fail the whole list.
                         string FirmaAdi = GlnToFirmaAdi(con, item.IslemiYapanGln);
                         item.GonderenFirma = FirmaAdi;
 
-                        var js1 = getTransactionListDetail(con, Ayar.BktsGln, Ayar.BktsKey, item.BaslikId);
-                        if (js1.Result)
+                        var detayJs = getTransactionListDetail(con, Ayar.BktsGln, Ayar.BktsKey, item.BaslikId);
+                        if (detayJs.Result)
                         {
                             var fDetayList = new List<frBktsGelenBildirimDetay>();
-                            var res1 = JsonConvert.DeserializeObject<List<BktsGelenBildirimDetayJson>>(js1.Data.ToString());
-                            foreach (var b in res1)
+                            var detayJsonList = JsonConvert.DeserializeObject<List<BktsGelenBildirimDetayJson>>(detayJs.Data.ToString());
+                            foreach (var b in detayJsonList)
                             {
 
                                 // A date without a "T" part falls back to 2000-01-01 for
@@ -579,7 +579,7 @@ namespace Lib
                     }
 
                 }
-                return lf;
+                return bildirimler;
             }
             catch (Exception ex)
             {

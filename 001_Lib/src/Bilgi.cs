@@ -83,7 +83,7 @@ namespace Lib
             try
             {
                 string query = $"select count(Id) from frKullanici";
-                int result = con.Query<int>(query).FirstOrDefault();
+                con.Query<int>(query).FirstOrDefault();
 
                 return 1;
             }
@@ -574,23 +574,23 @@ namespace Lib
                 var result = con.Query<FmGirisModel>(query, new { user = username.Trim(), pass = pass.Trim() }).FirstOrDefault();
                 if (result == null) 
                 {
-                    string query1 = "select * from FmPersonel where KullaniciAdi = @user and Parola = @pass";
-                    var sonuc = con.Query<FmPersonel>(query1, new { user = username.Trim(), pass = pass.Trim() }).FirstOrDefault();
-                    if(sonuc != null)
+                    string personelSorgu = "select * from FmPersonel where KullaniciAdi = @user and Parola = @pass";
+                    var personel = con.Query<FmPersonel>(personelSorgu, new { user = username.Trim(), pass = pass.Trim() }).FirstOrDefault();
+                    if(personel != null)
                     {
-                        string query2 = string.Format(@"SELECT
+                        string girisSorgu = string.Format(@"SELECT
                                     k.Id, k.KullaniciAdi, k.Sifre, k.AdSoyad,
                                     (select count(Id) from KullaniciIliskiliVeritabani where KullaniciID = k.Id and Dashboard = 1) as ProjeSayisi
-                                    FROM Kullanici k where k.Id = {0}", sonuc.KullaniciId);
-                        var sonuc2 = con.Query<FmGirisModel>(query2).FirstOrDefault();
-                        if(sonuc2 != null) 
+                                    FROM Kullanici k where k.Id = {0}", personel.KullaniciId);
+                        var personelGiris = con.Query<FmGirisModel>(girisSorgu).FirstOrDefault();
+                        if(personelGiris != null) 
                         { 
-                            sonuc2.AdSoyad = sonuc.PersonelAdi;
-                            sonuc2.KendisineAtanan = sonuc.KendisineAtanan;
-                            sonuc2.Personel = sonuc.PersonelAdi;
-                            sonuc2.Raporlar = sonuc.Raporlar;
-                            sonuc2.Tipi = "Personel";
-                            return sonuc2;
+                            personelGiris.AdSoyad = personel.PersonelAdi;
+                            personelGiris.KendisineAtanan = personel.KendisineAtanan;
+                            personelGiris.Personel = personel.PersonelAdi;
+                            personelGiris.Raporlar = personel.Raporlar;
+                            personelGiris.Tipi = "Personel";
+                            return personelGiris;
                         }
                     }
                 }
@@ -638,10 +638,10 @@ namespace Lib
                 var result = con.Query<frMasa>(query).FirstOrDefault();
                 if(result != null)
                 {
-                    var s = Salon(con, result.SalonId);
-                    if(s != null)
+                    var salon = Salon(con, result.SalonId);
+                    if(salon != null)
                     {
-                        result.Salon = s;
+                        result.Salon = salon;
                     }
                 }
 

@@ -35,7 +35,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
-                Log.YazTeraziTxt("cekmeceAc - " + ex.Message.ToString());
+                Log.YazTeraziTxt("cekmeceAc - " + ex.Message);
                 return false;
             }
         }
@@ -77,7 +77,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
-                Log.YazTeraziTxt("cekmeceAc - " + ex.Message.ToString());
+                Log.YazTeraziTxt("cekmeceAc - " + ex.Message);
                 // Called after a failure to release the port. If the failure came before a port
                 // object existed, this throws a null reference inside its own catch and returns
                 // false.
@@ -99,7 +99,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
-                Log.YazTeraziTxt("cekmeceKapat - " + ex.Message.ToString());
+                Log.YazTeraziTxt("cekmeceKapat - " + ex.Message);
                 return false;
             }
         }

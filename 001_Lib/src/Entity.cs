@@ -27,7 +27,7 @@ namespace Lib
         public List<frListKasaMobil> Kasa { get; set; }
         public List<ZModel> Z { get; set; }
         /// <summary>
-        /// Named p as it stands; the shown code gives it no further meaning.
+        /// The product key the report is sent with, the same one that Apim sends as p.
         /// </summary>
         public string p { get; set; }
         /// <summary>
@@ -113,7 +113,7 @@ namespace Lib
         public string CariAdi { get; set; }
 
         /// <summary>
-        /// Row order used in listings, as the existing note says, separate from the Id key.
+        /// Row order used in listings, separate from the Id key.
         /// </summary>
         public int Sira { get; set; }//listelerde sıra db naki satırı
 
@@ -735,8 +735,8 @@ namespace Lib
         public string UrunAdi { get; set; }
         public decimal Miktar { get; set; }
         /// <summary>
-        /// Text form of the quantity for units such as a box, as the existing note says, kept
-        /// beside the numeric Miktar.
+        /// Text form of the quantity for units such as a box, kept beside
+        /// the numeric Miktar.
         /// </summary>
         public string MiktarStr { get; set; } //mesela 1 kutu dendiği için
     }

@@ -54,8 +54,8 @@ namespace Lib
             if (val == null)
                 val = "";
 
-            string val1 = val.Replace("'", "").Trim();
-            return "N'" + val1 + "'";
+            string temiz = val.Replace("'", "").Trim();
+            return "N'" + temiz + "'";
         }
 
         /// <summary>
@@ -67,14 +67,14 @@ namespace Lib
             if (val == null)
                 val = "";
 
-            string val1 = val.Replace("'", "").Trim();
-            if (!string.IsNullOrEmpty(val1))
+            string temiz = val.Replace("'", "").Trim();
+            if (!string.IsNullOrEmpty(temiz))
             {
-                val1 = val1.ToLower();
-                val1 = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(val1);
+                temiz = temiz.ToLower();
+                temiz = System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(temiz);
             }
 
-            return "N'" + val1 + "'";
+            return "N'" + temiz + "'";
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
-                Log.YazTxt("Cevir StringToDecimal  Rakam:" + rakam + " - " + ex.Message.ToString());
+                Log.YazTxt("Cevir StringToDecimal  Rakam:" + rakam + " - " + ex.Message);
                 return 0;
             }
         }
@@ -141,7 +141,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
-                Log.YazTxt("Cevir StringToInt  Rakam:" + rakam + " - " + ex.Message.ToString());
+                Log.YazTxt("Cevir StringToInt  Rakam:" + rakam + " - " + ex.Message);
                 return 0;
             }
         }

@@ -87,7 +87,7 @@ namespace Lib
             }
             catch (Exception ex)
             {
-                return "Hata : " + ex.Message.ToString();
+                return "Hata : " + ex.Message;
             }
         }
     }
